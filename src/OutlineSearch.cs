@@ -295,7 +295,7 @@ namespace GarnoTia.AutoDelect
             int h = markBmp.Height;
             int bytesPerPixelD = System.Drawing.Image.GetPixelFormatSize(markBmp.PixelFormat) / 8;
             System.Drawing.Imaging.BitmapData rawBmpDataD = markBmp.LockBits(new Rectangle(0, 0, w, h),
-                System.Drawing.Imaging.ImageLockMode.WriteOnly, markBmp.PixelFormat);
+                System.Drawing.Imaging.ImageLockMode.ReadWrite, markBmp.PixelFormat);
             int outStride = rawBmpDataD.Stride;
             int bytePercent1 = outStride - bytesPerPixelD * w;
             {//设置地址
@@ -980,9 +980,9 @@ namespace GarnoTia.AutoDelect
                     temp.MatchValue = (float)nextLeveImage.MaxSeatchValue;
                     if (bUseAngle)
                     {
-                        // The reported angle is the negative of the refined window's start. It
+                        // The reported angle is the negative of the best angle found. It
                         // follows the sign convention of the counter-clockwise template rotation.
-                        temp.RelativeA = -nextLeveImage.StartAngle;
+                        temp.RelativeA = -nextLeveImage.MidAngleValue;
                     }
                 }
                 else
@@ -992,7 +992,7 @@ namespace GarnoTia.AutoDelect
                     temp.MatchValue = (float)nextLeveImage.MaxSeatchValue;
                     if (bUseAngle)
                     {
-                        temp.RelativeA = -nextLeveImage.StartAngle;
+                        temp.RelativeA = -nextLeveImage.MidAngleValue;
                     }
                 }
                 lSeatchValue[0] = temp;
@@ -1049,7 +1049,7 @@ namespace GarnoTia.AutoDelect
                                 Point maxPoit = new Point();
                                 foreach (System.Drawing.Point pt in tempList) //获取最大值
                                 {
-                                    if (tempSearchValue[pt.Y, pt.X] >= max)
+                                    if (tempSearchValue[pt.Y, pt.X] > max)
                                     {
                                         maxPoit = pt;
                                         max = tempSearchValue[pt.Y, pt.X];
@@ -1101,7 +1101,7 @@ namespace GarnoTia.AutoDelect
                             // Sort relies on the ordering LevelEdge defines through IComparable.
                             // The trim then keeps the candidates at the front of that order.
                             markLevelEdges.Sort();                          //20161103 快速传送带带屏 智能选弹搜索的匹配图像过多采用
-                            markLevelEdges.RemoveRange(maxCount - 1, markLevelEdges.Count - maxCount);
+                            markLevelEdges.RemoveRange(maxCount, markLevelEdges.Count - maxCount);
                         }
                         seatchLevelEdges.AddRange(markLevelEdges.ToArray());  //List数据拷贝到层级集合
                         // 对区域进行匹配
@@ -1156,7 +1156,7 @@ namespace GarnoTia.AutoDelect
                                 temp.MatchValue = (float)seatchLevelEdges[i].MaxSeatchValue;
                                 if (bUseAngle)
                                 {
-                                    temp.RelativeA = -seatchLevelEdges[i].StartAngle;
+                                    temp.RelativeA = -seatchLevelEdges[i].MidAngleValue;
                                 }
                                 lSeatchValue[i] = temp;
                             }
@@ -1171,7 +1171,7 @@ namespace GarnoTia.AutoDelect
                                 temp.MatchValue = (float)seatchLevelEdges[i].MaxSeatchValue;
                                 if (bUseAngle)
                                 {
-                                    temp.RelativeA = -seatchLevelEdges[i].StartAngle;
+                                    temp.RelativeA = -seatchLevelEdges[i].MidAngleValue;
                                 }
                                 lSeatchValue[i] = temp;
                             }
@@ -1215,7 +1215,7 @@ namespace GarnoTia.AutoDelect
                                 Point maxPoit = new Point();
                                 foreach (System.Drawing.Point pt in tempList) //获取最大值
                                 {
-                                    if (tempSearchValue[pt.Y, pt.X] >= max)
+                                    if (tempSearchValue[pt.Y, pt.X] > max)
                                     {
                                         maxPoit = pt;
                                         max = tempSearchValue[pt.Y, pt.X];

@@ -6,21 +6,8 @@ using GarnoTia.IElement;
 
 namespace GarnoTia.AutoDelect
 {
-    public class AutoDelect:IAutoDelect
+    public partial class AutoDelect:IAutoDelect
     {
-        private DelectType nowUsedType;
-
-        private SinglePoint meSinglePoint;
-        private MultiPoint meMultiPoint;
-        private CirclePoint meCirclePoint;
-        private RectSearch meRectSearch;
-        private ArcPoint meArcPoint;
-        private CircleSearch meCircleSearch;
-        private LongHolePoint meLongHolePoint;
-        private SpaceDelect meSpaceDelect;
-
-        private bool bCreatElement;
-
         #region 基础算法
         /// <summary>
         ///     取出与矢量垂直方向的点集
@@ -981,7 +968,7 @@ namespace GarnoTia.AutoDelect
         public void SetDelectArea(RectSearch rectSearchArea)
         {
             meRectSearch = rectSearchArea;
-            if (nowUsedType == DelectType.RECTSEARCH)
+            if (nowUsedType == DelectType.RectSearch)
             {
                 bCreatElement = false;
             }
@@ -990,7 +977,7 @@ namespace GarnoTia.AutoDelect
         public void SetDelectArea(CircleSearch circleSearchArea)
         {
             meCircleSearch = circleSearchArea;
-            if (nowUsedType == DelectType.CIRLESARCH)
+            if (nowUsedType == DelectType.CircleSearch)
             {
                 bCreatElement = false;
             }

@@ -3,7 +3,7 @@ using GarnoTia.IElement;
 
 namespace GarnoTia.AutoDelect
 {
-	public class AutoDelect:IAutoDelect
+	public partial class AutoDelect:IAutoDelect
 	{
         public void GetShowDatas(byte[,] sourceDatas, int dx, int dy, float ds, int mW, int mH, out byte[,] showDatas
                                  , out int dx1, out int dy1, out float ds1)

@@ -44,7 +44,7 @@ namespace GarnoTia.AutoDelect
                 arceNo = 0;
                 switch ((DelectType) nowUsedType)
                 {
-                    case DelectType.SinglePoint:
+                    case DelectType.OnePoint:
                         // While an element is still being created, hover does not hit-test this
                         // tool, so the cursor is not set for it.
                         if (bCreatElement) break;
@@ -56,31 +56,31 @@ namespace GarnoTia.AutoDelect
                         // handle code is mapped to a cursor shape by GetCursorType.
                         if (SetCursor != null) SetCursor(null, GetCursorType(mouseCursor));
                         break;
-                    case DelectType.BothSidePoint:
-                    case DelectType.LeftSidePoint:
-                    case DelectType.UpSidePoint:
-                    case DelectType.RightSidePoint:
+                    case DelectType.MultiPoint:
+                    case DelectType.Horzion:
+                    case DelectType.Vertical:
+                    case DelectType.RightSkew:
                         if (bCreatElement) break;
                         mouseCursor = SelectDelectArce(meMultiPoint, mousePoint, 5.0f / magnification, out arceNo);
                         if (SetCursor != null) SetCursor(null, GetCursorType(mouseCursor));
                         break;
-                    case DelectType.CirclePoint:
+                    case DelectType.Circle:
                         if (bCreatElement) break;
                         mouseCursor = SelectDelectArce(meCirclePoint, mousePoint, 5.0f / magnification, out arceNo);
                         if (SetCursor != null) SetCursor(null, GetCursorType(mouseCursor));
                         break;
-                    case DelectType.ArcPoint:
+                    case DelectType.Arc:
                         if (bCreatElement) break;
                         mouseCursor = SelectDelectArce(meArcPoint, mousePoint, 5.0f / magnification, out arceNo);
                         if (SetCursor != null) SetCursor(null, GetCursorType(mouseCursor));
                         break;
-                    case DelectType.AutoLine:
-                    case DelectType.AutoLeftSide:
-                    case DelectType.AutoUpSide:
-                    case DelectType.AutoRightSide:
-                    case DelectType.AutoCircle:
-                    case DelectType.AutoArc:
-                    case DelectType.AutoRectangle:
+                    case DelectType.AutoDelect:
+                    case DelectType.HorsionAuto:
+                    case DelectType.VerticalAuto:
+                    case DelectType.RightSkewAuto:
+                    case DelectType.CircleAuto:
+                    case DelectType.ArcAuto:
+                    case DelectType.AutoDelect2:
                         // Auto-detected tools hit-test whichever shape the detection produced.
                         // ArceType values other than Line, Circle and Arc are not hit-tested, so
                         // mouseCursor stays 0 for them.
@@ -110,11 +110,11 @@ namespace GarnoTia.AutoDelect
                         mouseCursor = SelectDelectArce(meCircleSearch, mousePoint, 5.0f / magnification, out arceNo);
                         if (SetCursor != null) SetCursor(null, GetCursorType(mouseCursor));
                         break;
-                    case DelectType.LongTheHole:
+                    case DelectType.LongHole:
                         mouseCursor = SelectDelectArce(meLongHolePoint, mousePoint, 5.0f / magnification, out arceNo);
                         if (SetCursor != null) SetCursor(null, GetCursorType(mouseCursor));
                         break;
-                    case DelectType.SpaceSearch:
+                    case DelectType.SpaceDelect:
                         mouseCursor = SelectDelectArce(meSpaceDelect, mousePoint, 5.0f / magnification, out arceNo);
                         if (SetCursor != null) SetCursor(null, GetCursorType(mouseCursor));
                         break;
@@ -134,7 +134,7 @@ namespace GarnoTia.AutoDelect
                 }
                 switch ((DelectType)nowUsedType)
                 {
-                    case DelectType.SinglePoint:                            //点工具执行
+                    case DelectType.OnePoint:                            //点工具执行
                         #region
                         if (bCreatElement)
                         {
@@ -196,10 +196,10 @@ namespace GarnoTia.AutoDelect
                         bMouseChanged = true;
                         #endregion
                         break;
-                    case DelectType.BothSidePoint:
-                    case DelectType.LeftSidePoint:
-                    case DelectType.UpSidePoint:
-                    case DelectType.RightSidePoint:
+                    case DelectType.MultiPoint:
+                    case DelectType.Horzion:
+                    case DelectType.Vertical:
+                    case DelectType.RightSkew:
                         #region
                         if (bCreatElement)
                         {
@@ -319,7 +319,7 @@ namespace GarnoTia.AutoDelect
                         bMouseChanged = true;
                         #endregion
                         break;
-                    case DelectType.CirclePoint:
+                    case DelectType.Circle:
                         #region 
                         if (bCreatElement)
                         {
@@ -377,7 +377,7 @@ namespace GarnoTia.AutoDelect
                         bMouseChanged = true;
                         #endregion
                         break;
-                    case DelectType.ArcPoint:
+                    case DelectType.Arc:
                         #region
                         if (bCreatElement)
                         {
@@ -552,13 +552,13 @@ namespace GarnoTia.AutoDelect
                         bMouseChanged = true;
                         #endregion
                         break;
-                    case DelectType.AutoRectangle:
-                    case DelectType.AutoCircle:
-                    case DelectType.AutoArc:
-                    case DelectType.AutoLine:
-                    case DelectType.AutoLeftSide:
-                    case DelectType.AutoUpSide:
-                    case DelectType.AutoRightSide:
+                    case DelectType.AutoDelect2:
+                    case DelectType.CircleAuto:
+                    case DelectType.ArcAuto:
+                    case DelectType.AutoDelect:
+                    case DelectType.HorsionAuto:
+                    case DelectType.VerticalAuto:
+                    case DelectType.RightSkewAuto:
                         #region
                         // Setting this flag turns off the multi-select hover in the first branch
                         // of this method, so auto-detection does not run again while an
@@ -913,7 +913,7 @@ namespace GarnoTia.AutoDelect
                             #endregion
                         }
                         break;
-                    case DelectType.LongTheHole:
+                    case DelectType.LongHole:
                         {
                             #region msg
                             if (bCreatElement) break;
@@ -990,7 +990,7 @@ namespace GarnoTia.AutoDelect
                             #endregion
                         }
                         break;
-                    case DelectType.SpaceSearch:
+                    case DelectType.SpaceDelect:
                         #region 间距检测工具
                         {
                             // The gap tool uses the same rotate, move and symmetric resize steps

@@ -464,6 +464,7 @@ namespace GarnoTia.AutoDelect
         {
             try
             {
+                this.axisX = axisX; this.axisY = axisY; this.axisZ = axisZ;
                 if (imagePieces != null && imagePieces.Count != 0)
                 {
                     this.pieceRanges = imagePieces.ToArray();
@@ -548,6 +549,7 @@ namespace GarnoTia.AutoDelect
         {
             try
             {
+                this.axisX = axisX; this.axisY = axisY; this.axisZ = axisZ;
                 //分片
                 if (imagePieces != null && imagePieces.Count != 0)
                 {
@@ -1070,8 +1072,7 @@ namespace GarnoTia.AutoDelect
             get { return meDelectProject; }
             set
             {
-                // Pens are rebuilt only for colors that changed. This reads the old
-                // meDelectProject, so it must be non-null before the first set.
+                // Pens are rebuilt only for colors that changed.
                 if (meDelectProject.ShowPen != value.ShowPen)
                 {
                     this.showPen = new Pen(value.ShowPen);

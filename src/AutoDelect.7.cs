@@ -130,7 +130,7 @@ namespace GarnoTia.AutoDelect
             g.DrawLine(secondaryPen, new PointF(myPointF3.X * 20 + PointR2Down.X, myPointF3.Y * 20 + PointR2Down.Y), PointR2Down);
             g.DrawLine(secondaryPen, new PointF(myPointF4.X * 20 + PointL2Down.X, myPointF4.Y * 20 + PointL2Down.Y), PointL2Down);
             g.DrawLine(secondaryPen, new PointF(myPointF3.X * 20 + PointL2Down.X, myPointF3.Y * 20 + PointL2Down.Y), PointL2Down);
-            if (bSelectd)
+            if (selectd)
             {
                 g.DrawRectangle(primaryPen, (PointR1Long.X + PointL1Long.X) / 2 - 2, (PointR1Long.Y + PointL1Long.Y) / 2 - 2, 4, 4);
                 g.DrawRectangle(secondaryPen, (PointR2Long.X + PointL2Long.X) / 2 - 2, (PointR2Long.Y + PointL2Long.Y) / 2 - 2, 4, 4);
@@ -423,8 +423,8 @@ namespace GarnoTia.AutoDelect
             }
             if (!bUsedAllPiece)
             {
-                ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(PointRight.X - axial3 / 2), (int)(PointRight.Y - axial3 / 2), (int)(2 * axial3 / 2), (int)(2 * axial3 / 2)) ,
-                                                     new Rectangle((int)(PointRight.X-axial2/2),(int)(PointRight.Y-axial2/2),(int)(2*axial2/2),(int)(2*axial2/2))});
+                ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(PointLeft.X - axial3 / 2), (int)(PointLeft.Y - axial3 / 2), (int)(2 * axial3 / 2), (int)(2 * axial3 / 2)) ,
+                                                     new Rectangle((int)(PointLeft.X-axial2/2),(int)(PointLeft.Y-axial2/2),(int)(2*axial2/2),(int)(2*axial2/2))});
             }
             // The left arc is offset by 180 degrees from the right one, at angle+135 with a 90
             // degree sweep. This makes it face the left end of the slot.

@@ -522,7 +522,7 @@ namespace GarnoTia.AutoDelect
                 if (calibrationIndeY < areaValueX.Count)
                 {
                     arryX = areaValueX[calibrationIndeY];
-                    if ((calibrationIndeX > 0) && (calibrationIndeX < areaValueX.Count))
+                    if ((calibrationIndeX > 0) && (calibrationIndeX < arryX.Length))
                     {
                         if (arryX[calibrationIndeX] > temValueX)
                         {
@@ -543,7 +543,7 @@ namespace GarnoTia.AutoDelect
                 if (calibrationIndeX < areaValueY.Count)
                 {
                     arryY = areaValueY[calibrationIndeX];
-                    if ((calibrationIndeY > 0) && (calibrationIndeY < areaValueY.Count))
+                    if ((calibrationIndeY > 0) && (calibrationIndeY < arryY.Length))
                     {
                         if (arryY[calibrationIndeY] > temValueY)
                         {
@@ -567,7 +567,7 @@ namespace GarnoTia.AutoDelect
             float bilX = 0f;
             float bilY = 0f;
             // This is the interior cell case. The next row and the next column both exist, so the
-            // shear between neighbouring grid lines is added as prxX and prxY.
+            // shear between neighbouring grid lines, prxX and prxY, is taken off.
             if (((calibrationIndeX + 1) < arryX.Length) && ((calibrationIndeY + 1) < arryY.Length))
             {
                 float x = arryX[calibrationIndeX];
@@ -589,8 +589,8 @@ namespace GarnoTia.AutoDelect
                 // The result is the offset inside the cell in true units, plus whole cells times
                 // spaceValue. For example, index 2, spacing 10 and an in-cell offset of 3 give 23
                 // / UntilValue.
-                newValueX = ((((temValueX - x) * bilX) + (calibrationIndeX * spaceValue)) + prxX) / UntilValue;
-                newValueY = ((((temValueY - y) * bilY) + (calibrationIndeY * spaceValue)) + prxY) / UntilValue;
+                newValueX = ((((temValueX - x) * bilX) + (calibrationIndeX * spaceValue)) - prxX) / UntilValue;
+                newValueY = ((((temValueY - y) * bilY) + (calibrationIndeY * spaceValue)) - prxY) / UntilValue;
             }
             else
             {
@@ -677,8 +677,8 @@ namespace GarnoTia.AutoDelect
             // built, extended along the edge, and then rebuilt around the extended geometry.
             switch (this.nowUsedType)
             {
-                case DelectType.Arc:
-                case DelectType.D_Line:
+                case DelectType.HorsionAuto:
+                case DelectType.AutoDelect:
                     points = this.MorePointToLine(lsPoint.ToArray());
                     if (this.CreatDelectArea(points, mousePt, (float) arceH, out this.meMultiPoint))
                     {
@@ -690,7 +690,7 @@ namespace GarnoTia.AutoDelect
                     }
                     break;
 
-                case (DelectType.D_Circle):
+                case (DelectType.CircleAuto):
 
                     if (this.MorePointToSpoint(lsPoint.ToArray(), out pt2, out r))
                     {
@@ -707,9 +707,9 @@ namespace GarnoTia.AutoDelect
                     }
                     break;
 
-                case (DelectType.D_EdgeArc):
-                case (DelectType.D_Ellipse):
-                case DelectType.D_Spline:
+                case (DelectType.ArcAuto):
+                case (DelectType.VerticalAuto):
+                case DelectType.RightSkewAuto:
                     if (this.MorePointToSpoint(lsPoint.ToArray(), out pt2, out r))
                     {
                         PointF midp;
@@ -727,7 +727,7 @@ namespace GarnoTia.AutoDelect
                 // Polyline chooses between a line and a circle. Whichever model has the smaller
                 // worst-case point deviation wins, and ties go to the line. An arc sweeping 355°
                 // or more is treated as a full circle.
-                case (DelectType.D_Polyline):
+                case (DelectType.AutoDelect2):
                     {
                         points = this.MorePointToLine(lsPoint.ToArray());
                         float degree;

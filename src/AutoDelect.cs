@@ -39,7 +39,7 @@ namespace GarnoTia.AutoDelect
         //测量元素完成以后，动态显示可选画弧运行结果的坐标列表 ,改为3类 0,概貌，1为轮廓，2为内部 
         byte showDelectType = 0;
 
-        public delegate void OutDatasHandler(object arceGroud, float axisX, float axisY, float axisZ, PointF[] pts, int ptsCount, DelectType type); //委托类型
+        public delegate void DelectOverHandler(object arceGroud, float axisX, float axisY, float axisZ, PointF[] pts, int ptsCount, DelectType type); //委托类型
         public event OutDatasHandler OutDatas;//事件成员
         
         bool bMouseDown = false;
@@ -603,7 +603,7 @@ namespace GarnoTia.AutoDelect
 
             //测量右侧小圆弧
             if (!bUsedAllPiece)
-                ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(pt2.X - axis3 / 2), (int)(pt2.Y - axis3 / 2), (int)(2.0f * axis3 / 2), (int)(2.0f * axis3 / 2)), new Rectangle((int)(pt2.X - axis2 / 2), (int)(pt2.Y - axis2 / 2), (int)(2.0f * axis2 / 2), (int)(2.0f * axis2 / 2)) });
+                ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(pt3.X - axis3 / 2), (int)(pt3.Y - axis3 / 2), (int)(2.0f * axis3 / 2), (int)(2.0f * axis3 / 2)), new Rectangle((int)(pt3.X - axis2 / 2), (int)(pt3.Y - axis2 / 2), (int)(2.0f * axis2 / 2), (int)(2.0f * axis2 / 2)) });
             List<PointF> fLoction4 = null;
             DelectPointArea2(pt3, axis3 / 2, axis2 / 2, axisAngle + 90, 180,
                              arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction4, arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);

@@ -8,6 +8,152 @@ namespace GarnoTia.AutoDelect
 {
     public partial class AutoDelect : IAutoDelect
     { 
+        public void MouseDown(object sender, MouseEventArgs e)
+        {
+            // Works in image units, as MouseMove does.
+            PointF mousePoint = new PointF(e.X / magnification, e.Y / magnification);
+            if (e.Button != MouseButtons.Left) return;
+            bMouseDown = true;
+            //拖动的起始点
+            lisPts.Clear();
+            lisPts.Add(mousePoint);
+            float disValue = 5.0f / magnification;
+            if (bAutoDelect)
+            {
+                #region 自动工具：按下时冻结找到的形状
+                if (autoDelectType == ArceType.None) return;
+                bAutoDelectMove = true;
+                bSelectd = true;
+                switch (autoDelectType)
+                {
+                    case ArceType.Line: mouseCursor = SelectDelectArce(meMultiPoint, mousePoint, disValue, out arceNo); break;
+                    case ArceType.Circle: mouseCursor = SelectDelectArce(meCirclePoint, mousePoint, disValue, out arceNo); break;
+                    case ArceType.Arc: mouseCursor = SelectDelectArce(meArcPoint, mousePoint, disValue, out arceNo); break;
+                }
+                #endregion
+            }
+            else if (bCreatElement)
+            {
+                #region 创建区域：记录点击，最后一次点击后生成元素
+                linePt.Add(mousePoint);
+                float h = meDelectProject.AutoSearchWidth;
+                PointF[] pts = linePt.ToArray();
+                bool bCreated = false;
+                switch (nowUsedType)
+                {
+                    case DelectType.OnePoint:
+                        if (pts.Length < 2) return;
+                        meSinglePoint = new SinglePoint { Pt1 = pts[0], Pt2 = pts[1] };
+                        bCreated = true;
+                        break;
+                    case DelectType.MultiPoint:
+                    case DelectType.Horzion:
+                    case DelectType.Vertical:
+                    case DelectType.RightSkew:
+                        if (pts.Length < 2) return;
+                        MultiPoint multiPoint;
+                        if (bCreated = CreatDelectArea(pts, h, out multiPoint)) meMultiPoint = multiPoint;
+                        break;
+                    case DelectType.SpaceDelect:
+                        if (pts.Length < 3) return;
+                        SpaceDelect spaceDelect;
+                        if (bCreated = CreatDelectArce(new PointF[] { pts[0], pts[1] }, mousePoint, h, out spaceDelect)) meSpaceDelect = spaceDelect;
+                        break;
+                    case DelectType.Circle:
+                    case DelectType.Arc:
+                        {
+                            if (pts.Length < 3) return;
+                            PointF midPoint;
+                            float r;
+                            if (!MorePointToSpoint(pts, out midPoint, out r)) break;
+                            if (nowUsedType == DelectType.Circle)
+                            {
+                                CirclePoint circlePoint;
+                                if (bCreated = CreatDelectArea(midPoint, r, mousePoint, h, out circlePoint)) meCirclePoint = circlePoint;
+                            }
+                            else
+                            {
+                                //起点、中点、终点求起始角与扫过角
+                                float startAngle, sweepAngle;
+                                MorePointToArc(pts, midPoint, r, out startAngle, out sweepAngle);
+                                ArcPoint arcPoint;
+                                if (bCreated = CreatDelectArea(midPoint, r, startAngle, sweepAngle, mousePoint, h, out arcPoint)) meArcPoint = arcPoint;
+                            }
+                        }
+                        break;
+                    case DelectType.LongHole:
+                        if (pts.Length < 5) return;
+                        LongHolePoint longHolePoint;
+                        if (bCreated = CreatDelectArce(pts, h, out longHolePoint)) meLongHolePoint = longHolePoint;
+                        break;
+                    case DelectType.RectSearch:
+                        if (pts.Length < 2) return;
+                        RectSearch rectSearch;
+                        if (bCreated = CreatDelectArea(pts, out rectSearch)) meRectSearch = rectSearch;
+                        break;
+                    case DelectType.CircleSearch:
+                        {
+                            if (pts.Length < 2) return;
+                            float r = (float)Math.Sqrt((pts[1].X - pts[0].X) * (pts[1].X - pts[0].X) + (pts[1].Y - pts[0].Y) * (pts[1].Y - pts[0].Y));
+                            CircleSearch circleSearch;
+                            if (bCreated = CreatDelectArce(pts[0], r, meDelectProject.AutoSearchWidth, out circleSearch)) meCircleSearch = circleSearch;
+                        }
+                        break;
+                    default:
+                        return;
+                }
+                // A builder that refuses leaves creation open for new clicks.
+                linePt.Clear();
+                if (bCreated) bCreatElement = false;
+                #endregion
+            }
+            else
+            {
+                #region 选择区域，并记录拖动的手柄
+                mouseCursor = 0;
+                arceNo = 0;
+                switch (nowUsedType)
+                {
+                    case DelectType.OnePoint:
+                        bSelectd = meSinglePoint != null && SelectDelectArea(meSinglePoint, disValue, mousePoint);
+                        if (bSelectd) mouseCursor = SelectDelectArce(meSinglePoint, mousePoint, disValue, out arceNo);
+                        break;
+                    case DelectType.MultiPoint:
+                    case DelectType.Horzion:
+                    case DelectType.Vertical:
+                    case DelectType.RightSkew:
+                        bSelectd = meMultiPoint != null && SelectDelectArea(meMultiPoint, disValue, mousePoint);
+                        if (bSelectd) mouseCursor = SelectDelectArce(meMultiPoint, mousePoint, disValue, out arceNo);
+                        break;
+                    case DelectType.Circle:
+                        bSelectd = meCirclePoint != null && SelectDelectArea(meCirclePoint, disValue, mousePoint);
+                        if (bSelectd) mouseCursor = SelectDelectArce(meCirclePoint, mousePoint, disValue, out arceNo);
+                        break;
+                    case DelectType.Arc:
+                        bSelectd = meArcPoint != null && SelectDelectArea(meArcPoint, disValue, mousePoint);
+                        if (bSelectd) mouseCursor = SelectDelectArce(meArcPoint, mousePoint, disValue, out arceNo);
+                        break;
+                    case DelectType.LongHole:
+                        bSelectd = meLongHolePoint != null && SelectDelectArea(meLongHolePoint, disValue, mousePoint, bSelectd);
+                        if (bSelectd) mouseCursor = SelectDelectArce(meLongHolePoint, mousePoint, disValue, out arceNo);
+                        break;
+                    case DelectType.SpaceDelect:
+                        bSelectd = meSpaceDelect != null && SelectDelectArea(meSpaceDelect, disValue, mousePoint);
+                        if (bSelectd) mouseCursor = SelectDelectArce(meSpaceDelect, mousePoint, disValue, out arceNo);
+                        break;
+                    case DelectType.RectSearch:
+                        bSelectd = meRectSearch != null && SelectDelectArce(meRectSearch, disValue, mousePoint);
+                        if (bSelectd) mouseCursor = SelectDelectArce(meRectSearch, mousePoint, disValue, out arceNo);
+                        break;
+                    case DelectType.CircleSearch:
+                        bSelectd = meCircleSearch != null && SelectDelectArce(meCircleSearch, disValue, mousePoint);
+                        if (bSelectd) mouseCursor = SelectDelectArce(meCircleSearch, mousePoint, disValue, out arceNo);
+                        break;
+                }
+                #endregion
+            }
+        }
+
         public void MouseMove(object sender, MouseEventArgs e)
         {
             // Mouse coordinates are divided by the zoom so that all hit tests and edits work in
@@ -836,7 +982,7 @@ namespace GarnoTia.AutoDelect
                                         }
                                         break;
                                 }
-                                mouseChangedSender = meCirclePoint;
+                                mouseChangedSender = meMultiPoint;
                                 bMouseChanged = true;
                                 break;
                         }

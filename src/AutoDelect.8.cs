@@ -269,7 +269,6 @@ namespace GarnoTia.AutoDelect
         /// <summary>
         /// Builds a rectangle template search from a drag. Selections of 50 pixels or less on
         /// either side give a null rectSearch. The full-image search area leaves a 10-pixel margin.
-        /// This always returns false, even when rectSearch is set.
         /// </summary>
         public bool CreatDelectArea(PointF[] pts, out RectSearch rectSearch)
         {
@@ -302,6 +301,7 @@ namespace GarnoTia.AutoDelect
                     rectSearch.UsedModeType = this.meSearchProject.UsedModeType;
                     rectSearch.UsedSpeed = this.meSearchProject.UsedSpeed;
                     rectSearch.BAreaFilter = this.meSearchProject.BAreaFilter;
+                    isOk = true;
                 }
             }
             return isOk;

@@ -531,6 +531,8 @@ namespace GarnoTia.AutoDelect
                     // used even though pieceUsed stays all false.
                     bUsedAllPiece = true;
                 }
+                //自动寻边使用的图像
+                this.sourceBitmapBL = usedSourceBitmap;
             }
             catch (Exception ex)
             {
@@ -643,6 +645,8 @@ namespace GarnoTia.AutoDelect
                 {
                     bUsedAllPiece = true;
                 }
+                //自动寻边使用的图像
+                this.sourceBitmapBL = usedSourceBitmap;
             }
             catch (Exception ex)
             {
@@ -871,6 +875,7 @@ namespace GarnoTia.AutoDelect
                             // The flag is then cleared, so only one run is affected.
                             if (bSelect && !bSetDeletArce)
                             {
+                                delectOverType = autoDelectType;
                                 autoDelectType = ArceType.None;
                             }
                             if (bSetDeletArce)
@@ -896,7 +901,7 @@ namespace GarnoTia.AutoDelect
                         {
                             bSelect = DelectArce(nowUsedType, meCirclePoint, meArcePointBase, true);
                             if (bSelect)
-                                autoDelectType = ArceType.None;
+                                { delectOverType = autoDelectType; autoDelectType = ArceType.None; }
                         }
                         break;
                     case DelectType.Arc:
@@ -910,7 +915,7 @@ namespace GarnoTia.AutoDelect
                         {
                             bSelect = DelectArce(nowUsedType, meArcPoint, meArcePointBase, true);
                             if (bSelect && !bSetDeletArce)
-                                autoDelectType = ArceType.None;
+                                { delectOverType = autoDelectType; autoDelectType = ArceType.None; }
                             if (bSetDeletArce)
                                 bSetDeletArce = false;
 
@@ -931,17 +936,17 @@ namespace GarnoTia.AutoDelect
                                     // shape it found, not under its own type.
                                     bSelect = DelectArce(DelectType.Arc, meArcPoint, meArcePointBase, true);
                                     if (bSelect)
-                                        autoDelectType = ArceType.None;
+                                        { delectOverType = autoDelectType; autoDelectType = ArceType.None; }
                                     break;
                                 case ArceType.Circle:
                                     bSelect = DelectArce(DelectType.Circle, meCirclePoint, meArcePointBase, true);
                                     if (bSelect)
-                                        autoDelectType = ArceType.None;
+                                        { delectOverType = autoDelectType; autoDelectType = ArceType.None; }
                                     break;
                                 case ArceType.Line:
                                     bSelect = DelectArce(DelectType.MultiPoint, meMultiPoint, meArcePointBase, true);
                                     if (bSelect)
-                                        autoDelectType = ArceType.None;
+                                        { delectOverType = autoDelectType; autoDelectType = ArceType.None; }
                                     break;
                             }
                         }

@@ -495,8 +495,6 @@ namespace GarnoTia.AutoDelect
             // returns null.
             if (allDect != Rectangle.Empty && allDect.Width > inSide.Width && allDect.Height > inSide.Height)
             {
-                // The cut image starts at the clipped rectangle's corner. Any positions the
-                // searcher reports are relative to that corner, not to the full image.
                 byte[,] bitArry = outlineSearch0.CutImageBit(usedSourceBitmap, allDect.X, allDect.Y, allDect.Width, allDect.Height);
                 // The mode type is shifted by one before it is matched. A mode type of -1 selects
                 // the first searcher, 0 the second and 1 the third. Any other value matches no
@@ -519,7 +517,15 @@ namespace GarnoTia.AutoDelect
                             rectSearch.AllLeveEdge, rectSearch.BUseAngle, rectSearch.BAreaFilter, out seatchValues);
                         break;
                 }
-
+                //由切图坐标转为图像坐标
+                if (seatchValues != null)
+                {
+                    foreach (SeatchValue seatchValue in seatchValues)
+                    {
+                        seatchValue.AbsoluteX += allDect.X;
+                        seatchValue.AbsoluteY += allDect.Y;
+                    }
+                }
             }
             return seatchValues;
         }

@@ -282,8 +282,7 @@ namespace GarnoTia.AutoDelect
                 {
                     if (!this.meSearchProject.BMaxSearchArea)
                     {
-                        // SearchStartX is passed for both X and Y.
-                        searchRect = new RectangleF((float) this.meSearchProject.SearchStartX, (float) this.meSearchProject.SearchStartX, (float) this.meSearchProject.SearchWidth, (float) this.meSearchProject.SearchHeight);
+                        searchRect = new RectangleF((float) this.meSearchProject.SearchStartX, (float) this.meSearchProject.SearchStartY, (float) this.meSearchProject.SearchWidth, (float) this.meSearchProject.SearchHeight);
                     }
                     rectSearch = new RectSearch(selectRect, searchRect);
                     rectSearch.SimilarityValue = this.meSearchProject.SimilarityValue;

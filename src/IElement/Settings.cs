@@ -42,6 +42,7 @@ namespace GarnoTia.IElement
         /// <summary>为 true 时在整幅图像中搜索</summary>
         public bool BMaxSearchArea { get; set; }
         public int SearchStartX { get; set; }
+        public int SearchStartY { get; set; }
         public int SearchWidth { get; set; }
         public int SearchHeight { get; set; }
         public float SimilarityValue { get; set; }

@@ -94,13 +94,7 @@ namespace GarnoTia.AutoDelect.Tests
         [Fact]
         public void PreProcessingReachesTheTilesOfBothSlotEnds()
         {
-            Brush faint = new SolidBrush(Color.FromArgb(45, 45, 45));
-            byte[,] slot = TestImages.Datas(200, 150, g =>
-            {
-                g.FillRectangle(faint, 80, 60, 40, 40);
-                g.FillEllipse(faint, 60, 60, 40, 40);
-                g.FillEllipse(faint, 100, 60, 40, 40);
-            });
+            byte[,] slot = TestImages.Datas(200, 150, g => Host.Slot(g, new SolidBrush(Color.FromArgb(45, 45, 45))));
             // The left end of the slot lies in the second tile, which only its own arc search prepares.
             var tiles = new List<Rectangle> { new Rectangle(70, 0, 130, 150), new Rectangle(0, 0, 70, 150) };
             var offsets = new List<Point> { Point.Empty, Point.Empty };
@@ -109,7 +103,7 @@ namespace GarnoTia.AutoDelect.Tests
             delect.BExtendImageProcess = true;
             delect.ImagePreparatoryProcessing += (sender, datas, n) => Stretch(datas);
             LongHolePoint hole;
-            delect.CreatDelectArce(new[] { new PointF(70, 60), new PointF(130, 60), new PointF(60, 80), new PointF(100, 100), new PointF(140, 80) }, 10, out hole);
+            delect.CreatDelectArce(Host.SlotClicks, 10, out hole);
 
             delect.SetBitmap(slot, tiles, offsets, 0, 0, 0);
             Report r = host.Run(DelectType.LongHole, () => delect.SetDelectArea(hole));

@@ -49,6 +49,26 @@ namespace GarnoTia.AutoDelect.Tests
         /// <summary>A bright disc of radius 40 around (100, 80).</summary>
         public static void Disc(Graphics g) { g.FillEllipse(TestImages.BrightBrush, 60, 40, 80, 80); }
 
+        /// <summary>A bright slot from x 60 to 140 and y 60 to 100 with round ends.</summary>
+        public static void Slot(Graphics g) { Slot(g, TestImages.BrightBrush); }
+
+        public static void Slot(Graphics g, Brush brush)
+        {
+            g.FillRectangle(brush, 80, 60, 40, 40);
+            g.FillEllipse(brush, 60, 60, 40, 40);
+            g.FillEllipse(brush, 100, 60, 40, 40);
+        }
+
+        /// <summary>Two points on the slot's top side, its left end, a point on its bottom side, its right end.</summary>
+        public static readonly PointF[] SlotClicks = { new PointF(70, 60), new PointF(130, 60), new PointF(60, 80), new PointF(100, 100), new PointF(140, 80) };
+
+        /// <summary>A dark gap from x 90 to 110 between bright ground.</summary>
+        public static void Gap(Graphics g)
+        {
+            g.FillRectangle(TestImages.BrightBrush, 0, 0, 90, 150);
+            g.FillRectangle(TestImages.BrightBrush, 110, 0, 90, 150);
+        }
+
         public static double Distance(PointF a, PointF b) { return Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.Y - b.Y) * (a.Y - b.Y)); }
     }
 }

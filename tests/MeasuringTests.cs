@@ -74,20 +74,12 @@ namespace GarnoTia.AutoDelect.Tests
             });
         }
 
-        static void Slot(Graphics g)
-        {
-            // A bright slot from x 60 to 140 and y 60 to 100 with round ends.
-            g.FillRectangle(TestImages.BrightBrush, 80, 60, 40, 40);
-            g.FillEllipse(TestImages.BrightBrush, 60, 60, 40, 40);
-            g.FillEllipse(TestImages.BrightBrush, 100, 60, 40, 40);
-        }
-
         [Fact]
         public void LongHoleGivesTheFivePointsOfASlot()
         {
-            Host host = new Host(Slot);
+            Host host = new Host(Host.Slot);
             LongHolePoint hole;
-            Assert.True(host.Delect.CreatDelectArce(new[] { new PointF(70, 60), new PointF(130, 60), new PointF(60, 80), new PointF(100, 100), new PointF(140, 80) }, 10, out hole));
+            Assert.True(host.Delect.CreatDelectArce(Host.SlotClicks, 10, out hole));
             Report r = host.Run(DelectType.LongHole, () => host.Delect.SetDelectArea(hole));
             Assert.Equal(DelectType.DelectTypeLongHole, r.Type);
             Assert.Equal(5, r.Points.Length);
@@ -101,11 +93,7 @@ namespace GarnoTia.AutoDelect.Tests
         [Fact]
         public void SpaceFindsBothEdgesOfAGap()
         {
-            Host host = new Host(g =>
-            {
-                g.FillRectangle(TestImages.BrightBrush, 0, 0, 90, 150);
-                g.FillRectangle(TestImages.BrightBrush, 110, 0, 90, 150);
-            });
+            Host host = new Host(Host.Gap);
             SpaceDelect space;
             Assert.True(host.Delect.CreatDelectArce(new[] { new PointF(70, 75), new PointF(130, 75) }, new PointF(100, 90), 10, out space));
             Report r = host.Run(DelectType.SpaceDelect, () => host.Delect.SetDelectArea(space));

@@ -30,19 +30,6 @@ namespace GarnoTia.AutoDelect.Tests
             delect.MouseUp(delect, At(to.X, to.Y));
         }
 
-        static void Slot(Graphics g)
-        {
-            g.FillRectangle(TestImages.BrightBrush, 80, 60, 40, 40);
-            g.FillEllipse(TestImages.BrightBrush, 60, 60, 40, 40);
-            g.FillEllipse(TestImages.BrightBrush, 100, 60, 40, 40);
-        }
-
-        static void Gap(Graphics g)
-        {
-            g.FillRectangle(TestImages.BrightBrush, 0, 0, 90, 150);
-            g.FillRectangle(TestImages.BrightBrush, 110, 0, 90, 150);
-        }
-
         static readonly Dictionary<DelectType, Tuple<Action<Graphics>, PointF[], Action<Report>>> Tools = new Dictionary<DelectType, Tuple<Action<Graphics>, PointF[], Action<Report>>>
         {
             { DelectType.OnePoint, Tuple.Create<Action<Graphics>, PointF[], Action<Report>>(Host.Step, new[] { new PointF(70, 75), new PointF(130, 75) },
@@ -53,9 +40,9 @@ namespace GarnoTia.AutoDelect.Tests
                 r => { Assert.Equal(10, r.Points.Length); Assert.All(r.Points, p => Assert.InRange(Host.Distance(p, Centre), 38.5, 41.5)); }) },
             { DelectType.Arc, Tuple.Create<Action<Graphics>, PointF[], Action<Report>>(Host.Disc, new[] { new PointF(140, 80), new PointF(128, 108), new PointF(100, 120) },
                 r => Assert.All(r.Points, p => Assert.True(Math.Abs(Host.Distance(p, Centre) - 40) < 1.5 && p.X >= 99 && p.Y >= 79))) },
-            { DelectType.LongHole, Tuple.Create<Action<Graphics>, PointF[], Action<Report>>(Slot, new[] { new PointF(70, 60), new PointF(130, 60), new PointF(60, 80), new PointF(100, 100), new PointF(140, 80) },
+            { DelectType.LongHole, Tuple.Create<Action<Graphics>, PointF[], Action<Report>>(Host.Slot, Host.SlotClicks,
                 r => { Assert.Equal(5, r.Points.Length); Assert.InRange(Host.Distance(r.Points[4], new PointF(60, 80)), 0, 1.5); }) },
-            { DelectType.SpaceDelect, Tuple.Create<Action<Graphics>, PointF[], Action<Report>>(Gap, new[] { new PointF(70, 75), new PointF(130, 75), new PointF(100, 90) },
+            { DelectType.SpaceDelect, Tuple.Create<Action<Graphics>, PointF[], Action<Report>>(Host.Gap, new[] { new PointF(70, 75), new PointF(130, 75), new PointF(100, 90) },
                 r => Assert.Equal(new[] { 90.0, 110.0 }, r.Points.Select(p => Math.Round(p.X / 2) * 2).OrderBy(x => x))) },
             { DelectType.RectSearch, Tuple.Create<Action<Graphics>, PointF[], Action<Report>>(g => TestImages.Part(g, 60, 50), new[] { new PointF(50, 40), new PointF(130, 110) },
                 r => { Assert.Equal(new RectangleF(50, 40, 80, 70), ((RectSearch)r.Element).RectSearchArce); Assert.Equal(3, ((RectSearch)r.Element).AllLeveEdge.Length); }) },

@@ -36,14 +36,9 @@ namespace GarnoTia.AutoDelect.Tests
             Assert.NotEmpty(pts);
             Assert.All(pts, p => Assert.True(Math.Abs(Host.Distance(p, Centre) - 40) < 1.5 && p.X <= 101 && p.Y <= 81));
 
-            AutoDelect slot = new Host(g =>
-            {
-                g.FillRectangle(TestImages.BrightBrush, 80, 60, 40, 40);
-                g.FillEllipse(TestImages.BrightBrush, 60, 60, 40, 40);
-                g.FillEllipse(TestImages.BrightBrush, 100, 60, 40, 40);
-            }).Delect;
+            AutoDelect slot = new Host(Host.Slot).Delect;
             LongHolePoint hole;
-            slot.CreatDelectArce(new[] { new PointF(70, 60), new PointF(130, 60), new PointF(60, 80), new PointF(100, 100), new PointF(140, 80) }, 10, out hole);
+            slot.CreatDelectArce(Host.SlotClicks, 10, out hole);
             List<PointF> all;
             pts = slot.GetDelectArea(hole, setting, out all);
             Assert.Equal(5, pts.Length);
@@ -51,11 +46,7 @@ namespace GarnoTia.AutoDelect.Tests
             Assert.InRange(Host.Distance(pts[4], new PointF(60, 80)), 0, 1.5);
             Assert.True(all.Count > 10);
 
-            AutoDelect gap = new Host(g =>
-            {
-                g.FillRectangle(TestImages.BrightBrush, 0, 0, 90, 150);
-                g.FillRectangle(TestImages.BrightBrush, 110, 0, 90, 150);
-            }).Delect;
+            AutoDelect gap = new Host(Host.Gap).Delect;
             SpaceDelect space;
             gap.CreatDelectArce(new[] { new PointF(70, 75), new PointF(130, 75) }, new PointF(100, 90), 10, out space);
             gap.GetDelectArea(space, setting, out all);
@@ -88,7 +79,7 @@ namespace GarnoTia.AutoDelect.Tests
             Assert.True(delect.SelectDelectArea(space, 3, new PointF(100, 80)));
             Assert.False(delect.SelectDelectArea(space, 3, new PointF(100, 100)));
             LongHolePoint hole;
-            delect.CreatDelectArce(new[] { new PointF(70, 60), new PointF(130, 60), new PointF(60, 80), new PointF(100, 100), new PointF(140, 80) }, 10, out hole);
+            delect.CreatDelectArce(Host.SlotClicks, 10, out hole);
             Assert.True(delect.SelectDelectArea(hole, 3, new PointF(100, 60), false));
             Assert.False(delect.SelectDelectArea(hole, 3, new PointF(20, 20), false));
 
@@ -145,7 +136,7 @@ namespace GarnoTia.AutoDelect.Tests
             ArcPoint arc;
             delect.CreatDelectArea(Centre, 40, 0, 90, Centre, 10, out arc);
             LongHolePoint hole;
-            delect.CreatDelectArce(new[] { new PointF(70, 60), new PointF(130, 60), new PointF(60, 80), new PointF(100, 100), new PointF(140, 80) }, 10, out hole);
+            delect.CreatDelectArce(Host.SlotClicks, 10, out hole);
             SpaceDelect space;
             delect.CreatDelectArce(new[] { new PointF(70, 75), new PointF(130, 75) }, new PointF(100, 90), 10, out space);
             var draws = new Action<Graphics>[]

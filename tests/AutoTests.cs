@@ -31,18 +31,12 @@ namespace GarnoTia.AutoDelect.Tests
 
         static int Drawn(AutoDelect delect)
         {
-            int n = 0;
+            int right;
             using (Bitmap canvas = TestImages.Bitmap(200, 150, g => { }))
             {
                 using (Graphics g = Graphics.FromImage(canvas)) delect.OverlayUpdate(delect, g);
-                for (int y = 0; y < 150; y++)
-                    for (int x = 0; x < 200; x++)
-                    {
-                        Color c = canvas.GetPixel(x, y);
-                        if (c.R != c.G || c.G != c.B) n++;
-                    }
+                return TestImages.Coloured(canvas, out right);
             }
-            return n;
         }
 
         [Theory]

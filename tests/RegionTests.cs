@@ -96,19 +96,6 @@ namespace GarnoTia.AutoDelect.Tests
             Assert.False(delect.SelectElement(new PointF(5, 5), new PointF(12, 5), 3));
         }
 
-        static bool IsColour(Color c) { return c.R != c.G || c.G != c.B; }
-
-        /// <summary>How many pixels are coloured, and the right-most of them.</summary>
-        static int Coloured(Bitmap bmp, out int right)
-        {
-            int n = 0;
-            right = -1;
-            for (int y = 0; y < bmp.Height; y++)
-                for (int x = 0; x < bmp.Width; x++)
-                    if (IsColour(bmp.GetPixel(x, y))) { n++; right = Math.Max(right, x); }
-            return n;
-        }
-
         [Fact]
         public void RegionsAreDrawnOntoAGraphics()
         {
@@ -123,11 +110,11 @@ namespace GarnoTia.AutoDelect.Tests
             using (Bitmap canvas = TestImages.Bitmap(400, 320, g => { }))
             {
                 using (Graphics g = Graphics.FromImage(canvas)) delect.OverlayUpdate(this, g);
-                Assert.True(Coloured(canvas, out right) > 200);
+                Assert.True(TestImages.Coloured(canvas, out right) > 200);
                 Assert.InRange(right, 149, 151);
                 delect.Magnification = 2;
                 using (Graphics g = Graphics.FromImage(canvas)) delect.OverlayUpdate(this, g);
-                Coloured(canvas, out right);
+                TestImages.Coloured(canvas, out right);
                 Assert.InRange(right, 299, 301);
             }
 
@@ -152,14 +139,14 @@ namespace GarnoTia.AutoDelect.Tests
             using (Bitmap canvas = TestImages.Bitmap(200, 160, g => { }))
             {
                 using (Graphics g = Graphics.FromImage(canvas)) delect.DrawDelectArea(hole, g, false, 1);
-                plain = Coloured(canvas, out right);
+                plain = TestImages.Coloured(canvas, out right);
             }
             foreach (var draw in draws)
                 using (Bitmap canvas = TestImages.Bitmap(200, 160, g => { }))
                 {
                     using (Graphics g = Graphics.FromImage(canvas)) draw(g);
-                    Assert.True(Coloured(canvas, out right) > 50);
-                    if (draw == draws[3]) Assert.True(Coloured(canvas, out right) > plain + 10);
+                    Assert.True(TestImages.Coloured(canvas, out right) > 50);
+                    if (draw == draws[3]) Assert.True(TestImages.Coloured(canvas, out right) > plain + 10);
                 }
         }
     }

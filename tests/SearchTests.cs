@@ -21,7 +21,7 @@ namespace GarnoTia.AutoDelect.Tests
             }
         }
 
-        /// <summary>Teaches a template over the part drawn by paint, as a host does.</summary>
+        /// <summary>Teaches a template over box in the host's image, as a host does: draw it, choose the tool, run.</summary>
         static RectSearch Teach(Host host, SearchProject project, RectangleF box)
         {
             host.Delect.MeSearchProject = project;

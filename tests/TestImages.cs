@@ -31,6 +31,20 @@ namespace GarnoTia.AutoDelect.Tests
             return datas;
         }
 
+        /// <summary>How many pixels are coloured (not grey), and the right-most of them.</summary>
+        public static int Coloured(Bitmap bmp, out int right)
+        {
+            int n = 0;
+            right = -1;
+            for (int y = 0; y < bmp.Height; y++)
+                for (int x = 0; x < bmp.Width; x++)
+                {
+                    Color c = bmp.GetPixel(x, y);
+                    if (c.R != c.G || c.G != c.B) { n++; right = Math.Max(right, x); }
+                }
+            return n;
+        }
+
         /// <summary>An L-shaped part whose corner is at (x, y), turned by angle degrees (clockwise on screen) about (cx, cy).</summary>
         public static void Part(Graphics g, float x, float y, float angle = 0, float cx = 0, float cy = 0)
         {

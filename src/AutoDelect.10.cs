@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 using GarnoTia.IElement;
 
 namespace GarnoTia.AutoDelect
@@ -41,7 +42,8 @@ namespace GarnoTia.AutoDelect
 
             float dirLength = (float)(System.Math.Sqrt(((dir2[1].X - dir2[0].X) * (dir2[1].X - dir2[0].X) + (dir2[1].Y - dir2[0].Y) * (dir2[1].Y - dir2[0].Y))));
             // This is the unit vector of dir2. Each profile sample averages 2*temW+1 points
-            // stepped along it, one pixel apart. With temW = 2 that is 5 points.
+            // stepped along it, one pixel apart and centred on the line. With temW = 2 that is 5
+            // points.
             PointF dirNormal2 = new PointF((dir2[1].X - dir2[0].X) / dirLength, (dir2[1].Y - dir2[0].Y) / dirLength);
 
             PointF temPro = new PointF(dir2[0].X - dirNormal2.X * temW, dir2[0].Y - dirNormal2.Y * temW);
@@ -54,7 +56,7 @@ namespace GarnoTia.AutoDelect
             // interpolated values across the band.
             for (int i = 0; i < lineLength; i++)
             {
-                PointF temP = new PointF(pts2[0].X + dirNormal1.X * i, pts2[0].Y + dirNormal1.Y*i);
+                PointF temP = new PointF(pts2[0].X + dirNormal1.X * i - dirNormal2.X * temW, pts2[0].Y + dirNormal1.Y*i - dirNormal2.Y * temW);
 
                 float pF = 0;
                 for (int k = -temW; k <= temW; k++)
@@ -95,7 +97,7 @@ namespace GarnoTia.AutoDelect
             // Absolute differences between neighbouring profile values. The edge is taken where
             // the grey step is largest.
             float[] chaPList = new float[pFList1.Count - 1];
-            for (int i = 0; i < chaPList.Length - 1; i++)
+            for (int i = 0; i < chaPList.Length; i++)
             {
                 chaPList[i] = (float)System.Math.Abs(pFList1[i + 1] - pFList1[i]);
             }
@@ -136,7 +138,7 @@ namespace GarnoTia.AutoDelect
                 no1 -= 2;
                 for (int i = 0; i < 50; i++)
                 {
-                    PointF temP = new PointF(pts2[0].X + dirNormal1.X * (no1 + i / 10.0f), pts2[0].Y + dirNormal1.Y * (no1 + i / 10.0f));
+                    PointF temP = new PointF(pts2[0].X + dirNormal1.X * (no1 + i / 10.0f) - dirNormal2.X * temW, pts2[0].Y + dirNormal1.Y * (no1 + i / 10.0f) - dirNormal2.Y * temW);
 
                     float pF = 0;
                     for (int k = -temW; k <= temW; k++)
@@ -167,8 +169,10 @@ namespace GarnoTia.AutoDelect
                     pF = pF / (2 * temW + 1);
                     pFList1.Add(pF);
                 }
+                // A fine scan cut short by the image border keeps the coarse edge.
+                if (pFList1.Count < 2) return getCha.ToArray();
                 chaPList = new float[pFList1.Count - 1];
-                for (int i = 0; i < chaPList.Length - 1; i++)
+                for (int i = 0; i < chaPList.Length; i++)
                 {
                     chaPList[i] = (float)System.Math.Abs(pFList1[i + 1] - pFList1[i]);
                 }
@@ -467,17 +471,18 @@ namespace GarnoTia.AutoDelect
         public IntPtr GetIntPtrOnBytes(byte[,] sourceDatas)
         {
             IntPtr unsafePtr;
-            unsafePtr = new IntPtr();
-
-            unsafe
-            {
-                fixed (byte* pB = &sourceDatas[0, 0])
-                {
-                    unsafePtr = (IntPtr)pB;
-                }
-            }
+            // The array stays pinned while this object lives, so the address stays valid after
+            // the return.
+            GCHandle pin = GCHandle.Alloc(sourceDatas, GCHandleType.Pinned);
+            pinnedDatas.Add(pin);
+            unsafePtr = pin.AddrOfPinnedObject();
 
             return unsafePtr;
+        }
+        List<GCHandle> pinnedDatas = new List<GCHandle>();
+        ~AutoDelect()
+        {
+            foreach (GCHandle pin in pinnedDatas) pin.Free();
         }
         /// <summary>
         ///     點到直線的距離
@@ -743,9 +748,15 @@ namespace GarnoTia.AutoDelect
             Plb.Y = (float)(b + k * 10);
 
             PointF[] fLit1 = new PointF[2];
-            // The two given points are projected onto the fitted line.
-            fLit1[0] = Pvint(pt2[0], Pla, Plb);
-            fLit1[1] = Pvint(pt2[1], Pla, Plb);
+            // The two given points are projected onto the fitted line, in the frame it was fitted
+            // in, and swapped back.
+            fLit1[0] = Pvint(bX ? new PointF(pt2[0].Y, pt2[0].X) : pt2[0], Pla, Plb);
+            fLit1[1] = Pvint(bX ? new PointF(pt2[1].Y, pt2[1].X) : pt2[1], Pla, Plb);
+            if (bX)
+            {
+                fLit1[0] = new PointF(fLit1[0].Y, fLit1[0].X);
+                fLit1[1] = new PointF(fLit1[1].Y, fLit1[1].X);
+            }
 
             return fLit1;
         }

@@ -174,8 +174,7 @@ namespace GarnoTia.AutoDelect
                 pk3.Y += a * p2.Y;
 
                 float offsetValue = 0;
-                // The nearest-pixel path samples s2 rows per strip. The bilinear path samples
-                // height rows from each strip start.
+                // Both the nearest-pixel and the bilinear path sample s2 rows per strip.
                 if (bDLineInterpolation == false)
                 {
                     GetByteSource(sourceBitmap,
@@ -194,7 +193,7 @@ namespace GarnoTia.AutoDelect
                         p1,
                         width,
                         p2,
-                        height,
+                        s2,
                         out s1);
                     ProjectionDatas(s1, filterWidth, minGray, maxGray, out tem3, out maxGray1, out minGray1);
                 }

@@ -537,6 +537,7 @@ namespace GarnoTia.AutoDelect
             catch (Exception ex)
             {
                 Console.WriteLine("SetBitmap:"+ex.Message);
+                throw;
             }
         }
 
@@ -583,7 +584,7 @@ namespace GarnoTia.AutoDelect
                 int sourceOffset = sourceStride - CV_32 * ren;
 
                 byte[,] source = new byte[ren2, ren];
-                if (CV_32 == 3)
+                if (CV_32 == 3 || CV_32 == 4)
                 {
                     byte* srcp = (byte*)(void*)sourceData.Scan0;
                     for (int y = 0; y < ren2; y++)
@@ -592,7 +593,8 @@ namespace GarnoTia.AutoDelect
                         {
                             // Integer luma: weights 19661/38666/7209 sum to 65536, so the >>16
                             // keeps the result in 0..255. The channels are read as srcp[2]=R,
-                            // srcp[1]=G, srcp[0]=B because 24bpp GDI+ rows store pixels as B,G,R.
+                            // srcp[1]=G, srcp[0]=B because 24bpp and 32bpp GDI+ rows store pixels
+                            // as B,G,R(,A).
                             // Example: R=G=B=200 gives (65536*200)>>16 = 200.
                             source[y, x] = (byte)((19661 * srcp[2] + 38666 * srcp[1] + 7209 * srcp[0]) >> 16);//24位转8位
                             srcp += CV_32;
@@ -607,9 +609,9 @@ namespace GarnoTia.AutoDelect
                     {
                         for (int x = 0; x < ren; x++)
                         {
-                            // For any format other than 3 bytes per pixel, only the first byte of
-                            // each pixel is kept. For 32bpp that is the blue channel, not a
-                            // weighted gray. Each step still advances by the full pixel size.
+                            // For any format other than 3 or 4 bytes per pixel, only the first
+                            // byte of each pixel is kept. Each step still advances by the full
+                            // pixel size.
                             source[y, x] = *srcp;
                             srcp += CV_32;
                         }
@@ -651,6 +653,7 @@ namespace GarnoTia.AutoDelect
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                throw;
             }
         }
 
@@ -1015,9 +1018,8 @@ namespace GarnoTia.AutoDelect
                 case DelectType.RightSkew:
                 case DelectType.Circle:
                 case DelectType.Arc:
-                // CircleSearch is not listed, so its creation state and click lists are not reset
-                // here.
                 case DelectType.RectSearch:
+                case DelectType.CircleSearch:
                 case DelectType.LongHole:
                 case DelectType.SpaceDelect:
                     bSelectd = false;

@@ -169,10 +169,8 @@ namespace GarnoTia.AutoDelect
                 selectType = GetSelectType1((float)(Math.Atan2(selectPoint.Y - bp.Y, selectPoint.X - bp.X) * 180 / Math.PI));
                 return selectType;
             }
-            // The band test only checks that the click lies inside the smaller radius. A click in
-            // the hole of the ring is therefore reported as the body, while a click between the
-            // circles is not.
-            if (r1 < r2 && r1 > dist || r2 < r1 && r2 > dist)
+            // The body is the band between the two circles.
+            if (r1 < r2 && r1 < dist && dist < r2 || r2 < r1 && r2 < dist && dist < r1)
             {
                 //判断是否点在中间
                 arceNo = 3;
@@ -270,9 +268,8 @@ namespace GarnoTia.AutoDelect
                 selectType = 1;
                 return selectType;
             }
-            // Non-wrapping arc: the click angle must lie strictly between start and end. An
-            // endAngle of exactly 360 falls into neither branch, so only the corner hits apply.
-            if (endAngle < 360)
+            // Non-wrapping arc: the click angle must lie strictly between start and end.
+            if (endAngle <= 360)
             {
                 if (arcPoint.StartAngle < selectAngle && selectAngle < endAngle)
                 {
@@ -474,7 +471,7 @@ namespace GarnoTia.AutoDelect
                 selectType = GetSelectType1((float)(Math.Atan2(selectPoint.Y - bp.Y, selectPoint.X - bp.X) * 180 / Math.PI));
                 return selectType;
             }
-            if (r1 < r2 && r1 > dist || r2 < r1 && r2 > dist)
+            if (r1 < r2 && r1 < dist && dist < r2 || r2 < r1 && r2 < dist && dist < r1)
             {
                 //判断是否点在中间
                 arceNo = 3;
@@ -721,7 +718,7 @@ namespace GarnoTia.AutoDelect
             {
                 return true;
             }
-            if (endAngle < 360)
+            if (endAngle <= 360)
             {
                 if (arcPoint.StartAngle < selectAngle && selectAngle < endAngle)
                 {

@@ -447,6 +447,8 @@ namespace GarnoTia.AutoDelect
             pieceList.Add(centerCirclepointRight);
             pieceList.Add(PointTop);
             pieceList.Add(centerCircle);
+            if (bCalibration)
+                return CalibrationLoction(pieceList.ToArray());
             return pieceList.ToArray();
         }
 
@@ -457,7 +459,7 @@ namespace GarnoTia.AutoDelect
             PointF[] myPoints = spaceArce.Pts4;
             // The gap width is the length of the edge from corner 0 to corner 3, so the band is as
             // wide as that side of the region. For corners (0,0) and (0,20) the width is 20.
-            byte width = (byte)System.Math.Sqrt((double)((myPoints[0].X - myPoints[3].X) * (myPoints[0].X - myPoints[3].X) + (myPoints[0].Y - myPoints[3].Y) * (myPoints[0].Y - myPoints[3].Y)));
+            float width = (float)System.Math.Sqrt((double)((myPoints[0].X - myPoints[3].X) * (myPoints[0].X - myPoints[3].X) + (myPoints[0].Y - myPoints[3].Y) * (myPoints[0].Y - myPoints[3].Y)));
             // The scan runs between the midpoints of the two short sides, so it crosses the gap
             // along its length.
             PointF midPointLeft = new PointF((myPoints[0].X + myPoints[3].X) / 2, (myPoints[0].Y + myPoints[3].Y) / 2);

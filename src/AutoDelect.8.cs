@@ -512,7 +512,6 @@ namespace GarnoTia.AutoDelect
             }
             bool bOk = true;
             // The search alternates between the X row and the Y column until neither index moves.
-            // An upward Y step breaks out at once and skips the X recheck for that pass.
             do
             {
                 bOk = true;
@@ -555,7 +554,6 @@ namespace GarnoTia.AutoDelect
                         {
                             calibrationIndeY++;
                             bOk = false;
-                            break;
                         }
                     }
                 }

@@ -32,7 +32,7 @@ namespace GarnoTia.AutoDelect
             PointF P1 = pts2[1]; PointF P2 = pts2[0];
             // Each outer pass grows the line at both ends and refits it; the pass ends when both
             // step sizes have halved to 1 or below, or after 51 passes.
-            while (isBlood && (LastStep > 1 && Step > 1))
+            while (isBlood && (LastStep > 1 || Step > 1))
             {
                 // The probe strips are offset sideways along the unit vector from the mouse point
                 // to its foot on the current line, so the strip straddles the line. If the mouse

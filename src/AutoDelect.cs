@@ -406,8 +406,8 @@ namespace GarnoTia.AutoDelect
                             // DeleteDifferentPoint.
                             DeleteDifferentPoint(tempLine, pt, 0.8f, 0.5f, out tempPoint);
                             pt = tempPoint.ToArray();
-                            listShowPoint.Clear();
                         }
+                        listShowPoint.Clear();
                         if (bDelectOver)
                         {
                             // For line types the count is fixed at 2, while the array holds all
@@ -580,7 +580,8 @@ namespace GarnoTia.AutoDelect
             }
 
             // Both edge lines must have been found; if either search gives fewer than two points,
-            // lineA2 or lineAL stays null and indexing them throws.
+            // the slot is not measured.
+            if (lineAL == null || lineA2 == null) return false;
             PointF midPt2 = new PointF((lineA2[0].X + lineA2[1].X) / 2, (lineA2[0].Y + lineA2[1].Y) / 2);
             // Projects the midpoint of the second edge line onto the first, so midPt21-midPt2 is a
             // line across the hole through its centre, used to pick the far point on each end arc.
@@ -675,7 +676,7 @@ namespace GarnoTia.AutoDelect
                 ProcessUnusedPice(ptF);
 
             //获得中垂线的长度
-            byte width = (byte)Math.Sqrt((ptF[0].X - ptF[3].X) * (ptF[0].X - ptF[3].X) + (ptF[0].Y - ptF[3].Y) * (ptF[0].Y - ptF[3].Y));
+            float width = (float)Math.Sqrt((ptF[0].X - ptF[3].X) * (ptF[0].X - ptF[3].X) + (ptF[0].Y - ptF[3].Y) * (ptF[0].Y - ptF[3].Y));
             //中垂线的两端点坐标
             PointF pt1 = new PointF((ptF[0].X + ptF[3].X) / 2, (ptF[0].Y + ptF[3].Y) / 2);
             PointF pt2 = new PointF((ptF[1].X + ptF[2].X) / 2, (ptF[1].Y + ptF[2].Y) / 2);
@@ -770,7 +771,7 @@ namespace GarnoTia.AutoDelect
             }
         }
         #endregion
-        private void DelectPointArea3(PointF[] pts2, byte dirWidth, byte[,] sourceBitmap, out List<PointF> fLoction, byte dirGray, float sensitivity, byte maxGray, byte minGray, byte filterWidth, byte filterHeight, byte sharpValue)
+        private void DelectPointArea3(PointF[] pts2, float dirWidth, byte[,] sourceBitmap, out List<PointF> fLoction, byte dirGray, float sensitivity, byte maxGray, byte minGray, byte filterWidth, byte filterHeight, byte sharpValue)
         {
             float widthPt2 = (float)Math.Sqrt((pts2[1].X - pts2[0].X) * (pts2[1].X - pts2[0].X) + (pts2[1].Y - pts2[0].Y) * (pts2[1].Y - pts2[0].Y));
             float heightLength = dirWidth;

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using GarnoTia.IElement;
 
 namespace GarnoTia.AutoDelect
@@ -457,9 +458,9 @@ namespace GarnoTia.AutoDelect
                     valY = (sourceDatas[r - 1, c - 1] - sourceDatas[r + 1, c - 1] + 2 * (sourceDatas[r - 1, c] - sourceDatas[r + 1, c])
                         + sourceDatas[r - 1, c + 1] - sourceDatas[r + 1, c + 1]) / 4f;
 
-                    // This is the gradient magnitude. A flat area gives 0, and a step from 0 to
-                    // 255 across the kernel gives about 255 on one axis.
-                    reDatas[r, c] = (byte)(Math.Sqrt((valX * valX + valY * valY)));
+                    // This is the gradient magnitude, clamped to 255. A flat area gives 0, and a
+                    // step from 0 to 255 across the kernel gives about 255 on one axis.
+                    reDatas[r, c] = (byte)Math.Min(255, Math.Sqrt((valX * valX + valY * valY)));
                 }
             }
 
@@ -1081,7 +1082,7 @@ namespace GarnoTia.AutoDelect
                                     tempSeatchImage.StartAngle = angle - stepAngle;
                                     tempSeatchImage.MidAngleValue = angle;
                                     tempSeatchImage.EndAngle = angle + stepAngle;
-                                    tempSeatchImage.StepAngle = stepAngle / 2 + 1;
+                                    tempSeatchImage.StepAngle = stepAngle / 2;
                                     tempSeatchImage.RotationValue = tempLevImage.RotationValue;
                                     markLevelEdges.Add(tempSeatchImage);
                                 }
@@ -2125,24 +2126,26 @@ namespace GarnoTia.AutoDelect
         #endregion
 
         #region byte字节集一堆工具类
+        // The arrays stay pinned while this object lives, so the addresses stay valid after the
+        // return.
         public virtual unsafe IntPtr GetIntPtrOnBytes(byte[,] sourceDatas)
         {
-            IntPtr tempIntPtr=new IntPtr();
-            fixed (byte* ptr = &sourceDatas[0, 0])
-            {
-                tempIntPtr = new IntPtr(ptr);
-            }
-            return tempIntPtr;
+            GCHandle pin = GCHandle.Alloc(sourceDatas, GCHandleType.Pinned);
+            pinnedDatas.Add(pin);
+            return pin.AddrOfPinnedObject();
         }
 
         public virtual unsafe IntPtr GetIntPtrOnBytes(byte[] sourceDatas)
         {
-            IntPtr tempIntPtr=new IntPtr();
-            fixed (byte* ptr = &sourceDatas[0])
-            {
-                tempIntPtr = new IntPtr(ptr);
-            }
-            return tempIntPtr;
+            GCHandle pin = GCHandle.Alloc(sourceDatas, GCHandleType.Pinned);
+            pinnedDatas.Add(pin);
+            return pin.AddrOfPinnedObject();
+        }
+
+        List<GCHandle> pinnedDatas = new List<GCHandle>();
+        ~OutlineSearch()
+        {
+            foreach (GCHandle pin in pinnedDatas) pin.Free();
         }
         #endregion
         #region Member

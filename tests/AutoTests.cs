@@ -54,6 +54,11 @@ namespace GarnoTia.AutoDelect.Tests
             Assert.All(r.Points, p => Assert.InRange(p.X, 99, 101));
             // The measured line stays drawn.
             Assert.True(Drawn(host.Delect) > 50);
+
+            // Found near the top of the image, the line still grows down to the bottom of the edge.
+            host = new Host(Host.Step);
+            Hover(host.Delect, tool, new PointF(103, 15));
+            Assert.True(((MultiPoint)PressAndMeasure(host, new PointF(103, 15)).Element).Pts4.Max(p => p.Y) > 140);
         }
 
         [Fact]

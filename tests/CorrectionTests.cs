@@ -11,12 +11,12 @@ namespace GarnoTia.AutoDelect.Tests
     {
         /// <summary>
         /// A grid measured every 20 pixels for 10 true units, origin at the image corner. Vertical line c
-        /// in row r stands at columns[c] + slant * r; horizontal lines are straight.
+        /// in row r stands at columns[c] + slant * r; horizontal line r in column c at 20 * r + rise * c.
         /// </summary>
-        static Calibration Grid(float[] columns, int rows, float slant)
+        static Calibration Grid(float[] columns, int rows, float slant, float rise = 0)
         {
             var x = Enumerable.Range(0, rows).Select(r => columns.Select(c => c + slant * r).ToArray()).ToList();
-            var y = Enumerable.Range(0, columns.Length).Select(c => Enumerable.Range(0, rows).Select(r => 20f * r).ToArray()).ToList();
+            var y = Enumerable.Range(0, columns.Length).Select(c => Enumerable.Range(0, rows).Select(r => 20f * r + rise * c).ToArray()).ToList();
             return new Calibration
             {
                 MidPoint = new PointF(0, 0), spaceValue = 10, startValue = 0, UntilValue = 1,
@@ -45,6 +45,15 @@ namespace GarnoTia.AutoDelect.Tests
             r = host.Run(DelectType.OnePoint, () => host.Delect.SetDelectArea(point));
             Assert.InRange(r.Points[0].X, 49.5 - 3.75, 50.5 - 3.75);
             Assert.Equal(37.5, r.Points[0].Y, 3);
+
+            // A slot's points come back from GetDelectArea corrected too.
+            AutoDelect slot = new Host(Host.Slot).Delect;
+            slot.SetCalibrationValue(Grid(Even(12), 9, 0));
+            slot.BCalibration = true;
+            LongHolePoint hole;
+            slot.CreatDelectArce(Host.SlotClicks, 10, out hole);
+            List<PointF> all;
+            Assert.InRange(Host.Distance(slot.GetDelectArea(hole, new ArcePointBase(), out all)[4], new PointF(30, 40)), 0, 1);
         }
 
         [Fact]
@@ -63,6 +72,12 @@ namespace GarnoTia.AutoDelect.Tests
             // A point on a slanted grid line comes out on that line's true value.
             p = delect.CalibrationLoction(new PointF(40 + 2 * 50 / 20f, 50), false);
             Assert.Equal(20, p.X, 3);
+            // Both sets of lines lean 4 pixels a cell. (60, 70) truly stands at (23.96, 30.21): the row
+            // found after the column moved is read from its own table.
+            delect.SetCalibrationValue(Grid(Even(12), 9, 4, 4));
+            p = delect.CalibrationLoction(new PointF(60, 70), false);
+            Assert.InRange(p.X, 23.5, 24.5);
+            Assert.InRange(p.Y, 29.7, 30.7);
         }
 
         /// <summary>A faint step at x 100 (30 to 45) that only the host's pre-processing makes visible.</summary>
@@ -143,6 +158,11 @@ namespace GarnoTia.AutoDelect.Tests
             Assert.Equal(new[] { new Size(100, 150) }, handed);
             Assert.InRange(MeasureFaint(delect, reports).Points[0].X, 99, 101);
             Assert.Equal(2, handed.Count);
+
+            // The host hears when an image is not taken: tiles without offsets, a failing pre-processing.
+            Assert.ThrowsAny<Exception>(() => delect.SetBitmap(new Bitmap(200, 150), new List<Rectangle> { new Rectangle(0, 0, 100, 150) }, null, 0, 0, 0));
+            delect.ImagePreparatoryProcessing += (sender, datas, n) => { throw new InvalidOperationException(); };
+            Assert.Throws<InvalidOperationException>(() => delect.SetBitmap(Faint(), null, null, 0, 0, 0));
         }
     }
 }

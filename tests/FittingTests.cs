@@ -39,6 +39,9 @@ namespace GarnoTia.AutoDelect.Tests
             PointF[] feet = delect.MorePointToLine(new[] { new PointF(0, 0), new PointF(50, 60) }, OnLine());
             Near(new PointF(-4, 8), feet[0]);
             Near(new PointF(60, 40), feet[1]);
+            feet = delect.MorePointToLine(new[] { new PointF(0, 0), new PointF(60, 50) }, OnLine().Select(p => new PointF(p.Y, p.X)).ToArray());
+            Near(new PointF(8, -4), feet[0]);
+            Near(new PointF(40, 60), feet[1]);
 
             PointF centre;
             float r;

@@ -22,6 +22,17 @@ namespace GarnoTia.AutoDelect.Tests
             Assert.Single(r.Points);
             Assert.InRange(r.Points[0].X, 99, 101);
             Assert.InRange(r.Points[0].Y, 74, 76);
+
+            // A 32-bit colour image is measured on its grey values: the step is yellow, its blue stays dark.
+            Bitmap colour = new Bitmap(200, 150, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            using (Graphics g = Graphics.FromImage(colour))
+            {
+                g.Clear(Color.FromArgb(30, 30, 30));
+                g.FillRectangle(new SolidBrush(Color.FromArgb(220, 220, 30)), 100, 0, 100, 150);
+            }
+            host = new Host(colour);
+            r = host.Run(DelectType.OnePoint, () => host.Delect.SetDelectArea(point));
+            Assert.InRange(r.Points[0].X, 99, 101);
         }
 
         [Theory]

@@ -153,6 +153,70 @@ namespace GarnoTia.AutoDelect.Tests
             Click(delect, new PointF(130, 110));
             delect.RunDelectArea();
             Assert.InRange(host.Last.Points.Single().Y, 109, 111);
+
+            // The circle search starts anew too.
+            delect.NowUsedType = DelectType.CircleSearch;
+            Click(delect, Centre);
+            Click(delect, new PointF(100, 40));
+            Assert.True(delect.RestCreat());
+            Click(delect, new PointF(60, 70));
+            Click(delect, new PointF(60, 40));
+            delect.RunDelectArea();
+            Assert.Equal(new PointF(60, 70), ((CircleSearch)host.Last.Element).Center);
+        }
+
+        [Fact]
+        public void RingsAndArcsMoveByTheirBand()
+        {
+            Host host = new Host(Host.Disc);
+            AutoDelect delect = host.Delect;
+            delect.ArceProjectChanged += o => { };
+            // Radii 30 and 50: a press at radius 40 grabs the band, one at the centre nothing.
+            CirclePoint circle;
+            delect.CreatDelectArea(Centre, 40, Centre, 10, out circle);
+            delect.NowUsedType = DelectType.Circle;
+            delect.SetDelectArea(circle);
+            Drag(delect, new PointF(140, 80), new PointF(150, 80));
+            Assert.Equal(new PointF(110, 80), circle.MidPoint);
+            Drag(delect, new PointF(110, 80), new PointF(120, 80));
+            Assert.Equal(new PointF(110, 80), circle.MidPoint);
+
+            // A half arc from 180 degrees ends at 360; its band grabs it all the same.
+            ArcPoint arc;
+            delect.CreatDelectArea(Centre, 40, 180, 180, Centre, 10, out arc);
+            delect.NowUsedType = DelectType.Arc;
+            delect.SetDelectArea(arc);
+            Drag(delect, new PointF(100, 40), new PointF(110, 40));
+            Assert.Equal(new PointF(110, 80), arc.MidPoint);
+
+            // So does a circle search's ring.
+            delect.NowUsedType = DelectType.CircleSearch;
+            Click(delect, Centre);
+            Click(delect, new PointF(100, 40));
+            delect.RunDelectArea();
+            CircleSearch search = (CircleSearch)host.Last.Element;
+            float band = (search.Radius1 + search.Radius2) / 2;
+            Drag(delect, new PointF(100 + band, 80), new PointF(110 + band, 80));
+            Assert.Equal(new PointF(110, 80), search.Center);
+            Drag(delect, new PointF(110, 80), new PointF(120, 80));
+            Assert.Equal(new PointF(110, 80), search.Center);
+        }
+
+        [Fact]
+        public void ASlotDraggedOffItsEdgesIsNotMeasured()
+        {
+            Host host = new Host(g => { });
+            var changed = new List<object>();
+            host.Delect.ArceProjectChanged += o => changed.Add(o);
+            LongHolePoint hole;
+            host.Delect.CreatDelectArce(Host.SlotClicks, 10, out hole);
+            host.Delect.NowUsedType = DelectType.LongHole;
+            host.Delect.SetDelectArea(hole);
+            // A press on its side selects it, then its centre handle moves it.
+            Click(host.Delect, new PointF(100, 60));
+            Drag(host.Delect, Centre, new PointF(100, 70));
+            Assert.Same(hole, changed.Single());
+            Assert.Empty(host.Reports);
         }
     }
 }

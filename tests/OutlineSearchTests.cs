@@ -26,6 +26,11 @@ namespace GarnoTia.AutoDelect.Tests
             byte[,] sob = search.DatasSolbleXY(step);
             Assert.Equal(200, sob[2, 2]);
             Assert.Equal(0, sob[2, 1]);
+            // A diagonal step is strong on both axes: its magnitude stops at 255.
+            byte[,] diagonal = new byte[6, 6];
+            for (int r = 0; r < 6; r++)
+                for (int c = r + 1; c < 6; c++) diagonal[r, c] = 255;
+            Assert.Equal(255, search.DatasSolbleXY(diagonal)[2, 2]);
 
             byte[,] grey = { { 10, 100, 150, 250 } };
             Assert.Equal(new byte[,] { { 0, 255, 255, 0 } }, search.DatasBinarizationW((byte[,])grey.Clone(), 200, 100));
@@ -185,6 +190,28 @@ namespace GarnoTia.AutoDelect.Tests
             Assert.Equal(new Size(20, 40), box.Size);
             // Turned counter-clockwise on screen about the box centre (20, 10), then placed in the new box.
             Assert.Equal(new[] { new Point(10, 10), new Point(10, 30) }, turned);
+        }
+
+        /// <summary>Arrays reached only through the heap, which a collection may move, and the addresses handed out for them.</summary>
+        class Pinned { public byte[,] Datas = new byte[4, 4], Image = new byte[4, 4]; public byte[] Line = new byte[16]; public IntPtr[] At; }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        Pinned HandOut(AutoDelect delect)
+        {
+            Pinned p = new Pinned();
+            p.At = new[] { search.GetIntPtrOnBytes(p.Datas), search.GetIntPtrOnBytes(p.Line), delect.GetIntPtrOnBytes(p.Image) };
+            return p;
+        }
+
+        [Fact]
+        public void HandedOutAddressesOutliveACollection()
+        {
+            AutoDelect delect = new AutoDelect();
+            Pinned p = HandOut(delect);
+            GC.Collect();
+            p.Datas[0, 0] = p.Line[0] = p.Image[0, 0] = 7;
+            Assert.All(p.At, at => Assert.Equal(7, System.Runtime.InteropServices.Marshal.ReadByte(at)));
+            GC.KeepAlive(delect);
         }
     }
 }

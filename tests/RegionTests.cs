@@ -74,6 +74,9 @@ namespace GarnoTia.AutoDelect.Tests
             delect.CreatDelectArea(Centre, 40, 0, 90, Centre, 10, out arc);
             Assert.True(delect.SelectDelectArea(arc, 3, new PointF(128, 108)));
             Assert.False(delect.SelectDelectArea(arc, 3, new PointF(72, 52)));
+            // An arc that ends at 360 degrees is chosen on its curve.
+            delect.CreatDelectArea(Centre, 40, 180, 180, Centre, 10, out arc);
+            Assert.True(delect.SelectDelectArea(arc, 3, new PointF(100, 30)));
             SpaceDelect space;
             delect.CreatDelectArce(new[] { new PointF(70, 75), new PointF(130, 75) }, new PointF(100, 90), 10, out space);
             Assert.True(delect.SelectDelectArea(space, 3, new PointF(100, 80)));

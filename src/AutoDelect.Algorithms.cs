@@ -99,7 +99,7 @@ namespace GarnoTia.AutoDelect
             float[] chaPList = new float[pFList1.Count - 1];
             for (int i = 0; i < chaPList.Length; i++)
             {
-                chaPList[i] = (float)System.Math.Abs(pFList1[i + 1] - pFList1[i]);
+                chaPList[i] = System.Math.Abs(pFList1[i + 1] - pFList1[i]);
             }
             List<float> chaPList2 = new List<float>();
             chaPList2.AddRange(chaPList);
@@ -174,7 +174,7 @@ namespace GarnoTia.AutoDelect
                 chaPList = new float[pFList1.Count - 1];
                 for (int i = 0; i < chaPList.Length; i++)
                 {
-                    chaPList[i] = (float)System.Math.Abs(pFList1[i + 1] - pFList1[i]);
+                    chaPList[i] = System.Math.Abs(pFList1[i + 1] - pFList1[i]);
                 }
                 chaPList2 = new List<float>();
                 chaPList2.AddRange(chaPList);

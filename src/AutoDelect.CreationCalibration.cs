@@ -66,7 +66,7 @@ namespace GarnoTia.AutoDelect
                     // This turns the sample offset into degrees. For example, offset 180 of 720
                     // samples gives 90 degrees, which is added to StartAngle and wrapped below
                     // 360.
-                    float temAngle = (360f / ((float) count)) * maxIndex;
+                    float temAngle = (360f / count) * maxIndex;
                     startAngle = (temAngle + circleSearch.StartAngle) % 360f;
                 }
             }
@@ -277,18 +277,18 @@ namespace GarnoTia.AutoDelect
             if (this.usedSourceBitmap != null)
             {
                 RectangleF selectRect = new RectangleF(Math.Min(pts[0].X, pts[1].X), Math.Min(pts[0].Y, pts[1].Y), (float) Math.Abs((float) (pts[0].X - pts[1].X)), (float) Math.Abs((float) (pts[0].Y - pts[1].Y)));
-                RectangleF searchRect = new RectangleF(10f, 10f, (float) (this.usedSourceBitmap.GetLength(1) - 20), (float) (this.usedSourceBitmap.GetLength(0) - 20));
+                RectangleF searchRect = new RectangleF(10f, 10f, this.usedSourceBitmap.GetLength(1) - 20, this.usedSourceBitmap.GetLength(0) - 20);
                 if ((selectRect.Width > 50f) && (selectRect.Height > 50f))
                 {
                     if (!this.meSearchProject.BMaxSearchArea)
                     {
-                        searchRect = new RectangleF((float) this.meSearchProject.SearchStartX, (float) this.meSearchProject.SearchStartY, (float) this.meSearchProject.SearchWidth, (float) this.meSearchProject.SearchHeight);
+                        searchRect = new RectangleF(meSearchProject.SearchStartX, meSearchProject.SearchStartY, meSearchProject.SearchWidth, meSearchProject.SearchHeight);
                     }
                     rectSearch = new RectSearch(selectRect, searchRect);
                     rectSearch.SimilarityValue = this.meSearchProject.SimilarityValue;
                     rectSearch.MaxCount = this.meSearchProject.MaxCount;
-                    rectSearch.LimitValue = (int) this.meSearchProject.LimitValue;
-                    rectSearch.LevelValue = (int) this.meSearchProject.LevelValue;
+                    rectSearch.LimitValue = meSearchProject.LimitValue;
+                    rectSearch.LevelValue = meSearchProject.LevelValue;
                     rectSearch.FilterValue = this.meSearchProject.FilterValue;
                     rectSearch.BUseAngle = this.meSearchProject.BUseAngle;
                     rectSearch.StatAngle = this.meSearchProject.StatAngle;
@@ -655,10 +655,10 @@ namespace GarnoTia.AutoDelect
             {
                 for (int j = ranBase.X; j < ((ranBase.X + ranBase.Width) - 1); j += 2)
                 {
-                    oldLong = (float) Math.Sqrt((double) (((newByte[i, j] - newByte[i + 1, j + 1]) * (newByte[i, j] - newByte[i + 1, j + 1])) + ((newByte[i, j + 1] - newByte[i + 1, j]) * (newByte[i, j + 1] - newByte[i + 1, j]))));
+                    oldLong = (float) Math.Sqrt(((newByte[i, j] - newByte[i + 1, j + 1]) * (newByte[i, j] - newByte[i + 1, j + 1])) + ((newByte[i, j + 1] - newByte[i + 1, j]) * (newByte[i, j + 1] - newByte[i + 1, j])));
                     if (oldLong >= 125f)
                     {
-                        lsPoint.Add(new PointF((float) j, (float) i));
+                        lsPoint.Add(new PointF(j, i));
                     }
                 }
             }
@@ -677,10 +677,10 @@ namespace GarnoTia.AutoDelect
                 case DelectType.HorsionAuto:
                 case DelectType.AutoDelect:
                     points = this.MorePointToLine(lsPoint.ToArray());
-                    if (this.CreatDelectArea(points, mousePt, (float) arceH, out this.meMultiPoint))
+                    if (this.CreatDelectArea(points, mousePt, arceH, out this.meMultiPoint))
                     {
-                        this.ExtendDelectArce(points, mousePt, (float) arceH, newByte, out points);
-                        if (this.CreatDelectArea(points, mousePt, (float) arceH, out this.meMultiPoint))
+                        this.ExtendDelectArce(points, mousePt, arceH, newByte, out points);
+                        if (this.CreatDelectArea(points, mousePt, arceH, out this.meMultiPoint))
                         {
                             this.autoDelectType = ArceType.Line;
                         }
@@ -691,12 +691,12 @@ namespace GarnoTia.AutoDelect
 
                     if (this.MorePointToSpoint(lsPoint.ToArray(), out pt2, out r))
                     {
-                        if (this.CreatDelectArea(pt2, r, mousePt, (float) arceH, out this.meCirclePoint))
+                        if (this.CreatDelectArea(pt2, r, mousePt, arceH, out this.meCirclePoint))
                         {
                             PointF pt1;
                             float r1;
-                            this.ExtendDelectArce(pt2, r, mousePt, (float) arceH, newByte, out pt1, out r1);
-                            if (this.CreatDelectArea(pt1, r1, mousePt, (float) arceH, out this.meCirclePoint))
+                            this.ExtendDelectArce(pt2, r, mousePt, arceH, newByte, out pt1, out r1);
+                            if (this.CreatDelectArea(pt1, r1, mousePt, arceH, out this.meCirclePoint))
                             {
                                 this.autoDelectType = ArceType.Circle;
                             }
@@ -713,8 +713,8 @@ namespace GarnoTia.AutoDelect
                         float r1;
                         float startArgle;
                         float sweepAngle;
-                        this.ExtendDelectArce(pt2, r, mousePt, (float) arceH, newByte, out midp, out r1, out startArgle, out sweepAngle);
-                        if (this.CreatDelectArea(midp, r1, startArgle, sweepAngle, mousePt, (float) arceH, out this.meArcPoint))
+                        this.ExtendDelectArce(pt2, r, mousePt, arceH, newByte, out midp, out r1, out startArgle, out sweepAngle);
+                        if (this.CreatDelectArea(midp, r1, startArgle, sweepAngle, mousePt, arceH, out this.meArcPoint))
                         {
                             this.autoDelectType = ArceType.Arc;
                         }
@@ -749,10 +749,10 @@ namespace GarnoTia.AutoDelect
                             }
                             if (temMaxA <= temBMax)
                             {
-                                if (this.CreatDelectArea(points, mousePt, (float) arceH, out this.meMultiPoint))
+                                if (this.CreatDelectArea(points, mousePt, arceH, out this.meMultiPoint))
                                 {
-                                    this.ExtendDelectArce(points, mousePt, (float) arceH, newByte, out points);
-                                    if (this.CreatDelectArea(points, mousePt, (float) arceH, out this.meMultiPoint))
+                                    this.ExtendDelectArce(points, mousePt, arceH, newByte, out points);
+                                    if (this.CreatDelectArea(points, mousePt, arceH, out this.meMultiPoint))
                                     {
                                         this.autoDelectType = ArceType.Line;
                                     }
@@ -763,25 +763,25 @@ namespace GarnoTia.AutoDelect
                             float r1;
                             float angle;
                             float angleDegree;
-                            this.ExtendDelectArce(temKy, degree, mousePt, (float) arceH, newByte, out newZeroCm, out r1, out angle, out angleDegree);
+                            this.ExtendDelectArce(temKy, degree, mousePt, arceH, newByte, out newZeroCm, out r1, out angle, out angleDegree);
                             if (angleDegree >= 355f)
                             {
-                                if (this.CreatDelectArea(newZeroCm, r1, mousePt, (float) arceH, out this.meCirclePoint))
+                                if (this.CreatDelectArea(newZeroCm, r1, mousePt, arceH, out this.meCirclePoint))
                                 {
                                     this.autoDelectType = ArceType.Circle;
                                 }
                             }
-                            else if (this.CreatDelectArea(newZeroCm, r1, angle, angleDegree, mousePt, (float) arceH, out this.meArcPoint))
+                            else if (this.CreatDelectArea(newZeroCm, r1, angle, angleDegree, mousePt, arceH, out this.meArcPoint))
                             {
                                 this.autoDelectType = ArceType.Arc;
                             }
                             break;
                         }
                         // This line fallback runs only when the circle fit fails.
-                        if (this.CreatDelectArea(points, mousePt, (float) arceH, out this.meMultiPoint))
+                        if (this.CreatDelectArea(points, mousePt, arceH, out this.meMultiPoint))
                         {
-                            this.ExtendDelectArce(points, mousePt, (float) arceH, newByte, out points);
-                            if (this.CreatDelectArea(points, mousePt, (float) arceH, out this.meMultiPoint))
+                            this.ExtendDelectArce(points, mousePt, arceH, newByte, out points);
+                            if (this.CreatDelectArea(points, mousePt, arceH, out this.meMultiPoint))
                             {
                                 this.autoDelectType = ArceType.Line;
                             }

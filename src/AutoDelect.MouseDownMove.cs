@@ -188,7 +188,7 @@ namespace GarnoTia.AutoDelect
                 // nothing.
                 mouseCursor = 0;
                 arceNo = 0;
-                switch ((DelectType) nowUsedType)
+                switch (nowUsedType)
                 {
                     case DelectType.OnePoint:
                         // While an element is still being created, hover does not hit-test this
@@ -278,7 +278,7 @@ namespace GarnoTia.AutoDelect
                     lisPts.Add(mousePoint);
                     return;
                 }
-                switch ((DelectType)nowUsedType)
+                switch (nowUsedType)
                 {
                     case DelectType.OnePoint:                            //点工具执行
                         #region

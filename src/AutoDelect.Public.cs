@@ -87,8 +87,8 @@ namespace GarnoTia.AutoDelect
                 // Search circle around temPoint with radius AutoSearchWidth, in image coordinates
                 // scaled to screen. Example: width 10 at magnification 2 gives a 40-pixel box.
                 graphics.DrawEllipse(Pens.Red,
-                    new RectangleF(temPoint.X * magnification - (float)meDelectProject.AutoSearchWidth * magnification,
-                                                             temPoint.Y * magnification - (float)meDelectProject.AutoSearchWidth * magnification,
+                    new RectangleF(temPoint.X * magnification - meDelectProject.AutoSearchWidth * magnification,
+                                                             temPoint.Y * magnification - meDelectProject.AutoSearchWidth * magnification,
                                                              2 * (float)meDelectProject.AutoSearchWidth * magnification,
                                                              2 * (float)meDelectProject.AutoSearchWidth * magnification));
             }
@@ -322,7 +322,7 @@ namespace GarnoTia.AutoDelect
         /// </summary>
         private byte GetSelectType1(float angle)
         {
-            byte type = (byte)0;
+            byte type = 0;
 
             // Folds one turn only: input should lie in -360..720. Example: -30 becomes 330, which
             // gives code 5.
@@ -333,21 +333,21 @@ namespace GarnoTia.AutoDelect
             // 337.5 falls in code 5.
             if (angle > 337.5f || angle <= 22.5f || angle >= 157.5f && angle < 202.5f)
             {
-                type = (byte)3;
+                type = 3;
             }
             else if (angle >= 67.5f && angle < 112.5f || angle >= 247.5f && angle < 292.5f)
             {
-                type = (byte)4;
+                type = 4;
             }
             else if (angle > 292.5f && angle <= 337.5f || angle >= 112.5f && angle < 157.5f)
             {
-                type = (byte)5;
+                type = 5;
             }
             else
             {
                 // The remaining sectors (22.5–67.5 and 202.5–247.5), plus boundary values such as
                 // exactly 292.5 that no test above claims, all get code 6.
-                type = (byte)6;
+                type = 6;
             }
 
             return type;

@@ -746,7 +746,7 @@ namespace GarnoTia.AutoDelect
             float offsetValue = 0;
 
             //如果投影的数据分布宽度大于等于一个合理分布值
-            if (maxGrayValue - minGrayValue >= (byte)filterHeight)
+            if (maxGrayValue - minGrayValue >= filterHeight)
             {
                 //对投影数据进行微分
                 DifferentialDatas(sourceDatasV, dirGray, out sDatas, out FMaxDifVal);
@@ -805,7 +805,7 @@ namespace GarnoTia.AutoDelect
 
             float offsetValue = 0;
             //如果投影的数据分布宽度大于等于一个合理分布值
-            if (maxGrayValue - minGrayValue >= (byte)filterHeight)
+            if (maxGrayValue - minGrayValue >= filterHeight)
             {
                 //对投影数据进行微分
                 DifferentialDatas2(sourceDatasV, dirGray, out sDatas, out FMaxDifVal);

@@ -233,7 +233,7 @@ namespace GarnoTia.AutoDelect
                                 // A point is accepted only if its radial distance from the fitted
                                 // circle is within arceH/2. One outlier rejects the whole batch
                                 // and halves the angle.
-                                float len = (float)Math.Abs((float)Math.Sqrt((v.X - temP0.X) * (v.X - temP0.X)
+                                float len = Math.Abs((float)Math.Sqrt((v.X - temP0.X) * (v.X - temP0.X)
                                 + (v.Y - temP0.Y) * (v.Y - temP0.Y)) - temR);
                                 if (len > arceH / 2)
                                 {
@@ -277,7 +277,7 @@ namespace GarnoTia.AutoDelect
                             bool isEcs = false;
                             foreach (PointF v in pp2)
                             {
-                                float len = (float)Math.Abs((float)Math.Sqrt((v.X - temP0.X) * (v.X - temP0.X)
+                                float len = Math.Abs((float)Math.Sqrt((v.X - temP0.X) * (v.X - temP0.X)
                                 + (v.Y - temP0.Y) * (v.Y - temP0.Y)) - temR);
                                 if (len > arceH / 2)
                                 {
@@ -385,7 +385,7 @@ namespace GarnoTia.AutoDelect
                             bool isEcs = false;
                             foreach (PointF v in pp1)
                             {
-                                float len = (float)Math.Abs((float)Math.Sqrt((v.X - temP0.X) * (v.X - temP0.X)
+                                float len = Math.Abs((float)Math.Sqrt((v.X - temP0.X) * (v.X - temP0.X)
                                 + (v.Y - temP0.Y) * (v.Y - temP0.Y)) - temR);
                                 if (len > arceH / 2)
                                 {
@@ -428,7 +428,7 @@ namespace GarnoTia.AutoDelect
                             bool isEcs = false;
                             foreach (PointF v in pp2)
                             {
-                                float len = (float)Math.Abs((float)Math.Sqrt((v.X - temP0.X) * (v.X - temP0.X)
+                                float len = Math.Abs((float)Math.Sqrt((v.X - temP0.X) * (v.X - temP0.X)
                                 + (v.Y - temP0.Y) * (v.Y - temP0.Y)) - temR);
                                 if (len > arceH / 2)
                                 {

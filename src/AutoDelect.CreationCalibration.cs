@@ -21,7 +21,7 @@ namespace GarnoTia.AutoDelect
             float smallR = circleSearch.Radius1;
             float sbigR = circleSearch.Radius2;
             float startAngle = circleSearch.StartAngle;
-            Rectangle range = new Rectangle((int) (((ptZero.X - bigR) * 1f) + 0.5), (int) (((ptZero.Y - bigR) * 1f) + 0.5), (int) (((bigR * 2f) * 1f) + 0.5), (int) (((bigR * 2f) * 1f) + 0.5));
+            Rectangle range = new Rectangle((int) ((ptZero.X - bigR) + 0.5), (int) ((ptZero.Y - bigR) + 0.5), (int) ((bigR * 2f) + 0.5), (int) ((bigR * 2f) + 0.5));
             // The square around the larger radius must lie strictly inside the image. A band
             // touching the border at X or Y equal to 0 is rejected as well.
             if (((circleSearch.SourceBitmaps != null) && ((((range.X > 0) && (range.Y > 0)) && (range.Width > 0)) && (range.Height > 0))) && ((range.X + range.Width) < this.usedSourceBitmap.GetLength(1)))
@@ -53,7 +53,7 @@ namespace GarnoTia.AutoDelect
                     double maxValue = 0.0;
                     // MaxAngleValue limits the search to a fraction of the ring. For example, 90
                     // degrees on a 720-sample ring checks offsets 0 to 179.
-                    int maxSearchCount = (int) ((circleSearch.MaxAngleValue * 1f) * (count / 360f));
+                    int maxSearchCount = (int) (circleSearch.MaxAngleValue * (count / 360f));
                     for (int i = 0; (i < count) && (i < maxSearchCount); i++)
                     {
                         this.outlineSearch0.Get_NNPROD_Value(sArray, i, dArray, out tempValue);
@@ -83,13 +83,13 @@ namespace GarnoTia.AutoDelect
             multipont = null;
             PointF ptZero = Pvint(mousePt, pt2[0], pt2[1]);
             PointF ptTem = new PointF(mousePt.X - ptZero.X, mousePt.Y - ptZero.Y);
-            float oldD = (float) Math.Sqrt((double) ((ptTem.X * ptTem.X) + (ptTem.Y * ptTem.Y)));
+            float oldD = (float) Math.Sqrt((ptTem.X * ptTem.X) + (ptTem.Y * ptTem.Y));
             // A click exactly on the line gives no direction. The segment normal is used instead.
             // Equal end points still give a zero length and a division by zero.
             if (oldD < 0.001)
             {
                 ptTem = new PointF(pt2[1].Y - pt2[0].Y, pt2[0].X - pt2[1].X);
-                oldD = (float) Math.Sqrt((double) ((ptTem.X * ptTem.X) + (ptTem.Y * ptTem.Y)));
+                oldD = (float) Math.Sqrt((ptTem.X * ptTem.X) + (ptTem.Y * ptTem.Y));
             }
             PointF ptV = new PointF(ptTem.X / oldD, ptTem.Y / oldD);
             PointF[] points = new PointF[] { new PointF(pt2[1].X + (ptV.X * h), pt2[1].Y + (ptV.Y * h)), new PointF(pt2[1].X - (ptV.X * h), pt2[1].Y - (ptV.Y * h)), new PointF(pt2[0].X - (ptV.X * h), pt2[0].Y - (ptV.Y * h)), new PointF(pt2[0].X + (ptV.X * h), pt2[0].Y + (ptV.Y * h)) };
@@ -97,9 +97,9 @@ namespace GarnoTia.AutoDelect
             // distances agree within one pixel, the order is kept, otherwise it is reversed.
             PointF ptTemZero = VectorRotate(points[0], points[1], -1.5707964f);
             float l1 = 2f * h;
-            float l2 = (float) Math.Sqrt((double) ((((points[3].X - points[0].X) * (points[3].X - points[0].X)) + ((points[3].Y - points[0].Y) * (points[3].Y - points[0].Y))) * 1f));
-            float l3 = (float) Math.Sqrt((double) (((ptTemZero.X - points[3].X) * (ptTemZero.X - points[3].X)) + ((ptTemZero.Y - points[3].Y) * (ptTemZero.Y - points[3].Y))));
-            if ((((l1 >= l2) && (Math.Abs((float) ((l3 + l2) - l1)) < 1f)) || ((l1 <= l2) && (Math.Abs((float) ((l3 + l1) - l2)) < 1f))))
+            float l2 = (float) Math.Sqrt(((points[3].X - points[0].X) * (points[3].X - points[0].X)) + ((points[3].Y - points[0].Y) * (points[3].Y - points[0].Y)));
+            float l3 = (float) Math.Sqrt(((ptTemZero.X - points[3].X) * (ptTemZero.X - points[3].X)) + ((ptTemZero.Y - points[3].Y) * (ptTemZero.Y - points[3].Y)));
+            if ((((l1 >= l2) && (Math.Abs((l3 + l2) - l1) < 1f)) || ((l1 <= l2) && (Math.Abs((l3 + l1) - l2) < 1f))))
             {
                 multipont = new MultiPoint(points);
             }
@@ -118,7 +118,7 @@ namespace GarnoTia.AutoDelect
         public bool CreatDelectArea(PointF p, float r, PointF mousePt, float h, out CirclePoint circlePoint)
         {
             circlePoint = null;
-            float minR = (float) Math.Sqrt((double) (((p.X - mousePt.X) * (p.X - mousePt.X)) + ((p.Y - mousePt.Y) * (p.Y - mousePt.Y))));
+            float minR = (float) Math.Sqrt(((p.X - mousePt.X) * (p.X - mousePt.X)) + ((p.Y - mousePt.Y) * (p.Y - mousePt.Y)));
             if (minR <= r)
             {
                 circlePoint = new CirclePoint(new RectangleF((p.X - r) + h, (p.Y - r) + h, (r - h) * 2f, (r - h) * 2f), new RectangleF((p.X - r) - h, (p.Y - r) - h, (r + h) * 2f, (r + h) * 2f));
@@ -139,8 +139,8 @@ namespace GarnoTia.AutoDelect
         {
             multipont = null;
             PointF ptMid = new PointF((pt2[0].X + pt2[1].X) / 2f, (pt2[0].Y + pt2[1].Y) / 2f);
-            float oldW = (float) Math.Sqrt((double) (((pt2[0].X - pt2[1].X) * (pt2[0].X - pt2[1].X)) + ((pt2[0].Y - pt2[1].Y) * (pt2[0].Y - pt2[1].Y))));
-            float angle = (float) ((Math.Atan2((double) (pt2[0].Y - pt2[1].Y), (double) (pt2[1].X - pt2[0].X)) * 180.0) / 3.1415926535897931);
+            float oldW = (float) Math.Sqrt(((pt2[0].X - pt2[1].X) * (pt2[0].X - pt2[1].X)) + ((pt2[0].Y - pt2[1].Y) * (pt2[0].Y - pt2[1].Y)));
+            float angle = (float) ((Math.Atan2(pt2[0].Y - pt2[1].Y, pt2[1].X - pt2[0].X) * 180.0) / Math.PI);
             PointF ptZero = ptMid;
             float w = oldW / 2f;
             float hx = h;
@@ -149,10 +149,10 @@ namespace GarnoTia.AutoDelect
             points[1] = new PointF(ptZero.X + w, ptZero.Y - hx);
             points[2] = new PointF(ptZero.X + w, ptZero.Y + hx);
             points[3] = new PointF(ptZero.X - w, ptZero.Y + hx);
-            points[0] = this.VectorRotate(ptZero, points[0], (float) ((angle * 3.1415926535897931) / 180.0));
-            points[1] = this.VectorRotate(ptZero, points[1], (float) ((angle * 3.1415926535897931) / 180.0));
-            points[2] = this.VectorRotate(ptZero, points[2], (float) ((angle * 3.1415926535897931) / 180.0));
-            points[3] = this.VectorRotate(ptZero, points[3], (float) ((angle * 3.1415926535897931) / 180.0));
+            points[0] = this.VectorRotate(ptZero, points[0], (float) ((angle * Math.PI) / 180.0));
+            points[1] = this.VectorRotate(ptZero, points[1], (float) ((angle * Math.PI) / 180.0));
+            points[2] = this.VectorRotate(ptZero, points[2], (float) ((angle * Math.PI) / 180.0));
+            points[3] = this.VectorRotate(ptZero, points[3], (float) ((angle * Math.PI) / 180.0));
             multipont = new MultiPoint(points);
             return true;
         }
@@ -174,8 +174,8 @@ namespace GarnoTia.AutoDelect
             PointF midPoint = new PointF((ptVnt.X + ptVnt1.X) / 2f, (ptVnt.Y + ptVnt1.Y) / 2f);
             midPoint.X += (ptTemV.X * dLong) / 2f;
             midPoint.Y += (ptTemV.Y * dLong) / 2f;
-            float temLong = (float) Math.Sqrt((double) (((ptVnt.X - ptVnt1.X) * (ptVnt.X - ptVnt1.X)) + ((ptVnt.Y - ptVnt1.Y) * (ptVnt.Y - ptVnt1.Y))));
-            float angle = (float) ((Math.Atan2((double) (ptVnt1.Y - ptVnt.Y), (double) (ptVnt1.X - ptVnt.X)) * 180.0) / 3.1415926535897931);
+            float temLong = (float) Math.Sqrt(((ptVnt.X - ptVnt1.X) * (ptVnt.X - ptVnt1.X)) + ((ptVnt.Y - ptVnt1.Y) * (ptVnt.Y - ptVnt1.Y)));
+            float angle = (float) ((Math.Atan2(ptVnt1.Y - ptVnt.Y, ptVnt1.X - ptVnt.X) * 180.0) / Math.PI);
             longhole.Axial1 = temLong - dLong;
             longhole.Axial2 = dLong + h;
             longhole.Axial3 = dLong - h;
@@ -193,7 +193,7 @@ namespace GarnoTia.AutoDelect
             spaceDelect = null;
             PointF ptZero = Pvint(mousePt, pt2[0], pt2[1]);
             PointF ptTem = new PointF(mousePt.X - ptZero.X, mousePt.Y - ptZero.Y);
-            float oldD = (float) Math.Sqrt((double) ((ptTem.X * ptTem.X) + (ptTem.Y * ptTem.Y)));
+            float oldD = (float) Math.Sqrt((ptTem.X * ptTem.X) + (ptTem.Y * ptTem.Y));
             PointF ptV = new PointF(ptTem.X / oldD, ptTem.Y / oldD);
             PointF[] points = new PointF[] { new PointF(pt2[1].X - (ptV.X * h), pt2[1].Y - (ptV.Y * h)), new PointF(pt2[0].X - (ptV.X * h), pt2[0].Y - (ptV.Y * h)), new PointF(pt2[0].X + (ptV.X * h), pt2[0].Y + (ptV.Y * h)), new PointF(pt2[1].X + (ptV.X * h), pt2[1].Y + (ptV.Y * h)) };
             spaceDelect = new SpaceDelect(points);
@@ -212,7 +212,7 @@ namespace GarnoTia.AutoDelect
             float bigR = (circleSearch.Radius1 > circleSearch.Radius2) ? circleSearch.Radius1 : circleSearch.Radius2;
             float smallR = circleSearch.Radius1;
             float sbigR = circleSearch.Radius2;
-            Rectangle range = new Rectangle((int) (((ptZero.X - bigR) * 1f) + 0.5), (int) (((ptZero.Y - bigR) * 1f) + 0.5), (int) (((bigR * 2f) * 1f) + 0.5), (int) (((bigR * 2f) * 1f) + 0.5));
+            Rectangle range = new Rectangle((int) ((ptZero.X - bigR) + 0.5), (int) ((ptZero.Y - bigR) + 0.5), (int) ((bigR * 2f) + 0.5), (int) ((bigR * 2f) + 0.5));
             if (((((range.X > 0) && (range.Y > 0)) && (range.Width > 0)) && (range.Height > 0)) && ((range.Width + range.X) < this.usedSourceBitmap.GetLength(1)))
             {
                 if ((range.Height + range.Y) < this.usedSourceBitmap.GetLength(0))
@@ -276,7 +276,7 @@ namespace GarnoTia.AutoDelect
             rectSearch = null;
             if (this.usedSourceBitmap != null)
             {
-                RectangleF selectRect = new RectangleF(Math.Min(pts[0].X, pts[1].X), Math.Min(pts[0].Y, pts[1].Y), (float) Math.Abs((float) (pts[0].X - pts[1].X)), (float) Math.Abs((float) (pts[0].Y - pts[1].Y)));
+                RectangleF selectRect = new RectangleF(Math.Min(pts[0].X, pts[1].X), Math.Min(pts[0].Y, pts[1].Y), Math.Abs(pts[0].X - pts[1].X), Math.Abs(pts[0].Y - pts[1].Y));
                 RectangleF searchRect = new RectangleF(10f, 10f, this.usedSourceBitmap.GetLength(1) - 20, this.usedSourceBitmap.GetLength(0) - 20);
                 if ((selectRect.Width > 50f) && (selectRect.Height > 50f))
                 {
@@ -312,7 +312,7 @@ namespace GarnoTia.AutoDelect
         public bool CreatDelectArea(PointF midPoint, float r, float startAngle, float sweepAngle, PointF mousePt, float h, out ArcPoint arcPoint)
         {
             arcPoint = null;
-            float minR = (float) Math.Sqrt((double) (((midPoint.X - mousePt.X) * (midPoint.X - mousePt.X)) + ((midPoint.Y - mousePt.Y) * (midPoint.Y - mousePt.Y))));
+            float minR = (float) Math.Sqrt(((midPoint.X - mousePt.X) * (midPoint.X - mousePt.X)) + ((midPoint.Y - mousePt.Y) * (midPoint.Y - mousePt.Y)));
             if (minR <= r)
             {
                 arcPoint = new ArcPoint(new RectangleF((midPoint.X - r) + h, (midPoint.Y - r) + h, (r - h) * 2f, (r - h) * 2f), new RectangleF((midPoint.X - r) - h, (midPoint.Y - r) - h, (r + h) * 2f, (r + h) * 2f), startAngle, sweepAngle);
@@ -643,7 +643,7 @@ namespace GarnoTia.AutoDelect
                 return;
             }
             this.autoDelectType = ArceType.None;
-            Rectangle ranBase = new Rectangle((int) mousePt.X - arceH, (int) mousePt.Y - arceH, (int) ((2 * arceH) * 1f), (int) ((2 * arceH) * 1f));
+            Rectangle ranBase = new Rectangle((int) mousePt.X - arceH, (int) mousePt.Y - arceH, 2 * arceH, 2 * arceH);
             Rectangle ranBase1 = Rectangle.Intersect(ranBase, new Rectangle(0, 0, newByte.GetLength(1), newByte.GetLength(0)));
             if (ranBase != ranBase1)
             {
@@ -741,10 +741,10 @@ namespace GarnoTia.AutoDelect
                                 {
                                     temMaxA = temA;
                                 }
-                                temA = (float) Math.Sqrt((double) (((vectorJ.X - temKy.X) * (vectorJ.X - temKy.X)) + ((vectorJ.Y - temKy.Y) * (vectorJ.Y - temKy.Y))));
-                                if (temBMax < ((float) Math.Abs((float) (temA - degree))))
+                                temA = (float) Math.Sqrt(((vectorJ.X - temKy.X) * (vectorJ.X - temKy.X)) + ((vectorJ.Y - temKy.Y) * (vectorJ.Y - temKy.Y)));
+                                if (temBMax < Math.Abs(temA - degree))
                                 {
-                                    temBMax = (float) Math.Abs((float) (temA - degree));
+                                    temBMax = Math.Abs(temA - degree);
                                 }
                             }
                             if (temMaxA <= temBMax)

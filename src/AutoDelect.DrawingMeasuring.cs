@@ -64,9 +64,9 @@ namespace GarnoTia.AutoDelect
             midPointF.Y *= magnification;
             // Only positions and lengths are scaled. The angle stays in degrees and does not
             // depend on the zoom.
-            float  axial1 = (float)longhole.Axial1*magnification;
-            float  axial2 = (float)longhole.Axial2*magnification;
-            float  axial3 = (float)longhole.Axial3*magnification;
+            float  axial1 = longhole.Axial1*magnification;
+            float  axial2 = longhole.Axial2*magnification;
+            float  axial3 = longhole.Axial3*magnification;
             float  angle = longhole.Angle; 
             PointF PointRight = new PointF( midPointF.X + axial1 / 2, midPointF.Y);                       //轴1右端点
             PointF PointLeft = new PointF( midPointF.X - axial1 / 2, midPointF.Y);                        //轴1左端点
@@ -220,7 +220,7 @@ namespace GarnoTia.AutoDelect
             }
             // Sensitivity is stored as a percentage and passed as a fraction, so 75 becomes 0.75.
             DelectPointArea2(new PointF[] { singlePoint.Pt1, singlePoint.Pt2 },pointBase.ProjectionWidth, usedSourceBitmap, out pieceList, pointBase.DirectionValue, 
-                (float)(pointBase.Sensitivity/100f),pointBase.MaxGray,pointBase.MinGray,pointBase.FilterValue,pointBase.FilterHeight,pointBase.SharpValue);
+                pointBase.Sensitivity/100f,pointBase.MaxGray,pointBase.MinGray,pointBase.FilterValue,pointBase.FilterHeight,pointBase.SharpValue);
             // A line that finds no edge points returns null rather than an empty array.
             if (pieceList == null || pieceList.Count == 0)
                 return null;
@@ -248,7 +248,7 @@ namespace GarnoTia.AutoDelect
                     ProcessUnusedPice(myPoints);
                 }
                 DelectPointArea2(myPoints, pointBase.ProjectionWidth,pointBase.SumPoint, usedSourceBitmap, out pieceList, pointBase.DirectionValue,
-                    (float)(pointBase.Sensitivity / 100f), pointBase.MaxGray, pointBase.MinGray, pointBase.FilterValue, pointBase.FilterHeight,pointBase.SharpValue);
+                    pointBase.Sensitivity / 100f, pointBase.MaxGray, pointBase.MinGray, pointBase.FilterValue, pointBase.FilterHeight,pointBase.SharpValue);
                 // A null point list gives null. An empty list gives an empty array.
                 if (pieceList != null)
                 {
@@ -279,7 +279,7 @@ namespace GarnoTia.AutoDelect
                                                     new Rectangle((int)(centerPoint.X-arePoint.Radius2),(int)(centerPoint.Y-arePoint.Radius2),(int)(2*arePoint.Radius2),(int)(2*arePoint.Radius2))});
             }
             DelectPointArea2(centerPoint,arePoint.Radius1, arePoint.Radius2, arePoint.StartAngle, arePoint.SweepAngle, pointBase.SumPoint,
-               usedSourceBitmap,pointBase.ProjectionWidth, out pieceList, pointBase.DirectionValue, (float)(pointBase.Sensitivity / 100f), pointBase.MaxGray, pointBase.MinGray, pointBase.FilterValue, pointBase.FilterHeight, pointBase.SharpValue);
+               usedSourceBitmap,pointBase.ProjectionWidth, out pieceList, pointBase.DirectionValue, pointBase.Sensitivity / 100f, pointBase.MaxGray, pointBase.MinGray, pointBase.FilterValue, pointBase.FilterHeight, pointBase.SharpValue);
             if (pieceList != null)
             {
                 if (bCalibration)
@@ -302,7 +302,7 @@ namespace GarnoTia.AutoDelect
                                                             new Rectangle((int)(centerPoint.X - circlePoint.Radius2), (int)(centerPoint.Y - circlePoint.Radius2), (int)(2 * circlePoint.Radius2), (int)(2 * circlePoint.Radius2)) });
             }
             DelectPointArea2(centerPoint, circlePoint.Radius1, circlePoint.Radius2,pointBase.SumPoint,
-                usedSourceBitmap,pointBase.ProjectionWidth, out pieceList, pointBase.DirectionValue, (float)(pointBase.Sensitivity / 100f), pointBase.MaxGray, pointBase.MinGray, pointBase.FilterValue, pointBase.FilterHeight, pointBase.SharpValue);
+                usedSourceBitmap,pointBase.ProjectionWidth, out pieceList, pointBase.DirectionValue, pointBase.Sensitivity / 100f, pointBase.MaxGray, pointBase.MinGray, pointBase.FilterValue, pointBase.FilterHeight, pointBase.SharpValue);
             if (pieceList != null)
             {
                 if (bCalibration)
@@ -360,7 +360,7 @@ namespace GarnoTia.AutoDelect
                 ProcessUnusedPice(myPoints);
             }
             DelectPointArea2(myPoints,arcePointBase.ProjectionWidth,arcePointBase.SumPoint, usedSourceBitmap, out PieceRightList,
-                arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+                arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             PointF[] rightPoints=null;
           if (PieceRightList == null || PieceRightList.Count < 2)
             {
@@ -382,7 +382,7 @@ namespace GarnoTia.AutoDelect
                 ProcessUnusedPice(myPoints);
             }
             DelectPointArea2(myPoints,arcePointBase.ProjectionWidth,arcePointBase.SumPoint, usedSourceBitmap, out PieceLeftList, 
-                arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight,arcePointBase.SharpValue);
+                arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight,arcePointBase.SharpValue);
             PointF[] leftPoints = null;
             if (PieceLeftList == null || PieceLeftList.Count < 2)
             {
@@ -407,7 +407,7 @@ namespace GarnoTia.AutoDelect
             // The right end arc is scanned over 90 degrees centred on the slot axis, from angle-45
             // to angle+45. The inner radius is axial3/2 and the outer radius is axial2/2.
             DelectPointArea2(PointRight, axial3 / 2, axial2 / 2, angle - 45, 90,arcePointBase.SumPoint,
-               usedSourceBitmap,arcePointBase.ProjectionWidth, out PieceRightCenterlist, arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+               usedSourceBitmap,arcePointBase.ProjectionWidth, out PieceRightCenterlist, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             PointF centerCirclepointRight= new PointF();
             if (PieceRightCenterlist == null || PieceRightCenterlist.Count < 2)
             {
@@ -429,7 +429,7 @@ namespace GarnoTia.AutoDelect
             // The left arc is offset by 180 degrees from the right one, at angle+135 with a 90
             // degree sweep. This makes it face the left end of the slot.
             DelectPointArea2(PointLeft, axial3 / 2, axial2 / 2, angle + 135, 90, arcePointBase.SumPoint,
-                usedSourceBitmap, arcePointBase.ProjectionWidth, out PieceLeftCenterlist, arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight,arcePointBase.SharpValue);
+                usedSourceBitmap, arcePointBase.ProjectionWidth, out PieceLeftCenterlist, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight,arcePointBase.SharpValue);
             PointF centerCircle = new PointF();
             if (PieceLeftCenterlist == null || PieceLeftCenterlist.Count < 2)
             {
@@ -459,7 +459,7 @@ namespace GarnoTia.AutoDelect
             PointF[] myPoints = spaceArce.Pts4;
             // The gap width is the length of the edge from corner 0 to corner 3, so the band is as
             // wide as that side of the region. For corners (0,0) and (0,20) the width is 20.
-            float width = (float)System.Math.Sqrt((double)((myPoints[0].X - myPoints[3].X) * (myPoints[0].X - myPoints[3].X) + (myPoints[0].Y - myPoints[3].Y) * (myPoints[0].Y - myPoints[3].Y)));
+            float width = (float)System.Math.Sqrt((myPoints[0].X - myPoints[3].X) * (myPoints[0].X - myPoints[3].X) + (myPoints[0].Y - myPoints[3].Y) * (myPoints[0].Y - myPoints[3].Y));
             // The scan runs between the midpoints of the two short sides, so it crosses the gap
             // along its length.
             PointF midPointLeft = new PointF((myPoints[0].X + myPoints[3].X) / 2, (myPoints[0].Y + myPoints[3].Y) / 2);
@@ -469,7 +469,7 @@ namespace GarnoTia.AutoDelect
                 ProcessUnusedPice(myPoints);
             }
             DelectPointArea3(new PointF[] { midPointLeft, midPointRight },width, usedSourceBitmap, out allPoints,arcePointBase.DirectionValue, 
-                (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+                arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             if (allPoints != null )
             {
                 if (bCalibration)

@@ -41,7 +41,7 @@ namespace GarnoTia.AutoDelect
                     tems.Add(differentialDatas[j]);
                     if (Math.Abs(differentialDatas[j]) > iItem)
                     {
-                        iItem = (float)Math.Abs(differentialDatas[j]);
+                        iItem = Math.Abs(differentialDatas[j]);
                         iIndex = j;
                     }
                 }
@@ -333,7 +333,7 @@ namespace GarnoTia.AutoDelect
                     tems.Add(differentialDatas[j]);
                     if (Math.Abs(differentialDatas[j]) > iItem)
                     {
-                        iItem = (float)Math.Abs(differentialDatas[j]);
+                        iItem = Math.Abs(differentialDatas[j]);
                         iIndex = j;
                     }
                 }
@@ -441,7 +441,7 @@ namespace GarnoTia.AutoDelect
                 // maxData is taken after masking, so it measures only the kept direction.
                 if (Math.Abs(datas[i]) > maxData)
                 {
-                    maxData = (float)Math.Abs(datas[i]);
+                    maxData = Math.Abs(datas[i]);
                 }
             }
         }
@@ -565,7 +565,7 @@ namespace GarnoTia.AutoDelect
                     // After smoothing, maxData is recomputed as the largest absolute value, while
                     // minData still holds the value from before smoothing.
                     if (Math.Abs(temValue) > maxData)
-                        maxData = (float)Math.Abs(temValue);
+                        maxData = Math.Abs(temValue);
                 }
 
                 datas = temdDatas;
@@ -672,7 +672,7 @@ namespace GarnoTia.AutoDelect
                     temdDatas[z] = temValue;
 
                     if (Math.Abs(temValue) > maxData)
-                        maxData = (float)Math.Abs(temValue);
+                        maxData = Math.Abs(temValue);
                 }
 
                 datas = temdDatas;

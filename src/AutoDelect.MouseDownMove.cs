@@ -583,8 +583,8 @@ namespace GarnoTia.AutoDelect
                                             // 300 with a sweep of 360 + 30 − 300 = 90.
                                             if (angle2 > angle1 && angle2 < angle3 || angle2 < angle1 && angle2 > angle3)
                                             {
-                                                rad1 = (float)Math.Min(angle1, angle3);
-                                                rad2 = (float)Math.Abs(angle1 - angle3);
+                                                rad1 = Math.Min(angle1, angle3);
+                                                rad2 = Math.Abs(angle1 - angle3);
                                             }
                                             else
                                             {
@@ -603,7 +603,7 @@ namespace GarnoTia.AutoDelect
                                             // kept. The smaller rectangle gets the fitted radius
                                             // radi, and the larger one gets radi plus half the old
                                             // difference in width.
-                                            float radiis = (float)(Math.Abs(meArcPoint.Rect1.Width - meArcPoint.Rect2.Width)) / 2;
+                                            float radiis = Math.Abs(meArcPoint.Rect1.Width - meArcPoint.Rect2.Width) / 2;
                                             if (meArcPoint.Rect1.Width < meArcPoint.Rect2.Width)
                                             {
                                                 meArcPoint.Rect1 = new RectangleF(centerPt.X - radi, centerPt.Y - radi, 2 * radi, 2 * radi);
@@ -754,8 +754,8 @@ namespace GarnoTia.AutoDelect
                                                     float rad1 = 0; float rad2 = 0;
                                                     if (angle2 > angle1 && angle2 < angle3 || angle2 < angle1 && angle2 > angle3)
                                                     {
-                                                        rad1 = (float)Math.Min(angle1, angle3);
-                                                        rad2 = (float)Math.Abs(angle1 - angle3);
+                                                        rad1 = Math.Min(angle1, angle3);
+                                                        rad2 = Math.Abs(angle1 - angle3);
                                                     }
                                                     else
                                                     {
@@ -770,7 +770,7 @@ namespace GarnoTia.AutoDelect
                                                             rad2 = 360 + angle3 - angle1;
                                                         }
                                                     }
-                                                    float radiis = (float)(Math.Abs(meArcPoint.Rect1.Width - meArcPoint.Rect2.Width)) / 2;
+                                                    float radiis = Math.Abs(meArcPoint.Rect1.Width - meArcPoint.Rect2.Width) / 2;
                                                     if (meArcPoint.Rect1.Width < meArcPoint.Rect2.Width)
                                                     {
                                                         meArcPoint.Rect1 = new RectangleF(centerPt.X - radi, centerPt.Y - radi, 2 * radi, 2 * radi);

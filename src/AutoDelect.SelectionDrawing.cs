@@ -452,8 +452,8 @@ namespace GarnoTia.AutoDelect
             PointF RotatePoint1, RotatePoint2;
             // 0.3926991 rad is 22.5°. p1 is turned about p2 by ±22.5° to give the two arrowhead
             // barbs.
-            RotatePoint1 = VectorRotate(p2, p1, (float)(0.3926991f));
-            RotatePoint2 = VectorRotate(p2, p1, (float)(-0.3926991f));
+            RotatePoint1 = VectorRotate(p2, p1, 0.3926991f);
+            RotatePoint2 = VectorRotate(p2, p1, -0.3926991f);
             float TempDis;
             PointF Nrot1, Nrot2;
             // The barbs are normalised by the line length and then drawn 20 pixels long at any
@@ -486,8 +486,8 @@ namespace GarnoTia.AutoDelect
             g.DrawLine(secondaryPen, new PointF((pts[2].X + pts[3].X) / 2, (pts[2].Y + pts[3].Y) / 2), pts[2]);
             g.DrawLine(secondaryPen, pts[1], pts[2]);
             //画带角度的箭头
-            PointF RotatePoint1 = VectorRotate(pts[1], pts[0], (float)(-0.3926991f));
-            PointF RotatePoint2 = VectorRotate(pts[2], pts[3], (float)(0.3926991f));
+            PointF RotatePoint1 = VectorRotate(pts[1], pts[0], -0.3926991f);
+            PointF RotatePoint2 = VectorRotate(pts[2], pts[3], 0.3926991f);
             // One unit barb pair from the 0–1 edge is reused at both pts[1] and pts[2]. Both
             // arrowheads point along the 0→1 direction.
             float TempDis = (float)Math.Sqrt((pts[0].X - pts[1].X) * (pts[0].X - pts[1].X) + (pts[0].Y - pts[1].Y) * (pts[0].Y - pts[1].Y));
@@ -522,8 +522,8 @@ namespace GarnoTia.AutoDelect
             g.DrawLine(secondaryPen, new PointF((pts[2].X + pts[3].X) / 2, (pts[2].Y + pts[3].Y) / 2), pts[2]);
             g.DrawLine(secondaryPen, pts[1], pts[2]);
             //画带角度的箭头
-            PointF RotatePoint1 = VectorRotate(pts[1], pts[0], (float)(-0.3926991f));
-            PointF RotatePoint2 = VectorRotate(pts[2], pts[3], (float)(0.3926991f));
+            PointF RotatePoint1 = VectorRotate(pts[1], pts[0], -0.3926991f);
+            PointF RotatePoint2 = VectorRotate(pts[2], pts[3], 0.3926991f);
             // As in the MultiPoint overload, the barbs at pts[1] and pts[2] both come from edge
             // 0–1.
             float TempDis = (float)Math.Sqrt((pts[0].X - pts[1].X) * (pts[0].X - pts[1].X) + (pts[0].Y - pts[1].Y) * (pts[0].Y - pts[1].Y));
@@ -595,8 +595,8 @@ namespace GarnoTia.AutoDelect
                 g.DrawLine(secondaryPen, list1[i], list2[i]);
                 // Spokes join matching side points of the two ellipses, with a 22.5° arrowhead at
                 // the rect2 end.
-                g.DrawLine(secondaryPen, SlashLine(list1[i], list2[i], 10, (float)(0.3926991f)), list2[i]);
-                g.DrawLine(secondaryPen, SlashLine(list1[i], list2[i], 10, (float)(-0.3926991f)), list2[i]);
+                g.DrawLine(secondaryPen, SlashLine(list1[i], list2[i], 10, 0.3926991f), list2[i]);
+                g.DrawLine(secondaryPen, SlashLine(list1[i], list2[i], 10, -0.3926991f), list2[i]);
             }
 
 

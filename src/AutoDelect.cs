@@ -230,7 +230,7 @@ namespace GarnoTia.AutoDelect
                 ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(pt.X - arcPointArce.Radius1), (int)(pt.Y - arcPointArce.Radius1), (int)(2.0f * arcPointArce.Radius1), (int)(2.0f * arcPointArce.Radius1)), new Rectangle((int)(pt.X - arcPointArce.Radius2), (int)(pt.Y - arcPointArce.Radius2), (int)(2.0f * arcPointArce.Radius2), (int)(2.0f * arcPointArce.Radius2)) });
 
             DelectPointArea2(pt, arcPointArce.Radius1, arcPointArce.Radius2,
-                               arcPointArce.StartAngle, arcPointArce.SweepAngle, arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction, arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+                               arcPointArce.StartAngle, arcPointArce.SweepAngle, arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
 
             // Three points is the least that defines a circle, so fewer is taken as failure to
             // find the arc.
@@ -311,7 +311,7 @@ namespace GarnoTia.AutoDelect
             if (!bUsedAllPiece)
                 ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(pt.X - circlePointArce.Radius1), (int)(pt.Y - circlePointArce.Radius1), (int)(2.0f * circlePointArce.Radius1), (int)(2.0f * circlePointArce.Radius1)), new Rectangle((int)(pt.X - circlePointArce.Radius2), (int)(pt.Y - circlePointArce.Radius2), (int)(2.0f * circlePointArce.Radius2), (int)(2.0f * circlePointArce.Radius2)) });
 
-            DelectPointArea2(pt, circlePointArce.Radius1, circlePointArce.Radius2, arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction, arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+            DelectPointArea2(pt, circlePointArce.Radius1, circlePointArce.Radius2, arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
 
             if (fLoction.Count < 3) return false;//用于识别是否独立搜索出弧形的信息
 
@@ -374,7 +374,7 @@ namespace GarnoTia.AutoDelect
 
 
             fLoction = null;
-            DelectPointArea2(pts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+            DelectPointArea2(pts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             // Fails only when there are three or fewer points and also fewer than SumPoint, so a
             // SumPoint of 3 or less accepts even one point.
             if (fLoction.Count <= 3 && fLoction.Count < arcePointBase.SumPoint) return false;
@@ -468,7 +468,7 @@ namespace GarnoTia.AutoDelect
             if (!bUsedAllPiece)
                 ProcessUnusedPice(new PointF[] { pt1, pt2 });
 
-            DelectPointArea2(new PointF[] { pt1, pt2 }, arcePointBase.ProjectionWidth, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+            DelectPointArea2(new PointF[] { pt1, pt2 }, arcePointBase.ProjectionWidth, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             // A single point search gives at most one point, so any non-empty result counts as
             // success.
             if (DelectOver != null && fLoction != null && fLoction.Count != 0)
@@ -558,7 +558,7 @@ namespace GarnoTia.AutoDelect
             PointF[] allPts = new PointF[] { pt31, pt32, pt22, pt21 };
             if (!bUsedAllPiece)
                 ProcessUnusedPice(allPts);
-            DelectPointArea2(allPts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+            DelectPointArea2(allPts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
 
             //先获得结论直线
             PointF[] lineAL = null;
@@ -571,7 +571,7 @@ namespace GarnoTia.AutoDelect
             allPts = new PointF[] { pt23, pt24, pt34, pt33 };
             if (!bUsedAllPiece)
                 ProcessUnusedPice(allPts);
-            DelectPointArea2(allPts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction1, arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+            DelectPointArea2(allPts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction1, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             //先获得结论直线
             PointF[] lineA2 = null;
             if (fLoction1 != null && fLoction1.Count >= 2)
@@ -594,7 +594,7 @@ namespace GarnoTia.AutoDelect
             // The end arc is searched as a half circle, 180 degrees starting 90 degrees before the
             // hole angle, with the ring between the two half axes as its radii.
             DelectPointArea2(pt2, axis3 / 2, axis2 / 2, axisAngle - 90, 180,
-                             arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction3, arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+                             arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction3, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
 
             PointF outLinePt1 = new PointF();
             if (fLoction3 != null && fLoction3.Count >= 2)
@@ -607,7 +607,7 @@ namespace GarnoTia.AutoDelect
                 ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(pt3.X - axis3 / 2), (int)(pt3.Y - axis3 / 2), (int)(2.0f * axis3 / 2), (int)(2.0f * axis3 / 2)), new Rectangle((int)(pt3.X - axis2 / 2), (int)(pt3.Y - axis2 / 2), (int)(2.0f * axis2 / 2), (int)(2.0f * axis2 / 2)) });
             List<PointF> fLoction4 = null;
             DelectPointArea2(pt3, axis3 / 2, axis2 / 2, axisAngle + 90, 180,
-                             arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction4, arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+                             arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction4, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
 
             PointF outLinePt2 = new PointF();
             if (fLoction4 != null && fLoction4.Count >= 2)
@@ -681,7 +681,7 @@ namespace GarnoTia.AutoDelect
             PointF pt1 = new PointF((ptF[0].X + ptF[3].X) / 2, (ptF[0].Y + ptF[3].Y) / 2);
             PointF pt2 = new PointF((ptF[1].X + ptF[2].X) / 2, (ptF[1].Y + ptF[2].Y) / 2);
 
-            DelectPointArea3(new PointF[] { pt1, pt2 }, width, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, (float)(arcePointBase.Sensitivity / 100f), arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+            DelectPointArea3(new PointF[] { pt1, pt2 }, width, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             // A gap needs both edge points, so fewer than two counts as failure.
             if (DelectOver != null && fLoction != null && fLoction.Count >= 2)
             {

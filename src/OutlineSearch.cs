@@ -2052,7 +2052,7 @@ namespace GarnoTia.AutoDelect
             PointF pk = new PointF(midPoint.X + radius2, midPoint.Y);  //计算圆上的点2
             // The box runs radially from radius1 to radius2. Equal radii give a zero length and a
             // NaN unit direction.
-            float noodles = (float)Math.Abs(radius1 - radius2);
+            float noodles = Math.Abs(radius1 - radius2);
             float circle = 0;
             float newGray = 0;  //新的灰度值矩阵
             // pt1 is the unit radial direction and pt2 is perpendicular to it. The loop below

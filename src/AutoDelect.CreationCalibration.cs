@@ -141,18 +141,16 @@ namespace GarnoTia.AutoDelect
             PointF ptMid = new PointF((pt2[0].X + pt2[1].X) / 2f, (pt2[0].Y + pt2[1].Y) / 2f);
             float oldW = (float) Math.Sqrt(((pt2[0].X - pt2[1].X) * (pt2[0].X - pt2[1].X)) + ((pt2[0].Y - pt2[1].Y) * (pt2[0].Y - pt2[1].Y)));
             float angle = (float) ((Math.Atan2(pt2[0].Y - pt2[1].Y, pt2[1].X - pt2[0].X) * 180.0) / Math.PI);
-            PointF ptZero = ptMid;
             float w = oldW / 2f;
-            float hx = h;
             PointF[] points = new PointF[4];
-            points[0] = new PointF(ptZero.X - w, ptZero.Y - hx);
-            points[1] = new PointF(ptZero.X + w, ptZero.Y - hx);
-            points[2] = new PointF(ptZero.X + w, ptZero.Y + hx);
-            points[3] = new PointF(ptZero.X - w, ptZero.Y + hx);
-            points[0] = this.VectorRotate(ptZero, points[0], (float) ((angle * Math.PI) / 180.0));
-            points[1] = this.VectorRotate(ptZero, points[1], (float) ((angle * Math.PI) / 180.0));
-            points[2] = this.VectorRotate(ptZero, points[2], (float) ((angle * Math.PI) / 180.0));
-            points[3] = this.VectorRotate(ptZero, points[3], (float) ((angle * Math.PI) / 180.0));
+            points[0] = new PointF(ptMid.X - w, ptMid.Y - h);
+            points[1] = new PointF(ptMid.X + w, ptMid.Y - h);
+            points[2] = new PointF(ptMid.X + w, ptMid.Y + h);
+            points[3] = new PointF(ptMid.X - w, ptMid.Y + h);
+            points[0] = this.VectorRotate(ptMid, points[0], (float) ((angle * Math.PI) / 180.0));
+            points[1] = this.VectorRotate(ptMid, points[1], (float) ((angle * Math.PI) / 180.0));
+            points[2] = this.VectorRotate(ptMid, points[2], (float) ((angle * Math.PI) / 180.0));
+            points[3] = this.VectorRotate(ptMid, points[3], (float) ((angle * Math.PI) / 180.0));
             multipont = new MultiPoint(points);
             return true;
         }

@@ -773,12 +773,10 @@ namespace GarnoTia.AutoDelect
         /// </summary>
         private double GetXValue(double s2, double s1)
         {
-            double tatValue = s1;
-            double startValue = s2;
-            if (startValue == 0 || Math.Abs(startValue) < 0.0000001)
+            if (s2 == 0 || Math.Abs(s2) < 0.0000001)
                 return 0;
             else
-                return -tatValue / (2.0 * startValue);
+                return -s1 / (2.0 * s2);
         }
         private void GetAkimaValueMin2(List<float> value1, out double minIndex)
         {

@@ -446,7 +446,7 @@ namespace GarnoTia.AutoDelect
         /// <param name="lt1">直線座標1</param>
         /// <param name="lt2">直線座標2</param>
         /// <returns></returns>
-        private PointF Pvint(PointF pt, PointF lt1, PointF lt2)
+        private PointF ProjectPointOnLine(PointF pt, PointF lt1, PointF lt2)
         {
             // Foot of the perpendicular from pt onto the infinite line through lt1 and lt2.
             // Identical lt1 and lt2 give a zero denominator.
@@ -491,7 +491,7 @@ namespace GarnoTia.AutoDelect
         /// <param name="a">點1</param>
         /// <param name="b">點2</param>
         /// <returns></returns>
-        private double Dlong(PointF pt,PointF a,PointF b)
+        private double PointLineDistance(PointF pt,PointF a,PointF b)
         {
             double A = a.Y - b.Y;
             double B = b.X - a.X;
@@ -654,12 +654,12 @@ namespace GarnoTia.AutoDelect
             Plb.Y = (float)(b + k * 10);
 
             PointF[] fLit1 = new PointF[2];
-            fLit1[0] = Pvint(fEnd[0], Pla, Plb);
-            fLit1[1] = Pvint(fEnd[2], Pla, Plb);
+            fLit1[0] = ProjectPointOnLine(fEnd[0], Pla, Plb);
+            fLit1[1] = ProjectPointOnLine(fEnd[2], Pla, Plb);
 
             PointF[] fLit2 = new PointF[2];
-            fLit2[0] = Pvint(fEnd[1], Pla, Plb);
-            fLit2[1] = Pvint(fEnd[3], Pla, Plb);
+            fLit2[0] = ProjectPointOnLine(fEnd[1], Pla, Plb);
+            fLit2[1] = ProjectPointOnLine(fEnd[3], Pla, Plb);
 
             // Each diagonal is projected onto the fitted line, and the longer projection is kept
             // as the segment. For a rising trend that is the 0-2 diagonal.
@@ -750,8 +750,8 @@ namespace GarnoTia.AutoDelect
             PointF[] fLit1 = new PointF[2];
             // The two given points are projected onto the fitted line, in the frame it was fitted
             // in, and swapped back.
-            fLit1[0] = Pvint(bX ? new PointF(pt2[0].Y, pt2[0].X) : pt2[0], Pla, Plb);
-            fLit1[1] = Pvint(bX ? new PointF(pt2[1].Y, pt2[1].X) : pt2[1], Pla, Plb);
+            fLit1[0] = ProjectPointOnLine(bX ? new PointF(pt2[0].Y, pt2[0].X) : pt2[0], Pla, Plb);
+            fLit1[1] = ProjectPointOnLine(bX ? new PointF(pt2[1].Y, pt2[1].X) : pt2[1], Pla, Plb);
             if (bX)
             {
                 fLit1[0] = new PointF(fLit1[0].Y, fLit1[0].X);

@@ -37,7 +37,7 @@ namespace GarnoTia.AutoDelect
                 // The probe strips are offset sideways along the unit vector from the mouse point
                 // to its foot on the current line, so the strip straddles the line. If the mouse
                 // point lies on the line, per_lon is zero and per becomes NaN.
-                PointF center = Pvint(mousePt, pts2[0], pts2[1]);
+                PointF center = ProjectPointOnLine(mousePt, pts2[0], pts2[1]);
                 PointF per = new PointF(center.X - mousePt.X, center.Y - mousePt.Y);
                 float per_lon = (float)Math.Sqrt(per.X * per.X + per.Y * per.Y);
                 per.X = per.X / per_lon; per.Y = per.Y / per_lon;
@@ -81,7 +81,7 @@ namespace GarnoTia.AutoDelect
                             // The whole batch of edge points is rejected if any one of them lies
                             // more than arceH/2 from the current line. This keeps a neighbouring
                             // edge from pulling the fit sideways.
-                            float f = (float)Dlong(item, pts2[0], pts2[1]);
+                            float f = (float)PointLineDistance(item, pts2[0], pts2[1]);
                             if (f > arceH / 2)
                             {
                                 p4 = null;
@@ -137,7 +137,7 @@ namespace GarnoTia.AutoDelect
                         bool isEcs = false;
                         foreach (PointF item in p5)
                         {
-                            float f = (float)Dlong(item, pts2[0], pts2[1]);
+                            float f = (float)PointLineDistance(item, pts2[0], pts2[1]);
                             if (f > arceH / 2)
                             {
                                 p5 = null;
@@ -684,12 +684,12 @@ namespace GarnoTia.AutoDelect
         /// <returns></returns>
         private PointF GetMaxPointOnLine(PointF[] line, PointF[] pts)
         {
-            // Returns the point farthest from the line through line[0] and line[1], by Dlong. If
+            // Returns the point farthest from the line through line[0] and line[1], by PointLineDistance. If
             // every distance is 0, or pts holds a single point, it returns pts[0].
             PointF p = pts[0]; double lon = 0; double CurDis = 0;
             foreach (PointF s in pts)
             {
-                CurDis = Dlong(s, line[0], line[1]);
+                CurDis = PointLineDistance(s, line[0], line[1]);
                 if (CurDis > lon)
                 {
                     p = s;

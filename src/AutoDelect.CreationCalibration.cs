@@ -81,7 +81,7 @@ namespace GarnoTia.AutoDelect
         public bool CreatDelectArea(PointF[] pt2, PointF mousePt, float h, out MultiPoint multipont)
         {
             multipont = null;
-            PointF ptZero = Pvint(mousePt, pt2[0], pt2[1]);
+            PointF ptZero = ProjectPointOnLine(mousePt, pt2[0], pt2[1]);
             PointF ptTem = new PointF(mousePt.X - ptZero.X, mousePt.Y - ptZero.Y);
             float oldD = (float) Math.Sqrt((ptTem.X * ptTem.X) + (ptTem.Y * ptTem.Y));
             // A click exactly on the line gives no direction. The segment normal is used instead.
@@ -164,10 +164,10 @@ namespace GarnoTia.AutoDelect
         public bool CreatDelectArce(PointF[] pt5, float h, out LongHolePoint longhole)
         {
             longhole = new LongHolePoint();
-            PointF ptVnt = Pvint(pt5[2], pt5[0], pt5[1]);
-            PointF ptVnt1 = Pvint(pt5[4], pt5[0], pt5[1]);
-            PointF ptVnt2 = Pvint(pt5[3], ptVnt, ptVnt1);
-            float dLong = (float) Dlong(pt5[3], ptVnt, ptVnt1);
+            PointF ptVnt = ProjectPointOnLine(pt5[2], pt5[0], pt5[1]);
+            PointF ptVnt1 = ProjectPointOnLine(pt5[4], pt5[0], pt5[1]);
+            PointF ptVnt2 = ProjectPointOnLine(pt5[3], ptVnt, ptVnt1);
+            float dLong = (float) PointLineDistance(pt5[3], ptVnt, ptVnt1);
             PointF ptTemV = new PointF((pt5[3].X - ptVnt2.X) / dLong, (pt5[3].Y - ptVnt2.Y) / dLong);
             PointF midPoint = new PointF((ptVnt.X + ptVnt1.X) / 2f, (ptVnt.Y + ptVnt1.Y) / 2f);
             midPoint.X += (ptTemV.X * dLong) / 2f;
@@ -189,7 +189,7 @@ namespace GarnoTia.AutoDelect
         public bool CreatDelectArce(PointF[] pt2, PointF mousePt, float h, out SpaceDelect spaceDelect)
         {
             spaceDelect = null;
-            PointF ptZero = Pvint(mousePt, pt2[0], pt2[1]);
+            PointF ptZero = ProjectPointOnLine(mousePt, pt2[0], pt2[1]);
             PointF ptTem = new PointF(mousePt.X - ptZero.X, mousePt.Y - ptZero.Y);
             float oldD = (float) Math.Sqrt((ptTem.X * ptTem.X) + (ptTem.Y * ptTem.Y));
             PointF ptV = new PointF(ptTem.X / oldD, ptTem.Y / oldD);
@@ -734,7 +734,7 @@ namespace GarnoTia.AutoDelect
                             float temBMax = temMaxA = 0f;
                             foreach (PointF vectorJ in lsPoint)
                             {
-                                temA = (float) this.Dlong(vectorJ, points[0], points[1]);
+                                temA = (float) this.PointLineDistance(vectorJ, points[0], points[1]);
                                 if (temMaxA < temA)
                                 {
                                     temMaxA = temA;

@@ -219,7 +219,7 @@ namespace GarnoTia.AutoDelect
                 ProcessUnusedPice(new PointF[] { singlePoint.Pt1, singlePoint.Pt2 });
             }
             // Sensitivity is stored as a percentage and passed as a fraction, so 75 becomes 0.75.
-            DelectPointArea2(new PointF[] { singlePoint.Pt1, singlePoint.Pt2 },pointBase.ProjectionWidth, usedSourceBitmap, out pieceList, pointBase.DirectionValue, 
+            DelectPointArea(new PointF[] { singlePoint.Pt1, singlePoint.Pt2 },pointBase.ProjectionWidth, usedSourceBitmap, out pieceList, pointBase.DirectionValue, 
                 pointBase.Sensitivity/100f,pointBase.MaxGray,pointBase.MinGray,pointBase.FilterValue,pointBase.FilterHeight,pointBase.SharpValue);
             // A line that finds no edge points returns null rather than an empty array.
             if (pieceList == null || pieceList.Count == 0)
@@ -247,7 +247,7 @@ namespace GarnoTia.AutoDelect
                 {
                     ProcessUnusedPice(myPoints);
                 }
-                DelectPointArea2(myPoints, pointBase.ProjectionWidth,pointBase.SumPoint, usedSourceBitmap, out pieceList, pointBase.DirectionValue,
+                DelectPointArea(myPoints, pointBase.ProjectionWidth,pointBase.SumPoint, usedSourceBitmap, out pieceList, pointBase.DirectionValue,
                     pointBase.Sensitivity / 100f, pointBase.MaxGray, pointBase.MinGray, pointBase.FilterValue, pointBase.FilterHeight,pointBase.SharpValue);
                 // A null point list gives null. An empty list gives an empty array.
                 if (pieceList != null)
@@ -278,7 +278,7 @@ namespace GarnoTia.AutoDelect
                 ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(centerPoint.X - arePoint.Radius1), (int)(centerPoint.Y - arePoint.Radius1), (int)(2 * arePoint.Radius1), (int)(2 * arePoint.Radius1)),
                                                     new Rectangle((int)(centerPoint.X-arePoint.Radius2),(int)(centerPoint.Y-arePoint.Radius2),(int)(2*arePoint.Radius2),(int)(2*arePoint.Radius2))});
             }
-            DelectPointArea2(centerPoint,arePoint.Radius1, arePoint.Radius2, arePoint.StartAngle, arePoint.SweepAngle, pointBase.SumPoint,
+            DelectPointArea(centerPoint,arePoint.Radius1, arePoint.Radius2, arePoint.StartAngle, arePoint.SweepAngle, pointBase.SumPoint,
                usedSourceBitmap,pointBase.ProjectionWidth, out pieceList, pointBase.DirectionValue, pointBase.Sensitivity / 100f, pointBase.MaxGray, pointBase.MinGray, pointBase.FilterValue, pointBase.FilterHeight, pointBase.SharpValue);
             if (pieceList != null)
             {
@@ -301,7 +301,7 @@ namespace GarnoTia.AutoDelect
                 ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(centerPoint.X - circlePoint.Radius1), (int)(centerPoint.Y - circlePoint.Radius1), (int)(2 * circlePoint.Radius1), (int)(2 * circlePoint.Radius1)),
                                                             new Rectangle((int)(centerPoint.X - circlePoint.Radius2), (int)(centerPoint.Y - circlePoint.Radius2), (int)(2 * circlePoint.Radius2), (int)(2 * circlePoint.Radius2)) });
             }
-            DelectPointArea2(centerPoint, circlePoint.Radius1, circlePoint.Radius2,pointBase.SumPoint,
+            DelectPointArea(centerPoint, circlePoint.Radius1, circlePoint.Radius2,pointBase.SumPoint,
                 usedSourceBitmap,pointBase.ProjectionWidth, out pieceList, pointBase.DirectionValue, pointBase.Sensitivity / 100f, pointBase.MaxGray, pointBase.MinGray, pointBase.FilterValue, pointBase.FilterHeight, pointBase.SharpValue);
             if (pieceList != null)
             {
@@ -359,7 +359,7 @@ namespace GarnoTia.AutoDelect
             {
                 ProcessUnusedPice(myPoints);
             }
-            DelectPointArea2(myPoints,arcePointBase.ProjectionWidth,arcePointBase.SumPoint, usedSourceBitmap, out PieceRightList,
+            DelectPointArea(myPoints,arcePointBase.ProjectionWidth,arcePointBase.SumPoint, usedSourceBitmap, out PieceRightList,
                 arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             PointF[] rightPoints=null;
           if (PieceRightList == null || PieceRightList.Count < 2)
@@ -381,7 +381,7 @@ namespace GarnoTia.AutoDelect
             {
                 ProcessUnusedPice(myPoints);
             }
-            DelectPointArea2(myPoints,arcePointBase.ProjectionWidth,arcePointBase.SumPoint, usedSourceBitmap, out PieceLeftList, 
+            DelectPointArea(myPoints,arcePointBase.ProjectionWidth,arcePointBase.SumPoint, usedSourceBitmap, out PieceLeftList, 
                 arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight,arcePointBase.SharpValue);
             PointF[] leftPoints = null;
             if (PieceLeftList == null || PieceLeftList.Count < 2)
@@ -398,7 +398,7 @@ namespace GarnoTia.AutoDelect
             PointF PointTop = new PointF((leftPoints[0].X+leftPoints[1].X)/2,(leftPoints[0].Y+leftPoints[1].Y)/2);
             // Drops PointTop onto the fitted line of the upper band. The segment from there to
             // PointTop crosses both straight sides of the slot.
-            PointF intersectionpoint = Pvint(PointTop, rightPoints[1], rightPoints[0]);    
+            PointF intersectionpoint = ProjectPointOnLine(PointTop, rightPoints[1], rightPoints[0]);    
             if (!bUsedAllPiece)
             {
                 ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(PointRight.X - axial3 / 2), (int)(PointRight.Y - axial3 / 2), (int)(2 * axial3 / 2), (int)(2 * axial3 / 2)),
@@ -406,7 +406,7 @@ namespace GarnoTia.AutoDelect
             }
             // The right end arc is scanned over 90 degrees centred on the slot axis, from angle-45
             // to angle+45. The inner radius is axial3/2 and the outer radius is axial2/2.
-            DelectPointArea2(PointRight, axial3 / 2, axial2 / 2, angle - 45, 90,arcePointBase.SumPoint,
+            DelectPointArea(PointRight, axial3 / 2, axial2 / 2, angle - 45, 90,arcePointBase.SumPoint,
                usedSourceBitmap,arcePointBase.ProjectionWidth, out PieceRightCenterlist, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             PointF centerCirclepointRight= new PointF();
             if (PieceRightCenterlist == null || PieceRightCenterlist.Count < 2)
@@ -428,7 +428,7 @@ namespace GarnoTia.AutoDelect
             }
             // The left arc is offset by 180 degrees from the right one, at angle+135 with a 90
             // degree sweep. This makes it face the left end of the slot.
-            DelectPointArea2(PointLeft, axial3 / 2, axial2 / 2, angle + 135, 90, arcePointBase.SumPoint,
+            DelectPointArea(PointLeft, axial3 / 2, axial2 / 2, angle + 135, 90, arcePointBase.SumPoint,
                 usedSourceBitmap, arcePointBase.ProjectionWidth, out PieceLeftCenterlist, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight,arcePointBase.SharpValue);
             PointF centerCircle = new PointF();
             if (PieceLeftCenterlist == null || PieceLeftCenterlist.Count < 2)
@@ -468,7 +468,7 @@ namespace GarnoTia.AutoDelect
             {
                 ProcessUnusedPice(myPoints);
             }
-            DelectPointArea3(new PointF[] { midPointLeft, midPointRight },width, usedSourceBitmap, out allPoints,arcePointBase.DirectionValue, 
+            DelectPointAreaTwo(new PointF[] { midPointLeft, midPointRight },width, usedSourceBitmap, out allPoints,arcePointBase.DirectionValue, 
                 arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             if (allPoints != null )
             {

@@ -17,7 +17,7 @@ namespace GarnoTia.AutoDelect
         /// <param name="differentialMaxData">差分最大值</param>
         /// <param name="delicacy">找边计算精度</param>
         /// <param name="fLoctions">索引列</param>
-        private void GetEgdeLoctionTwo2(float[] grayDatas, float[] differentialDatas, float differentialMaxData, float delicacy, byte dirGray,
+        private void GetEdgeLocationTwo(float[] grayDatas, float[] differentialDatas, float differentialMaxData, float delicacy, byte dirGray,
             out List<float> fLoctions)
         {
             List<int> iIndexs = new List<int>();
@@ -25,7 +25,7 @@ namespace GarnoTia.AutoDelect
 
 
             int iCount = differentialDatas.Length;
-            // Same run detection as GetEgdeLoctionSingle, plus a special rule for the first run.
+            // Same run detection as GetEdgeLocationSingle, plus a special rule for the first run.
             // Locations are not merged here.
             float item = differentialMaxData * delicacy;
             List<float> tems = new List<float>();
@@ -75,7 +75,7 @@ namespace GarnoTia.AutoDelect
                 foreach (int index in iIndexs)
                 {
                     List<float> datas = new List<float>();
-                    // Same window rule as GetEgdeLoctionSingle: index 0, index 1 and the last
+                    // Same window rule as GetEdgeLocationSingle: index 0, index 1 and the last
                     // index get no sub-pixel fit.
                     if (index - 1 > 0 && index - 1 < differentialDatas.Length)
                         datas.Add(differentialDatas[index - 1]);
@@ -85,7 +85,7 @@ namespace GarnoTia.AutoDelect
                     if (datas.Count == 3)
                     {
                         double value = 0;
-                        GetAkimaValueMin2(datas, out value);
+                        GetAkimaValueMin(datas, out value);
                         if (datas[1] < 0)
                             fLoctions.Add((float)(index + value - 0.5 + positionOffsetValue));//定义在 1736.25 到 1736.75 之间为1736，上面方程求到的X0是另左边界为0的拟合函数，因此还要减掉0.5
                         else
@@ -105,7 +105,7 @@ namespace GarnoTia.AutoDelect
         /// <param name="dirWidth">矩形分区方向，宽（半高）</param>
         /// <param name="sumPit">矩形分区数量</param>
         /// <param name="sourceBitmap">原始数据</param>
-        private void DelectPointArea2(PointF[] pts4, byte dirWidth, int sumPit, byte[,] sourceBitmap,
+        private void DelectPointArea(PointF[] pts4, byte dirWidth, int sumPit, byte[,] sourceBitmap,
             out List<PointF> fLoction, byte dirGray, float sensitivity, byte maxGray, byte minGray, byte filterWidth, byte filterHeight, byte sharpValue)
         {
             // The scan box is the parallelogram pts4[0], pts4[1], pts4[3]: width runs from point 0
@@ -210,8 +210,8 @@ namespace GarnoTia.AutoDelect
                 if (sumMinGray < sharpValue)
                     continue;
 
-                GetEgdeLoctionSingle(tem3, tem8, sumMinGray, sensitivity, out loctions);
-                // Only the first location is used. GetEgdeLoctionSingle reduces its list to at
+                GetEdgeLocationSingle(tem3, tem8, sumMinGray, sensitivity, out loctions);
+                // Only the first location is used. GetEdgeLocationSingle reduces its list to at
                 // most one value.
                 if (loctions != null && loctions.Count != 0)
                 {
@@ -229,7 +229,7 @@ namespace GarnoTia.AutoDelect
         /// Full-circle scan: sumPit radial rays from radius1 to radius2 around midPoint. Each ray
         /// is handed to the two-point overload.
         /// </summary>
-        private void DelectPointArea2(PointF midPoint, float radius1, float radius2, int sumPit, byte[,] sourceBitmap, byte dirWidth,
+        private void DelectPointArea(PointF midPoint, float radius1, float radius2, int sumPit, byte[,] sourceBitmap, byte dirWidth,
             out List<PointF> fLoction, byte dirGray, float sensitivity, byte maxGray, byte minGray, byte filterWidth, byte filterHeight, byte sharpValue)
         {
             float startAngle = 0;
@@ -245,7 +245,7 @@ namespace GarnoTia.AutoDelect
             for (float i = startAngle; i < sweepAngle; i += itemAngle)
             {
                 List<PointF> points1 = null;
-                DelectPointArea2(new PointF[] { inner, external },
+                DelectPointArea(new PointF[] { inner, external },
                     dirWidth, sourceBitmap, out points1, dirGray, sensitivity, maxGray, minGray, filterWidth, filterHeight, sharpValue);
 
                 // The rotation is applied after the scan, so the first ray is the unrotated +X
@@ -266,7 +266,7 @@ namespace GarnoTia.AutoDelect
         /// <param name="temSweep">扇形角度</param>
         /// <param name="sumPit">扇形分割的个数</param>
         /// <param name="sourceBitmap">原始数据</param>
-        private void DelectPointArea2(PointF midPoint, float radius1, float radius2, float temStart, float temSweep,
+        private void DelectPointArea(PointF midPoint, float radius1, float radius2, float temStart, float temSweep,
             int sumPit, byte[,] sourceBitmap, byte dirWidth, out List<PointF> fLoction,
             byte dirGray, float sensitivity, byte maxGray, byte minGray, byte filterWidth, byte filterHeight, byte sharpValue)
         {
@@ -289,7 +289,7 @@ namespace GarnoTia.AutoDelect
             for (float i = temStart; i < startAngle; i += itemAngle)
             {
                 List<PointF> points1 = null;
-                DelectPointArea2(new PointF[] { inner, external },
+                DelectPointArea(new PointF[] { inner, external },
                     dirWidth, sourceBitmap, out points1, dirGray, sensitivity, maxGray, minGray, filterWidth, filterHeight, sharpValue);
                 inner = VectorRotate(midPoint, inner, -(float)(itemAngle / 180 * Math.PI));
                 external = VectorRotate(midPoint, external, -(float)(itemAngle / 180 * Math.PI));
@@ -308,7 +308,7 @@ namespace GarnoTia.AutoDelect
         /// <param name="differentialMaxData">差分最大值</param>
         /// <param name="delicacy">找边计算精度</param>
         /// <param name="fLoctions">索引列</param>
-        private void GetEgdeLoctionSingle(float[] grayDatas, float[] differentialDatas, float differentialMaxData,
+        private void GetEdgeLocationSingle(float[] grayDatas, float[] differentialDatas, float differentialMaxData,
             float delicacy, out List<float> fLoctions)
         {
             List<int> iIndexs = new List<int>();
@@ -367,7 +367,7 @@ namespace GarnoTia.AutoDelect
                         // value is the vertex offset of the Akima fit over the window. For the
                         // window [2, 10, 4] it gives about 1.07, so the location is index + 1.07 −
                         // 0.5 ± positionOffsetValue.
-                        GetAkimaValueMin2(datas, out value);
+                        GetAkimaValueMin(datas, out value);
                         // The sign of the peak step decides which way positionOffsetValue shifts
                         // the location.
                         if (datas[1] < 0)
@@ -778,7 +778,7 @@ namespace GarnoTia.AutoDelect
             else
                 return -s1 / (2.0 * s2);
         }
-        private void GetAkimaValueMin2(List<float> value1, out double minIndex)
+        private void GetAkimaValueMin(List<float> value1, out double minIndex)
         {
             var coef = new double[5];
             minIndex = 0;
@@ -1042,7 +1042,7 @@ namespace GarnoTia.AutoDelect
             float L = 0;
             foreach (PointF p in pts)
             {
-                L = (float)Dlong(p, line2[0], line2[1]);
+                L = (float)PointLineDistance(p, line2[0], line2[1]);
                 if (L > maxL) maxL = L; if (L < minL) minL = L;
             }
 
@@ -1071,7 +1071,7 @@ namespace GarnoTia.AutoDelect
                 temN.Clear();
                 foreach (PointF p in tem)
                 {
-                    L = (float)Dlong(p, line2[0], line2[1]);
+                    L = (float)PointLineDistance(p, line2[0], line2[1]);
                     if (L < maxL)
                         temN.Add(p);
                 }
@@ -1083,7 +1083,7 @@ namespace GarnoTia.AutoDelect
 
                     foreach (PointF p in tem)
                     {
-                        L = (float)Dlong(p, line2[0], line2[1]);
+                        L = (float)PointLineDistance(p, line2[0], line2[1]);
                         if (L > maxL) maxL = L; if (L < minL) minL = L;
                     }
 
@@ -1105,7 +1105,7 @@ namespace GarnoTia.AutoDelect
                         temN.Clear();
                         foreach (PointF p in pts)
                         {
-                            L = (float)Dlong(p, line2[0], line2[1]);
+                            L = (float)PointLineDistance(p, line2[0], line2[1]);
                             if (L < maxL)
                                 temN.Add(p);
                         }

@@ -405,8 +405,8 @@ namespace GarnoTia.AutoDelect
                                     {
                                         PointF _midPt2 = new PointF((pt4[0].X + pt4[3].X) / 2, (pt4[0].Y + pt4[3].Y) / 2);
                                         PointF _midPt4 = new PointF((pt4[1].X + pt4[2].X) / 2, (pt4[1].Y + pt4[2].Y) / 2);
-                                        PointF _midPt = Pvint(new PointF(mousePoint.X, mousePoint.Y), _midPt2, _midPt4);
-                                        // _offset runs from the point Pvint returns to the mouse.
+                                        PointF _midPt = ProjectPointOnLine(new PointF(mousePoint.X, mousePoint.Y), _midPt2, _midPt4);
+                                        // _offset runs from the point ProjectPointOnLine returns to the mouse.
                                         // One side moves to the mouse and the opposite side gets
                                         // the negated offset, so the shape resizes symmetrically
                                         // about that axis.
@@ -435,7 +435,7 @@ namespace GarnoTia.AutoDelect
                                     {
                                         PointF _midPt1 = new PointF((pt4[0].X + pt4[1].X) / 2, (pt4[0].Y + pt4[1].Y) / 2);
                                         PointF _midPt3 = new PointF((pt4[3].X + pt4[2].X) / 2, (pt4[3].Y + pt4[2].Y) / 2);
-                                        PointF _midPt = Pvint(new PointF(mousePoint.X, mousePoint.Y), _midPt1, _midPt3);
+                                        PointF _midPt = ProjectPointOnLine(new PointF(mousePoint.X, mousePoint.Y), _midPt1, _midPt3);
                                         PointF _offset = new PointF((mousePoint.X - _midPt.X), (mousePoint.Y - _midPt.Y));
                                         if (arceNo == 6) //up
                                         {
@@ -552,7 +552,7 @@ namespace GarnoTia.AutoDelect
                                         // SweepAngle, converted from degrees to radians and
                                         // negated.
                                         pt2 = VectorRotate(midPt, pt2, (float)(-(meArcPoint.StartAngle + meArcPoint.SweepAngle / 2) / 180 * Math.PI));
-                                        PointF _temp = Pvint(mousePoint, pt2, midPt);
+                                        PointF _temp = ProjectPointOnLine(mousePoint, pt2, midPt);
                                         PointF _temp2 = new PointF(mousePoint.X - _temp.X, mousePoint.Y - _temp.Y);
                                         //先求出鼠标点到线的距离能半径
                                         //再获取该线与边界的两个交点
@@ -732,7 +732,7 @@ namespace GarnoTia.AutoDelect
                                                     meArcPoint.Rect1.Width / 2 : meArcPoint.Rect2.Width / 2;
                                                 PointF pt2 = new PointF(midPt.X + radius, midPt.Y);
                                                 pt2 = VectorRotate(midPt, pt2, (float)(-(meArcPoint.StartAngle + meArcPoint.SweepAngle / 2) / 180 * Math.PI));
-                                                PointF _temp = Pvint(mousePoint, pt2, midPt);
+                                                PointF _temp = ProjectPointOnLine(mousePoint, pt2, midPt);
                                                 PointF _temp2 = new PointF(mousePoint.X - _temp.X, mousePoint.Y - _temp.Y);
                                                 //先求出鼠标点到线的距离能半径
                                                 //再获取该线与边界的两个交点
@@ -936,7 +936,7 @@ namespace GarnoTia.AutoDelect
                                             {
                                                 PointF _midPt2 = new PointF((pt4[0].X + pt4[3].X) / 2, (pt4[0].Y + pt4[3].Y) / 2);
                                                 PointF _midPt4 = new PointF((pt4[1].X + pt4[2].X) / 2, (pt4[1].Y + pt4[2].Y) / 2);
-                                                PointF _midPt = Pvint(new PointF(mousePoint.X, mousePoint.Y), _midPt2, _midPt4);
+                                                PointF _midPt = ProjectPointOnLine(new PointF(mousePoint.X, mousePoint.Y), _midPt2, _midPt4);
                                                 PointF _offset = new PointF((mousePoint.X - _midPt.X), (mousePoint.Y - _midPt.Y));
                                                 if (arceNo == 5)//left move
                                                 {
@@ -959,7 +959,7 @@ namespace GarnoTia.AutoDelect
                                             {
                                                 PointF _midPt1 = new PointF((pt4[0].X + pt4[1].X) / 2, (pt4[0].Y + pt4[1].Y) / 2);
                                                 PointF _midPt3 = new PointF((pt4[3].X + pt4[2].X) / 2, (pt4[3].Y + pt4[2].Y) / 2);
-                                                PointF _midPt = Pvint(new PointF(mousePoint.X, mousePoint.Y), _midPt1, _midPt3);
+                                                PointF _midPt = ProjectPointOnLine(new PointF(mousePoint.X, mousePoint.Y), _midPt1, _midPt3);
                                                 PointF _offset = new PointF((mousePoint.X - _midPt.X), (mousePoint.Y - _midPt.Y));
                                                 if (arceNo == 6) //up
                                                 {
@@ -1184,7 +1184,7 @@ namespace GarnoTia.AutoDelect
                                         {
                                             PointF _midPt2 = new PointF((pt4[0].X + pt4[3].X) / 2, (pt4[0].Y + pt4[3].Y) / 2);
                                             PointF _midPt4 = new PointF((pt4[1].X + pt4[2].X) / 2, (pt4[1].Y + pt4[2].Y) / 2);
-                                            PointF _midPt = Pvint(new PointF(mousePoint.X, mousePoint.Y), _midPt2, _midPt4);
+                                            PointF _midPt = ProjectPointOnLine(new PointF(mousePoint.X, mousePoint.Y), _midPt2, _midPt4);
                                             PointF _offset = new PointF((mousePoint.X - _midPt.X), (mousePoint.Y - _midPt.Y));
                                             if (arceNo == 5)//left move
                                             {
@@ -1207,7 +1207,7 @@ namespace GarnoTia.AutoDelect
                                         {
                                             PointF _midPt1 = new PointF((pt4[0].X + pt4[1].X) / 2, (pt4[0].Y + pt4[1].Y) / 2);
                                             PointF _midPt3 = new PointF((pt4[3].X + pt4[2].X) / 2, (pt4[3].Y + pt4[2].Y) / 2);
-                                            PointF _midPt = Pvint(new PointF(mousePoint.X, mousePoint.Y), _midPt1, _midPt3);
+                                            PointF _midPt = ProjectPointOnLine(new PointF(mousePoint.X, mousePoint.Y), _midPt1, _midPt3);
                                             PointF _offset = new PointF((mousePoint.X - _midPt.X), (mousePoint.Y - _midPt.Y));
                                             if (arceNo == 6) //up
                                             {

@@ -320,7 +320,7 @@ namespace GarnoTia.AutoDelect
         /// 4 vertical, 5 one diagonal, 6 the other. Each sector is 45° wide, centered on a multiple
         /// of 45°.
         /// </summary>
-        private byte GetSelectType1(float angle)
+        private byte GetSelectType(float angle)
         {
             byte type = 0;
 

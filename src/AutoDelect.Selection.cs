@@ -9,7 +9,7 @@ namespace GarnoTia.AutoDelect
         private byte SelectDelectArce(MultiPoint multiPoint, PointF selectPoint, float disValue, out byte arceNo)
         {
             // Hit-test for a four-vertex region. selectType 0 means a miss, 1 a vertex, 2 the
-            // interior, and any other value is the cursor code from GetSelectType1. arceNo 1-4 is
+            // interior, and any other value is the cursor code from GetSelectType. arceNo 1-4 is
             // a vertex, 5-8 an edge and 9 the body.
             byte selectType = 0;
             arceNo = 0;
@@ -51,9 +51,9 @@ namespace GarnoTia.AutoDelect
                 selectType = 1;
                 return selectType;
             }
-            // Dlong measures the distance from the click to the line through the two vertices. The
+            // PointLineDistance measures the distance from the click to the line through the two vertices. The
             // dt-against-length test below then limits a hit to roughly the length of the segment.
-            float l1 = (float)Dlong(selectPoint, vPoint[0], vPoint[1]);
+            float l1 = (float)PointLineDistance(selectPoint, vPoint[0], vPoint[1]);
             //一个顶点到对角线的距离（底）
             float h1 = (float)Math.Sqrt((vPoint[0].X - vPoint[1].X) * (vPoint[0].X - vPoint[1].X) + (vPoint[0].Y - vPoint[1].Y) * (vPoint[0].Y - vPoint[1].Y));
             //两点间的距离（高）
@@ -71,12 +71,12 @@ namespace GarnoTia.AutoDelect
                     // direction an edge is dragged, which is across the edge. For example, a
                     // horizontal edge gives 180 + 90 = 270 degrees.
                     angle = angle + 90;
-                    selectType = GetSelectType1(angle);
+                    selectType = GetSelectType(angle);
                     return selectType;
                 }
             }
             //底
-            float l2 = (float)Dlong(selectPoint, vPoint[1], vPoint[2]);
+            float l2 = (float)PointLineDistance(selectPoint, vPoint[1], vPoint[2]);
             //高
             float h2 = (float)Math.Sqrt((vPoint[1].X - vPoint[2].X) * (vPoint[1].X - vPoint[2].X) + (vPoint[1].Y - vPoint[2].Y) * (vPoint[1].Y - vPoint[2].Y));
             if (l2 < disValue)
@@ -88,11 +88,11 @@ namespace GarnoTia.AutoDelect
                     arceNo = 6;
                     float angle = (float)(Math.Atan2(vPoint[1].Y - vPoint[2].Y, vPoint[1].X - vPoint[2].X) * 180 / Math.PI);//计算开始的角度
                     angle = angle + 90;
-                    selectType = GetSelectType1(angle);
+                    selectType = GetSelectType(angle);
                     return selectType;
                 }
             }
-            float l3 = (float)Dlong(selectPoint, vPoint[2], vPoint[3]);
+            float l3 = (float)PointLineDistance(selectPoint, vPoint[2], vPoint[3]);
             if (l3 < disValue)
             {
                 // Edge 2-3 is bounded by h1, the length of edge 0-1, rather than by its own
@@ -107,12 +107,12 @@ namespace GarnoTia.AutoDelect
                     // keeps the cursor consistent on both sides.
                     float angle = (float)(Math.Atan2(vPoint[3].Y - vPoint[2].Y, vPoint[3].X - vPoint[2].X) * 180 / Math.PI);//计算开始的角度
                     angle = angle + 90;
-                    selectType = GetSelectType1(angle);
+                    selectType = GetSelectType(angle);
                     return selectType;
                 }
             }
 
-            float l4 = (float)Dlong(selectPoint, vPoint[0], vPoint[3]);
+            float l4 = (float)PointLineDistance(selectPoint, vPoint[0], vPoint[3]);
             if (l4 < disValue)
             {
                 // Edge 3-0 uses h2 for the same opposite-side reason.
@@ -122,7 +122,7 @@ namespace GarnoTia.AutoDelect
                     arceNo = 8;
                     float angle = (float)(Math.Atan2(vPoint[3].Y - vPoint[0].Y, vPoint[3].X - vPoint[0].X) * 180 / Math.PI);//计算开始的角度
                     angle = angle + 90;
-                    selectType = GetSelectType1(angle);
+                    selectType = GetSelectType(angle);
                     return selectType;
                 }
             }
@@ -158,7 +158,7 @@ namespace GarnoTia.AutoDelect
             {
                 //在外面的圆上
                 arceNo = 1;
-                selectType = GetSelectType1((float)(Math.Atan2(selectPoint.Y - bp.Y, selectPoint.X - bp.X) * 180 / Math.PI));
+                selectType = GetSelectType((float)(Math.Atan2(selectPoint.Y - bp.Y, selectPoint.X - bp.X) * 180 / Math.PI));
                 return selectType;
             }
             float r2 = circlePoint.Rect2.Width / 2;
@@ -166,7 +166,7 @@ namespace GarnoTia.AutoDelect
             {
                 //在内部的圆上
                 arceNo = 2;
-                selectType = GetSelectType1((float)(Math.Atan2(selectPoint.Y - bp.Y, selectPoint.X - bp.X) * 180 / Math.PI));
+                selectType = GetSelectType((float)(Math.Atan2(selectPoint.Y - bp.Y, selectPoint.X - bp.X) * 180 / Math.PI));
                 return selectType;
             }
             // The body is the band between the two circles.
@@ -278,7 +278,7 @@ namespace GarnoTia.AutoDelect
                     {
                         //在外面的圆上
                         arceNo = 5;
-                        selectType = GetSelectType1(selectAngle);
+                        selectType = GetSelectType(selectAngle);
                         return selectType;
                     }
                     float r2 = arcPoint.Rect2.Width / 2;
@@ -286,7 +286,7 @@ namespace GarnoTia.AutoDelect
                     {
                         //在内部的圆上
                         arceNo = 6;
-                        selectType = GetSelectType1(selectAngle);
+                        selectType = GetSelectType(selectAngle);
                         return selectType;
                     }
                     // Unlike the ring, this requires the click to lie between both radii.
@@ -308,7 +308,7 @@ namespace GarnoTia.AutoDelect
                 {
                     //在外面的圆上
                     arceNo = 5;
-                    selectType = GetSelectType1(selectAngle);
+                    selectType = GetSelectType(selectAngle);
                     return selectType;
                 }
                 float r2 = arcPoint.Rect2.Width / 2;
@@ -316,7 +316,7 @@ namespace GarnoTia.AutoDelect
                 {
                     //在内部的圆上
                     arceNo = 6;
-                    selectType = GetSelectType1(selectAngle);
+                    selectType = GetSelectType(selectAngle);
                     return selectType;
                 }
                 if ((r1 > r2 && r1 > dist && dist > r2 || r2 > r1 && r2 > dist && dist > r1) && (selectAngle > arcPoint.StartAngle || selectAngle < endangle))
@@ -343,7 +343,7 @@ namespace GarnoTia.AutoDelect
                 // For an endpoint, the cursor direction runs from the midpoint out to the click,
                 // so it points along the line away from the centre.
                 PointF mpt = new PointF((pt1.X + pt2.X) / 2, (pt1.Y + pt2.Y) / 2);//中点
-                selectType = GetSelectType1((float)(Math.Atan2(p.Y - mpt.Y, p.X - mpt.X) * 180 / Math.PI));
+                selectType = GetSelectType((float)(Math.Atan2(p.Y - mpt.Y, p.X - mpt.X) * 180 / Math.PI));
                 return selectType;
             }
             float dt2 = (float)Math.Sqrt((pt2.X - p.X) * (pt2.X - p.X) + (pt2.Y - p.Y) * (pt2.Y - p.Y));
@@ -351,10 +351,10 @@ namespace GarnoTia.AutoDelect
             {
                 arceNo = 2;
                 PointF mpt = new PointF((pt1.X + pt2.X) / 2, (pt1.Y + pt2.Y) / 2);
-                selectType = GetSelectType1((float)(Math.Atan2(p.Y - mpt.Y, p.X - mpt.X) * 180 / Math.PI));
+                selectType = GetSelectType((float)(Math.Atan2(p.Y - mpt.Y, p.X - mpt.X) * 180 / Math.PI));
                 return selectType;
             }
-            float l = (float)Dlong(p, pt1, pt2);
+            float l = (float)PointLineDistance(p, pt1, pt2);
             // A click near the infinite line still sets arceNo 3 even when it falls outside the
             // segment, but selectType then stays 0.
             if (l < disValue)
@@ -460,7 +460,7 @@ namespace GarnoTia.AutoDelect
             {
                 //在外面的圆上
                 arceNo = 1;
-                selectType = GetSelectType1((float)(Math.Atan2(selectPoint.Y - bp.Y, selectPoint.X - bp.X) * 180 / Math.PI));
+                selectType = GetSelectType((float)(Math.Atan2(selectPoint.Y - bp.Y, selectPoint.X - bp.X) * 180 / Math.PI));
                 return selectType;
             }
             float r2 = circleSearch.Radius2;
@@ -468,7 +468,7 @@ namespace GarnoTia.AutoDelect
             {
                 //在内部的圆上
                 arceNo = 2;
-                selectType = GetSelectType1((float)(Math.Atan2(selectPoint.Y - bp.Y, selectPoint.X - bp.X) * 180 / Math.PI));
+                selectType = GetSelectType((float)(Math.Atan2(selectPoint.Y - bp.Y, selectPoint.X - bp.X) * 180 / Math.PI));
                 return selectType;
             }
             if (r1 < r2 && r1 < dist && dist < r2 || r2 < r1 && r2 < dist && dist < r1)
@@ -549,13 +549,13 @@ namespace GarnoTia.AutoDelect
             {
                 //选择的是直线的弧形位置区域
                 arceNo = 4;
-                selectType = GetSelectType1((float)(Math.Atan2(selectPoint.Y - mid.Y, selectPoint.X - mid.X) * 180 / Math.PI));
+                selectType = GetSelectType((float)(Math.Atan2(selectPoint.Y - mid.Y, selectPoint.X - mid.X) * 180 / Math.PI));
             }
             else if (deleterectf2.Contains(selectPoint) || deleterectf4.Contains(selectPoint))
             {
                 //选择的是直线的直线位置区域
                 arceNo = 5;
-                selectType = GetSelectType1((float)(Math.Atan2(selectPoint.Y - mid.Y, selectPoint.X - mid.X) * 180 / Math.PI));
+                selectType = GetSelectType((float)(Math.Atan2(selectPoint.Y - mid.Y, selectPoint.X - mid.X) * 180 / Math.PI));
             }
             return selectType;
         }
@@ -603,7 +603,7 @@ namespace GarnoTia.AutoDelect
             }
 
 
-            float l1 = (float)Dlong(selectPoint, vPoint[0], vPoint[1]);
+            float l1 = (float)PointLineDistance(selectPoint, vPoint[0], vPoint[1]);
             //一个顶点到对角线的距离（底）
             float h1 = (float)Math.Sqrt((vPoint[0].X - vPoint[1].X) * (vPoint[0].X - vPoint[1].X) + (vPoint[0].Y - vPoint[1].Y) * (vPoint[0].Y - vPoint[1].Y));
             //两点间的距离（高）
@@ -616,12 +616,12 @@ namespace GarnoTia.AutoDelect
                     //需要计算垂直的角度
                     float angle = (float)(Math.Atan2(vPoint[0].Y - vPoint[1].Y, vPoint[0].X - vPoint[1].X) * 180 / Math.PI);//计算开始的角度
                     angle = angle + 90;
-                    selectType = GetSelectType1(angle);
+                    selectType = GetSelectType(angle);
                     return selectType;
                 }
             }
             //底
-            float l2 = (float)Dlong(selectPoint, vPoint[1], vPoint[2]);
+            float l2 = (float)PointLineDistance(selectPoint, vPoint[1], vPoint[2]);
             //高
             float h2 = (float)Math.Sqrt((vPoint[1].X - vPoint[2].X) * (vPoint[1].X - vPoint[2].X) + (vPoint[1].Y - vPoint[2].Y) * (vPoint[1].Y - vPoint[2].Y));
             if (l2 < disValue)
@@ -632,11 +632,11 @@ namespace GarnoTia.AutoDelect
                     arceNo = 6;
                     float angle = (float)(Math.Atan2(vPoint[1].Y - vPoint[2].Y, vPoint[1].X - vPoint[2].X) * 180 / Math.PI);//计算开始的角度
                     angle = angle + 90;
-                    selectType = GetSelectType1(angle);
+                    selectType = GetSelectType(angle);
                     return selectType;
                 }
             }
-            float l3 = (float)Dlong(selectPoint, vPoint[2], vPoint[3]);
+            float l3 = (float)PointLineDistance(selectPoint, vPoint[2], vPoint[3]);
             if (l3 < disValue)
             {
                 if (dt3 < h1 && dt4 < h1)
@@ -645,11 +645,11 @@ namespace GarnoTia.AutoDelect
                     arceNo = 7;
                     float angle = (float)(Math.Atan2(vPoint[3].Y - vPoint[2].Y, vPoint[3].X - vPoint[2].X) * 180 / Math.PI);//计算开始的角度
                     angle = angle + 90;
-                    selectType = GetSelectType1(angle);
+                    selectType = GetSelectType(angle);
                     return selectType;
                 }
             }
-            float l4 = (float)Dlong(selectPoint, vPoint[0], vPoint[3]);
+            float l4 = (float)PointLineDistance(selectPoint, vPoint[0], vPoint[3]);
             if (l4 < disValue)
             {
                 if (dt4 < h2 && dt1 < h2)
@@ -658,7 +658,7 @@ namespace GarnoTia.AutoDelect
                     arceNo = 8;
                     float angle = (float)(Math.Atan2(vPoint[3].Y - vPoint[0].Y, vPoint[3].X - vPoint[0].X) * 180 / Math.PI);//计算开始的角度
                     angle = angle + 90;
-                    selectType = GetSelectType1(angle);
+                    selectType = GetSelectType(angle);
                     return selectType;
                 }
             }
@@ -804,7 +804,7 @@ namespace GarnoTia.AutoDelect
             float dt4 = (float)Math.Sqrt((vPoint[3].X - selectPoint.X) * (vPoint[3].X - selectPoint.X) + (vPoint[3].Y - selectPoint.Y) * (vPoint[3].Y - selectPoint.Y));
             if (dt4 < disValue)
             { return true; }
-            float l1 = (float)Dlong(selectPoint, vPoint[0], vPoint[1]);
+            float l1 = (float)PointLineDistance(selectPoint, vPoint[0], vPoint[1]);
             //一个顶点到对角线的距离（底）
             float h1 = (float)Math.Sqrt((vPoint[0].X - vPoint[1].X) * (vPoint[0].X - vPoint[1].X) + (vPoint[0].Y - vPoint[1].Y) * (vPoint[0].Y - vPoint[1].Y));
             //两点间的距离（高）
@@ -814,7 +814,7 @@ namespace GarnoTia.AutoDelect
                 { return true; }
             }
             //底
-            float l2 = (float)Dlong(selectPoint, vPoint[1], vPoint[2]);
+            float l2 = (float)PointLineDistance(selectPoint, vPoint[1], vPoint[2]);
             //高
             float h2 = (float)Math.Sqrt((vPoint[1].X - vPoint[2].X) * (vPoint[1].X - vPoint[2].X) + (vPoint[1].Y - vPoint[2].Y) * (vPoint[1].Y - vPoint[2].Y));
             if (l2 < disValue)
@@ -822,13 +822,13 @@ namespace GarnoTia.AutoDelect
                 if (dt3 < h2 && dt2 < h2)
                 { return true; }
             }
-            float l3 = (float)Dlong(selectPoint, vPoint[2], vPoint[3]);
+            float l3 = (float)PointLineDistance(selectPoint, vPoint[2], vPoint[3]);
             if (l3 < disValue)
             {
                 if (dt3 < h1 && dt4 < h1)
                 { return true; }
             }
-            float l4 = (float)Dlong(selectPoint, vPoint[0], vPoint[3]);
+            float l4 = (float)PointLineDistance(selectPoint, vPoint[0], vPoint[3]);
             if (l4 < disValue)
             {
                 if (dt4 < h2 && dt1 < h2)

@@ -37,7 +37,7 @@ namespace GarnoTia.AutoDelect
                 return true;
             }
 
-            float dy1 = (float)Dlong(selectPoint, pts[0], pts[1]);
+            float dy1 = (float)PointLineDistance(selectPoint, pts[0], pts[1]);
             float dyl1 = (float)Math.Sqrt((pts[0].X - pts[1].X) * (pts[0].X - pts[1].X) + (pts[0].Y - pts[1].Y) * (pts[0].Y - pts[1].Y));
             if (dy1 < disValue)
             {
@@ -49,7 +49,7 @@ namespace GarnoTia.AutoDelect
                 }
             }
 
-            float dy2 = (float)Dlong(selectPoint, pts[1], pts[2]);
+            float dy2 = (float)PointLineDistance(selectPoint, pts[1], pts[2]);
             float dyl2 = (float)Math.Sqrt((pts[1].X - pts[2].X) * (pts[1].X - pts[2].X) + (pts[1].Y - pts[2].Y) * (pts[1].Y - pts[2].Y));
             if (dy2 < disValue)
             {
@@ -59,7 +59,7 @@ namespace GarnoTia.AutoDelect
                 }
             }
 
-            float dy3 = (float)Dlong(selectPoint, pts[2], pts[3]);
+            float dy3 = (float)PointLineDistance(selectPoint, pts[2], pts[3]);
             if (dy3 < disValue)
             {
                 // Edge 2–3 is checked against the length of edge 0–1 (dyl1), so the opposite sides
@@ -70,7 +70,7 @@ namespace GarnoTia.AutoDelect
                 }
             }
 
-            float dy4 = (float)Dlong(selectPoint, pts[0], pts[3]);
+            float dy4 = (float)PointLineDistance(selectPoint, pts[0], pts[3]);
             if (dy4 < disValue)
             {
                 // Edge 0–3 reuses dyl2, the length of edge 1–2, just as edge 2–3 reuses dyl1.
@@ -243,7 +243,7 @@ namespace GarnoTia.AutoDelect
                 }
             }
             //判断是否为长孔
-            float dy = (float)Dlong(selectPoint, LpoleD, LpoleC);
+            float dy = (float)PointLineDistance(selectPoint, LpoleD, LpoleC);
             float ld = (float)Math.Sqrt((selectPoint.X - LpoleD.X) * (selectPoint.X - LpoleD.X) + (selectPoint.Y - LpoleD.Y) * (selectPoint.Y - LpoleD.Y));
             float lc = (float)Math.Sqrt((selectPoint.X - LpoleC.X) * (selectPoint.X - LpoleC.X) + (selectPoint.Y - LpoleC.Y) * (selectPoint.Y - LpoleC.Y));
             //长孔
@@ -279,7 +279,7 @@ namespace GarnoTia.AutoDelect
             {
                 return true;
             }
-            float dis3 = (float)Dlong(selectPoint, singlePoint.Pt1, singlePoint.Pt2);
+            float dis3 = (float)PointLineDistance(selectPoint, singlePoint.Pt1, singlePoint.Pt2);
             if (dis3 < disValue)
             {
                 float pl = (float)Math.Sqrt((p1.X - p2.X) * (p1.X - p2.X) + (p1.Y - p2.Y) * (p1.Y - p2.Y));
@@ -411,7 +411,7 @@ namespace GarnoTia.AutoDelect
             {
                 return true;
             }
-            float dis3 = (float)Dlong(selectPoint, linePt2[0], linePt2[1]);
+            float dis3 = (float)PointLineDistance(selectPoint, linePt2[0], linePt2[1]);
             if (dis3 < offset)
             {
                 float pl = (float)Math.Sqrt((p1.X - p2.X) * (p1.X - p2.X) + (p1.Y - p2.Y) * (p1.Y - p2.Y));

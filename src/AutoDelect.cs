@@ -229,7 +229,7 @@ namespace GarnoTia.AutoDelect
             if (!bUsedAllPiece)
                 ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(pt.X - arcPointArce.Radius1), (int)(pt.Y - arcPointArce.Radius1), (int)(2.0f * arcPointArce.Radius1), (int)(2.0f * arcPointArce.Radius1)), new Rectangle((int)(pt.X - arcPointArce.Radius2), (int)(pt.Y - arcPointArce.Radius2), (int)(2.0f * arcPointArce.Radius2), (int)(2.0f * arcPointArce.Radius2)) });
 
-            DelectPointArea2(pt, arcPointArce.Radius1, arcPointArce.Radius2,
+            DelectPointArea(pt, arcPointArce.Radius1, arcPointArce.Radius2,
                                arcPointArce.StartAngle, arcPointArce.SweepAngle, arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
 
             // Three points is the least that defines a circle, so fewer is taken as failure to
@@ -311,7 +311,7 @@ namespace GarnoTia.AutoDelect
             if (!bUsedAllPiece)
                 ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(pt.X - circlePointArce.Radius1), (int)(pt.Y - circlePointArce.Radius1), (int)(2.0f * circlePointArce.Radius1), (int)(2.0f * circlePointArce.Radius1)), new Rectangle((int)(pt.X - circlePointArce.Radius2), (int)(pt.Y - circlePointArce.Radius2), (int)(2.0f * circlePointArce.Radius2), (int)(2.0f * circlePointArce.Radius2)) });
 
-            DelectPointArea2(pt, circlePointArce.Radius1, circlePointArce.Radius2, arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+            DelectPointArea(pt, circlePointArce.Radius1, circlePointArce.Radius2, arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
 
             if (fLoction.Count < 3) return false;//用于识别是否独立搜索出弧形的信息
 
@@ -374,7 +374,7 @@ namespace GarnoTia.AutoDelect
 
 
             fLoction = null;
-            DelectPointArea2(pts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+            DelectPointArea(pts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             // Fails only when there are three or fewer points and also fewer than SumPoint, so a
             // SumPoint of 3 or less accepts even one point.
             if (fLoction.Count <= 3 && fLoction.Count < arcePointBase.SumPoint) return false;
@@ -468,7 +468,7 @@ namespace GarnoTia.AutoDelect
             if (!bUsedAllPiece)
                 ProcessUnusedPice(new PointF[] { pt1, pt2 });
 
-            DelectPointArea2(new PointF[] { pt1, pt2 }, arcePointBase.ProjectionWidth, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+            DelectPointArea(new PointF[] { pt1, pt2 }, arcePointBase.ProjectionWidth, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             // A single point search gives at most one point, so any non-empty result counts as
             // success.
             if (DelectOver != null && fLoction != null && fLoction.Count != 0)
@@ -558,7 +558,7 @@ namespace GarnoTia.AutoDelect
             PointF[] allPts = new PointF[] { pt31, pt32, pt22, pt21 };
             if (!bUsedAllPiece)
                 ProcessUnusedPice(allPts);
-            DelectPointArea2(allPts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+            DelectPointArea(allPts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
 
             //先获得结论直线
             PointF[] lineAL = null;
@@ -571,7 +571,7 @@ namespace GarnoTia.AutoDelect
             allPts = new PointF[] { pt23, pt24, pt34, pt33 };
             if (!bUsedAllPiece)
                 ProcessUnusedPice(allPts);
-            DelectPointArea2(allPts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction1, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+            DelectPointArea(allPts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction1, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             //先获得结论直线
             PointF[] lineA2 = null;
             if (fLoction1 != null && fLoction1.Count >= 2)
@@ -585,7 +585,7 @@ namespace GarnoTia.AutoDelect
             PointF midPt2 = new PointF((lineA2[0].X + lineA2[1].X) / 2, (lineA2[0].Y + lineA2[1].Y) / 2);
             // Projects the midpoint of the second edge line onto the first, so midPt21-midPt2 is a
             // line across the hole through its centre, used to pick the far point on each end arc.
-            PointF midPt21 = Pvint(midPt2, lineAL[1], lineAL[0]);
+            PointF midPt21 = ProjectPointOnLine(midPt2, lineAL[1], lineAL[0]);
 
             //测量左侧小圆弧
             if (!bUsedAllPiece)
@@ -593,7 +593,7 @@ namespace GarnoTia.AutoDelect
             List<PointF> fLoction3 = null;
             // The end arc is searched as a half circle, 180 degrees starting 90 degrees before the
             // hole angle, with the ring between the two half axes as its radii.
-            DelectPointArea2(pt2, axis3 / 2, axis2 / 2, axisAngle - 90, 180,
+            DelectPointArea(pt2, axis3 / 2, axis2 / 2, axisAngle - 90, 180,
                              arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction3, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
 
             PointF outLinePt1 = new PointF();
@@ -606,7 +606,7 @@ namespace GarnoTia.AutoDelect
             if (!bUsedAllPiece)
                 ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(pt3.X - axis3 / 2), (int)(pt3.Y - axis3 / 2), (int)(2.0f * axis3 / 2), (int)(2.0f * axis3 / 2)), new Rectangle((int)(pt3.X - axis2 / 2), (int)(pt3.Y - axis2 / 2), (int)(2.0f * axis2 / 2), (int)(2.0f * axis2 / 2)) });
             List<PointF> fLoction4 = null;
-            DelectPointArea2(pt3, axis3 / 2, axis2 / 2, axisAngle + 90, 180,
+            DelectPointArea(pt3, axis3 / 2, axis2 / 2, axisAngle + 90, 180,
                              arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction4, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
 
             PointF outLinePt2 = new PointF();
@@ -681,7 +681,7 @@ namespace GarnoTia.AutoDelect
             PointF pt1 = new PointF((ptF[0].X + ptF[3].X) / 2, (ptF[0].Y + ptF[3].Y) / 2);
             PointF pt2 = new PointF((ptF[1].X + ptF[2].X) / 2, (ptF[1].Y + ptF[2].Y) / 2);
 
-            DelectPointArea3(new PointF[] { pt1, pt2 }, width, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
+            DelectPointAreaTwo(new PointF[] { pt1, pt2 }, width, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             // A gap needs both edge points, so fewer than two counts as failure.
             if (DelectOver != null && fLoction != null && fLoction.Count >= 2)
             {
@@ -710,7 +710,7 @@ namespace GarnoTia.AutoDelect
 
         #region 检测点区域内像素花度值的方法，对每一个Pot的宽度内进行投影到高度上，形成分布数据，然后根据设定的敏感度进行数据判定
         //单点区域搜索方法一
-        private void DelectPointArea2(PointF[] pts2, byte dirWidth, byte[,] sourceBitmap, out List<PointF> fLoction, byte dirGray, float sensitivity, byte maxGray, byte minGray, byte filterWidth, byte filterHeight, byte sharpValue)
+        private void DelectPointArea(PointF[] pts2, byte dirWidth, byte[,] sourceBitmap, out List<PointF> fLoction, byte dirGray, float sensitivity, byte maxGray, byte minGray, byte filterWidth, byte filterHeight, byte sharpValue)
         {
             // If the two points coincide the length is zero and the unit vector becomes NaN.
             float widthPt2 = (float)Math.Sqrt((pts2[1].X - pts2[0].X) * (pts2[1].X - pts2[0].X) + (pts2[1].Y - pts2[0].Y) * (pts2[1].Y - pts2[0].Y));
@@ -754,7 +754,7 @@ namespace GarnoTia.AutoDelect
                 if (FMaxDifVal > sharpValue)
                 {
                     //按照分布的微分数据,选择与数据采样方向相反的微分数据，形成边界点的具体位置坐标
-                    GetEgdeLoctionSingle(sourceDatasV, sDatas, FMaxDifVal, sensitivity, out fLoction2);
+                    GetEdgeLocationSingle(sourceDatasV, sDatas, FMaxDifVal, sensitivity, out fLoction2);
                     if (fLoction2 != null && fLoction2.Count != 0)
                     {
                         if (bDLineInterpolation)
@@ -771,7 +771,7 @@ namespace GarnoTia.AutoDelect
             }
         }
         #endregion
-        private void DelectPointArea3(PointF[] pts2, float dirWidth, byte[,] sourceBitmap, out List<PointF> fLoction, byte dirGray, float sensitivity, byte maxGray, byte minGray, byte filterWidth, byte filterHeight, byte sharpValue)
+        private void DelectPointAreaTwo(PointF[] pts2, float dirWidth, byte[,] sourceBitmap, out List<PointF> fLoction, byte dirGray, float sensitivity, byte maxGray, byte minGray, byte filterWidth, byte filterHeight, byte sharpValue)
         {
             float widthPt2 = (float)Math.Sqrt((pts2[1].X - pts2[0].X) * (pts2[1].X - pts2[0].X) + (pts2[1].Y - pts2[0].Y) * (pts2[1].Y - pts2[0].Y));
             float heightLength = dirWidth;
@@ -808,7 +808,7 @@ namespace GarnoTia.AutoDelect
             if (maxGrayValue - minGrayValue >= filterHeight)
             {
                 //对投影数据进行微分
-                DifferentialDatas2(sourceDatasV, dirGray, out sDatas, out FMaxDifVal);
+                SignedDifferentialDatas(sourceDatasV, dirGray, out sDatas, out FMaxDifVal);
                 if (FMaxDifVal > sharpValue)
                 {
                     //按照分布的微分数据,选择与数据采样方向相反的微分数据，形成边界点的具体位置坐标
@@ -820,7 +820,7 @@ namespace GarnoTia.AutoDelect
                         // edges are found, at most 10 passes. More than two edges raises the
                         // threshold, fewer lowers it, so the sensitivity can move by up to 0.5
                         // either way.
-                        GetEgdeLoctionTwo2(sourceDatasV, sDatas, FMaxDifVal, sensitivity + offset, dirGray, out fLoction2);
+                        GetEdgeLocationTwo(sourceDatasV, sDatas, FMaxDifVal, sensitivity + offset, dirGray, out fLoction2);
                         if (fLoction2.Count > 2)
                             offset = offset + 0.05f;
                         if (fLoction2.Count < 2)
@@ -843,7 +843,7 @@ namespace GarnoTia.AutoDelect
             }
         }
         //图像分布微分数据处理
-        private void DifferentialDatas2(float[] sourceDatas, byte dirType, out float[] datas, out float maxData)
+        private void SignedDifferentialDatas(float[] sourceDatas, byte dirType, out float[] datas, out float maxData)
         {
             // Holds one difference per adjacent pair, so a profile of n samples gives n-1 values;
             // a profile shorter than 2 samples makes the length negative and the allocation
@@ -856,7 +856,7 @@ namespace GarnoTia.AutoDelect
             for (int i = 0; i < sourceDatas.Length - 1; i++)
             {
                 // Unlike DifferentialDatas, dirType is not used here; sign is kept so
-                // GetEgdeLoctionTwo2 can tell rising from falling edges for the two gap sides.
+                // GetEdgeLocationTwo can tell rising from falling edges for the two gap sides.
                 datas[i] = sourceDatas[i + 1] - sourceDatas[i];
                 if (Math.Abs(datas[i]) > maxData)
                     maxData = Math.Abs(datas[i]);

@@ -443,7 +443,7 @@ namespace GarnoTia.AutoDelect
 
         /// <summary>
         /// Returns the first piece range that contains the point, truncated to integers. Ranges
-        /// that overlap resolve to the lowest index. It assumes piceOffset is at least as long as
+        /// that overlap resolve to the lowest index. It assumes pieceOffset is at least as long as
         /// pieceRanges.
         /// </summary>
         private bool GetPointInArea(PointF pt, out Rectangle selectRect, out  Point offset)
@@ -457,7 +457,7 @@ namespace GarnoTia.AutoDelect
                 {
                     selectRect = this.pieceRanges[i];
                     isHas = true;
-                    offset = this.piceOffset[i];
+                    offset = this.pieceOffset[i];
                     break;
                 }
             }

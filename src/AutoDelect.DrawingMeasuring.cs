@@ -216,7 +216,7 @@ namespace GarnoTia.AutoDelect
             // prepared before the edge search reads the image.
             if (!bUsedAllPiece)
             {
-                ProcessUnusedPice(new PointF[] { singlePoint.Pt1, singlePoint.Pt2 });
+                ProcessUnusedPiece(new PointF[] { singlePoint.Pt1, singlePoint.Pt2 });
             }
             // Sensitivity is stored as a percentage and passed as a fraction, so 75 becomes 0.75.
             DelectPointArea(new PointF[] { singlePoint.Pt1, singlePoint.Pt2 },pointBase.ProjectionWidth, usedSourceBitmap, out pieceList, pointBase.DirectionValue, 
@@ -245,7 +245,7 @@ namespace GarnoTia.AutoDelect
                 List<PointF> pieceList = null;
                 if (!bUsedAllPiece)
                 {
-                    ProcessUnusedPice(myPoints);
+                    ProcessUnusedPiece(myPoints);
                 }
                 DelectPointArea(myPoints, pointBase.ProjectionWidth,pointBase.SumPoint, usedSourceBitmap, out pieceList, pointBase.DirectionValue,
                     pointBase.Sensitivity / 100f, pointBase.MaxGray, pointBase.MinGray, pointBase.FilterValue, pointBase.FilterHeight,pointBase.SharpValue);
@@ -275,7 +275,7 @@ namespace GarnoTia.AutoDelect
             {
                 // The pieces for the arc are taken from the squares around both the inner and
                 // outer circles.
-                ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(centerPoint.X - arePoint.Radius1), (int)(centerPoint.Y - arePoint.Radius1), (int)(2 * arePoint.Radius1), (int)(2 * arePoint.Radius1)),
+                ProcessUnusedPiece(new Rectangle[] { new Rectangle((int)(centerPoint.X - arePoint.Radius1), (int)(centerPoint.Y - arePoint.Radius1), (int)(2 * arePoint.Radius1), (int)(2 * arePoint.Radius1)),
                                                     new Rectangle((int)(centerPoint.X-arePoint.Radius2),(int)(centerPoint.Y-arePoint.Radius2),(int)(2*arePoint.Radius2),(int)(2*arePoint.Radius2))});
             }
             DelectPointArea(centerPoint,arePoint.Radius1, arePoint.Radius2, arePoint.StartAngle, arePoint.SweepAngle, pointBase.SumPoint,
@@ -298,7 +298,7 @@ namespace GarnoTia.AutoDelect
             PointF centerPoint = circlePoint.MidPoint;
             if (!bUsedAllPiece)
             {
-                ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(centerPoint.X - circlePoint.Radius1), (int)(centerPoint.Y - circlePoint.Radius1), (int)(2 * circlePoint.Radius1), (int)(2 * circlePoint.Radius1)),
+                ProcessUnusedPiece(new Rectangle[] { new Rectangle((int)(centerPoint.X - circlePoint.Radius1), (int)(centerPoint.Y - circlePoint.Radius1), (int)(2 * circlePoint.Radius1), (int)(2 * circlePoint.Radius1)),
                                                             new Rectangle((int)(centerPoint.X - circlePoint.Radius2), (int)(centerPoint.Y - circlePoint.Radius2), (int)(2 * circlePoint.Radius2), (int)(2 * circlePoint.Radius2)) });
             }
             DelectPointArea(centerPoint, circlePoint.Radius1, circlePoint.Radius2,pointBase.SumPoint,
@@ -357,7 +357,7 @@ namespace GarnoTia.AutoDelect
             PointF[] myPoints = new PointF[] { PointL1Long, PointL2Long, PointR2Long, PointR1Long };
             if (!bUsedAllPiece)
             {
-                ProcessUnusedPice(myPoints);
+                ProcessUnusedPiece(myPoints);
             }
             DelectPointArea(myPoints,arcePointBase.ProjectionWidth,arcePointBase.SumPoint, usedSourceBitmap, out PieceRightList,
                 arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
@@ -379,7 +379,7 @@ namespace GarnoTia.AutoDelect
             myPoints = new PointF[] { PointR1Down, PointR2Down, PointL2Down, PointL1Down };
             if (!bUsedAllPiece)
             {
-                ProcessUnusedPice(myPoints);
+                ProcessUnusedPiece(myPoints);
             }
             DelectPointArea(myPoints,arcePointBase.ProjectionWidth,arcePointBase.SumPoint, usedSourceBitmap, out PieceLeftList, 
                 arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight,arcePointBase.SharpValue);
@@ -401,7 +401,7 @@ namespace GarnoTia.AutoDelect
             PointF intersectionpoint = ProjectPointOnLine(PointTop, rightPoints[1], rightPoints[0]);    
             if (!bUsedAllPiece)
             {
-                ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(PointRight.X - axial3 / 2), (int)(PointRight.Y - axial3 / 2), (int)(2 * axial3 / 2), (int)(2 * axial3 / 2)),
+                ProcessUnusedPiece(new Rectangle[] { new Rectangle((int)(PointRight.X - axial3 / 2), (int)(PointRight.Y - axial3 / 2), (int)(2 * axial3 / 2), (int)(2 * axial3 / 2)),
                                                     new Rectangle((int)(PointRight.X-axial2/2),(int)(PointRight.Y-axial2/2),(int)(2*axial2/2),(int)(2*axial2/2))});
             }
             // The right end arc is scanned over 90 degrees centred on the slot axis, from angle-45
@@ -423,7 +423,7 @@ namespace GarnoTia.AutoDelect
             }
             if (!bUsedAllPiece)
             {
-                ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(PointLeft.X - axial3 / 2), (int)(PointLeft.Y - axial3 / 2), (int)(2 * axial3 / 2), (int)(2 * axial3 / 2)) ,
+                ProcessUnusedPiece(new Rectangle[] { new Rectangle((int)(PointLeft.X - axial3 / 2), (int)(PointLeft.Y - axial3 / 2), (int)(2 * axial3 / 2), (int)(2 * axial3 / 2)) ,
                                                      new Rectangle((int)(PointLeft.X-axial2/2),(int)(PointLeft.Y-axial2/2),(int)(2*axial2/2),(int)(2*axial2/2))});
             }
             // The left arc is offset by 180 degrees from the right one, at angle+135 with a 90
@@ -466,7 +466,7 @@ namespace GarnoTia.AutoDelect
             PointF midPointRight = new PointF((myPoints[1].X + myPoints[2].X) / 2, (myPoints[1].Y + myPoints[2].Y) / 2);
             if (!bUsedAllPiece)
             {
-                ProcessUnusedPice(myPoints);
+                ProcessUnusedPiece(myPoints);
             }
             DelectPointAreaTwo(new PointF[] { midPointLeft, midPointRight },width, usedSourceBitmap, out allPoints,arcePointBase.DirectionValue, 
                 arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);

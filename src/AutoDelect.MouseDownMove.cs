@@ -15,8 +15,8 @@ namespace GarnoTia.AutoDelect
             if (e.Button != MouseButtons.Left) return;
             bMouseDown = true;
             //拖动的起始点
-            lisPts.Clear();
-            lisPts.Add(mousePoint);
+            lastMousePts.Clear();
+            lastMousePts.Add(mousePoint);
             float disValue = 5.0f / magnification;
             if (bAutoDelect)
             {
@@ -274,8 +274,8 @@ namespace GarnoTia.AutoDelect
                 // movement.
                 if (mouseCursor == 0 || !bSelectd)
                 {
-                    lisPts.Clear();
-                    lisPts.Add(mousePoint);
+                    lastMousePts.Clear();
+                    lastMousePts.Add(mousePoint);
                     return;
                 }
                 switch (nowUsedType)
@@ -291,12 +291,12 @@ namespace GarnoTia.AutoDelect
                             case 1: //move
                             case 2:
                                 {
-                                    // lisPts[0] holds the mouse position from the previous event.
+                                    // lastMousePts[0] holds the mouse position from the previous event.
                                     // Lines 958-959 replace it after every edit, so this offset is
                                     // the step since the last event, not the total since the
                                     // button went down.
-                                    float offsetX = mousePoint.X - lisPts[0].X;
-                                    float offsetY = mousePoint.Y - lisPts[0].Y;
+                                    float offsetX = mousePoint.X - lastMousePts[0].X;
+                                    float offsetY = mousePoint.Y - lastMousePts[0].Y;
                                     // PointF is a value type, so the points are copied, shifted
                                     // and written back through the properties.
                                     PointF temp = meSinglePoint.Pt1;
@@ -312,8 +312,8 @@ namespace GarnoTia.AutoDelect
                             case 5:
                             case 6:
                                 {
-                                    float indexL = (float)Math.Sqrt((lisPts[0].X - mousePoint.X) * (lisPts[0].X - mousePoint.X)
-                                                + (lisPts[0].Y - mousePoint.Y) * (lisPts[0].Y - mousePoint.Y));
+                                    float indexL = (float)Math.Sqrt((lastMousePts[0].X - mousePoint.X) * (lastMousePts[0].X - mousePoint.X)
+                                                + (lastMousePts[0].Y - mousePoint.Y) * (lastMousePts[0].Y - mousePoint.Y));
                                     PointF midPoint = new PointF((meSinglePoint.Pt1.X + meSinglePoint.Pt2.X) / 2,
                                         (meSinglePoint.Pt1.Y + meSinglePoint.Pt2.Y) / 2);
                                     PointF offset = new PointF((mousePoint.X - midPoint.X), (mousePoint.Y - midPoint.Y));
@@ -362,7 +362,7 @@ namespace GarnoTia.AutoDelect
                                     // radians, measured from that centre to the previous and the
                                     // current mouse position.
                                     PointF rotateCenter = new PointF((pt4[0].X + pt4[2].X) / 2, (pt4[0].Y + pt4[2].Y) / 2);
-                                    float angle1 = (float)Math.Atan2(lisPts[0].Y - rotateCenter.Y, lisPts[0].X - rotateCenter.X);
+                                    float angle1 = (float)Math.Atan2(lastMousePts[0].Y - rotateCenter.Y, lastMousePts[0].X - rotateCenter.X);
                                     float angle2 = (float)Math.Atan2(mousePoint.Y - rotateCenter.Y, mousePoint.X - rotateCenter.X);
                                     for (byte i = 0; i < 4; i++)
                                     {
@@ -377,8 +377,8 @@ namespace GarnoTia.AutoDelect
                             case 2: //move
                                 {
                                     #region Msg
-                                    float offsetX = mousePoint.X - lisPts[0].X;
-                                    float offsetY = mousePoint.Y - lisPts[0].Y;
+                                    float offsetX = mousePoint.X - lastMousePts[0].X;
+                                    float offsetY = mousePoint.Y - lastMousePts[0].Y;
                                     PointF[] pt4 = meMultiPoint.Pts4;
                                     for (byte i = 0; i < 4; i++)
                                     {
@@ -476,8 +476,8 @@ namespace GarnoTia.AutoDelect
                             case 2: //move center
                                 {
                                     #region Msg
-                                    float offsetX = mousePoint.X - lisPts[0].X;
-                                    float offsetY = mousePoint.Y - lisPts[0].Y;
+                                    float offsetX = mousePoint.X - lastMousePts[0].X;
+                                    float offsetY = mousePoint.Y - lastMousePts[0].Y;
                                     // RectangleF is a value type. The rectangles must be copied,
                                     // changed and assigned back, because changing the property's
                                     // return value directly would not compile.
@@ -637,7 +637,7 @@ namespace GarnoTia.AutoDelect
                                         // a previous direction of 100 with StartAngle 90 gives 360
                                         // − 10 = 350. The mouse is rotated back by that amount
                                         // before its direction becomes the new StartAngle.
-                                        float angle = (float)(Math.Atan2(lisPts[0].Y - midPt.Y, lisPts[0].X - midPt.X) * 180 / Math.PI);
+                                        float angle = (float)(Math.Atan2(lastMousePts[0].Y - midPt.Y, lastMousePts[0].X - midPt.X) * 180 / Math.PI);
                                         angle = angle < 0 ? angle + 360 : angle;
                                         angle = angle > 360 ? angle % 360 : angle;
                                         float angle2 = angle > meArcPoint.StartAngle ?
@@ -654,8 +654,8 @@ namespace GarnoTia.AutoDelect
                             case 2: //move
                                 {
                                     #region Msg
-                                    float offsetX = mousePoint.X - lisPts[0].X;
-                                    float offsetY = mousePoint.Y - lisPts[0].Y;
+                                    float offsetX = mousePoint.X - lastMousePts[0].X;
+                                    float offsetY = mousePoint.Y - lastMousePts[0].Y;
 
                                     RectangleF temp = meArcPoint.Rect1;
                                     RectangleF temp2 = meArcPoint.Rect2;
@@ -796,7 +796,7 @@ namespace GarnoTia.AutoDelect
                                             }
                                             else
                                             {
-                                                float angle = (float)(Math.Atan2(lisPts[0].Y - midPt.Y, lisPts[0].X - midPt.X) * 180 / Math.PI);
+                                                float angle = (float)(Math.Atan2(lastMousePts[0].Y - midPt.Y, lastMousePts[0].X - midPt.X) * 180 / Math.PI);
                                                 angle = angle < 0 ? angle + 360 : angle;
                                                 angle = angle > 360 ? angle % 360 : angle;
                                                 float angle2 = angle > meArcPoint.StartAngle ?
@@ -813,8 +813,8 @@ namespace GarnoTia.AutoDelect
                                     case 2: //move
                                         {
                                             #region Msg
-                                            float offsetX = mousePoint.X - lisPts[0].X;
-                                            float offsetY = mousePoint.Y - lisPts[0].Y;
+                                            float offsetX = mousePoint.X - lastMousePts[0].X;
+                                            float offsetY = mousePoint.Y - lastMousePts[0].Y;
 
                                             RectangleF temp = meArcPoint.Rect1;
                                             RectangleF temp2 = meArcPoint.Rect2;
@@ -860,8 +860,8 @@ namespace GarnoTia.AutoDelect
                                     case 2: //move center
                                         {
                                             #region Msg
-                                            float offsetX = mousePoint.X - lisPts[0].X;
-                                            float offsetY = mousePoint.Y - lisPts[0].Y;
+                                            float offsetX = mousePoint.X - lastMousePts[0].X;
+                                            float offsetY = mousePoint.Y - lastMousePts[0].Y;
                                             RectangleF temp = meCirclePoint.Rect1;
                                             RectangleF temp2 = meCirclePoint.Rect2;
                                             //center
@@ -901,7 +901,7 @@ namespace GarnoTia.AutoDelect
                                             #region Msg
                                             PointF[] pt4 = meMultiPoint.Pts4;
                                             PointF rotateCenter = new PointF((pt4[0].X + pt4[2].X) / 2, (pt4[0].Y + pt4[2].Y) / 2);
-                                            float angle1 = (float)Math.Atan2(lisPts[0].Y - rotateCenter.Y, lisPts[0].X - rotateCenter.X);
+                                            float angle1 = (float)Math.Atan2(lastMousePts[0].Y - rotateCenter.Y, lastMousePts[0].X - rotateCenter.X);
                                             float angle2 = (float)Math.Atan2(mousePoint.Y - rotateCenter.Y, mousePoint.X - rotateCenter.X);
                                             for (byte i = 0; i < 4; i++)
                                             {
@@ -913,8 +913,8 @@ namespace GarnoTia.AutoDelect
                                     case 2: //move
                                         {
                                             #region Msg
-                                            float offsetX = mousePoint.X - lisPts[0].X;
-                                            float offsetY = mousePoint.Y - lisPts[0].Y;
+                                            float offsetX = mousePoint.X - lastMousePts[0].X;
+                                            float offsetY = mousePoint.Y - lastMousePts[0].Y;
                                             PointF[] pt4 = meMultiPoint.Pts4;
                                             for (byte i = 0; i < 4; i++)
                                             {
@@ -994,8 +994,8 @@ namespace GarnoTia.AutoDelect
                             // From here on the search tools ignore mouseCursor and act on arceNo.
                             // The offset is the step since the last event.
                             if (bCreatElement) break;
-                            float offsetX = mousePoint.X - lisPts[0].X;
-                            float offsetY = mousePoint.Y - lisPts[0].Y;
+                            float offsetX = mousePoint.X - lastMousePts[0].X;
+                            float offsetY = mousePoint.Y - lastMousePts[0].Y;
                             RectangleF _nowRect = meRectSearch.RectSearchArce;//内
                             RectangleF _nowRect2 = meRectSearch.RectSearchArce2;//外
                             switch (arceNo)
@@ -1034,8 +1034,8 @@ namespace GarnoTia.AutoDelect
                         {
                             #region Msg
                             if (bCreatElement) break;
-                            float offsetX = mousePoint.X - lisPts[0].X;
-                            float offsetY = mousePoint.Y - lisPts[0].Y;
+                            float offsetX = mousePoint.X - lastMousePts[0].X;
+                            float offsetY = mousePoint.Y - lastMousePts[0].Y;
                             PointF _center = meCircleSearch.Center;
                             float _radius1 = meCircleSearch.Radius1;
                             float _radius2 = meCircleSearch.Radius2;
@@ -1063,8 +1063,8 @@ namespace GarnoTia.AutoDelect
                         {
                             #region msg
                             if (bCreatElement) break;
-                            float offsetX = mousePoint.X - lisPts[0].X;
-                            float offsetY = mousePoint.Y - lisPts[0].Y;
+                            float offsetX = mousePoint.X - lastMousePts[0].X;
+                            float offsetY = mousePoint.Y - lastMousePts[0].Y;
                             PointF _middle = meLongHolePoint.MidPoint;
                             float _length1 = meLongHolePoint.Axial1;
                             float _length2 = meLongHolePoint.Axial2;
@@ -1149,7 +1149,7 @@ namespace GarnoTia.AutoDelect
                                         #region Msg
                                         PointF[] pt4 = meSpaceDelect.Pts4;
                                         PointF rotateCenter = new PointF((pt4[0].X + pt4[2].X) / 2, (pt4[0].Y + pt4[2].Y) / 2);
-                                        float angle1 = (float)Math.Atan2(lisPts[0].Y - rotateCenter.Y, lisPts[0].X - rotateCenter.X);
+                                        float angle1 = (float)Math.Atan2(lastMousePts[0].Y - rotateCenter.Y, lastMousePts[0].X - rotateCenter.X);
                                         float angle2 = (float)Math.Atan2(mousePoint.Y - rotateCenter.Y, mousePoint.X - rotateCenter.X);
                                         for (byte i = 0; i < 4; i++)
                                         {
@@ -1161,8 +1161,8 @@ namespace GarnoTia.AutoDelect
                                 case 2: //move
                                     {
                                         #region Msg
-                                        float offsetX = mousePoint.X - lisPts[0].X;
-                                        float offsetY = mousePoint.Y - lisPts[0].Y;
+                                        float offsetX = mousePoint.X - lastMousePts[0].X;
+                                        float offsetY = mousePoint.Y - lastMousePts[0].Y;
                                         PointF[] pt4 = meSpaceDelect.Pts4;
                                         for (byte i = 0; i < 4; i++)
                                         {
@@ -1238,8 +1238,8 @@ namespace GarnoTia.AutoDelect
                 }
                 // The current position becomes the anchor for the next event, which keeps all the
                 // offsets above incremental.
-                lisPts.Clear();
-                lisPts.Add(mousePoint);
+                lastMousePts.Clear();
+                lastMousePts.Add(mousePoint);
             }
         }
     }

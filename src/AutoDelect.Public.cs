@@ -468,7 +468,7 @@ namespace GarnoTia.AutoDelect
                 if (imagePieces != null && imagePieces.Count != 0)
                 {
                     this.pieceRanges = imagePieces.ToArray();
-                    this.piceOffset = imageOffset.ToArray();
+                    this.pieceOffset = imageOffset.ToArray();
                     this.pieceUsed = new bool[this.pieceRanges.Length];
                     // In the tiled path the whole image is the used rect, and tile rectangles are
                     // in the same coordinates as sourceByte. The offset list is copied as given,
@@ -482,7 +482,7 @@ namespace GarnoTia.AutoDelect
                     this.pieceRanges = new Rectangle[] { new Rectangle(0, 0, sourceByte.GetLength(1), sourceByte.GetLength(0)) };
                     this.pieceUsed = new bool[1];
                     this.usedImageRect = this.pieceRanges[0];
-                    this.piceOffset = new Point[1];
+                    this.pieceOffset = new Point[1];
                 }
 
                 int width = sourceByte.GetLength(1);
@@ -499,7 +499,7 @@ namespace GarnoTia.AutoDelect
                 this.sourceBitmap2 = null;
 
                 // Only tile 0 is pre-processed up front. Other tiles are processed on demand by
-                // ProcessUnusedPice, and bUsedAllPiece stays false until all are done.
+                // ProcessUnusedPiece, and bUsedAllPiece stays false until all are done.
                 if (bExtendImageProcess && ImagePreparatoryProcessing != null)
                 {
                     if (pieceRanges.Length == 1)
@@ -521,7 +521,7 @@ namespace GarnoTia.AutoDelect
 
                         this.bUsedAllPiece = false;
                     }
-                    // Marks tile 0 as done in both branches, so ProcessUnusedPice never processes
+                    // Marks tile 0 as done in both branches, so ProcessUnusedPiece never processes
                     // it twice.
                     this.pieceUsed[0] = true;
                 }
@@ -557,7 +557,7 @@ namespace GarnoTia.AutoDelect
                 if (imagePieces != null && imagePieces.Count != 0)
                 {
                     this.pieceRanges = imagePieces.ToArray();
-                    this.piceOffset = imageOffset.ToArray();
+                    this.pieceOffset = imageOffset.ToArray();
                     this.pieceUsed = new bool[this.pieceRanges.Length];
                     this.usedImageRect = new Rectangle(0, 0, sourceBitmap.Width, sourceBitmap.Height);
                 }
@@ -566,7 +566,7 @@ namespace GarnoTia.AutoDelect
                     this.pieceRanges = new Rectangle[] { new Rectangle(0, 0, sourceBitmap.Width, sourceBitmap.Height) };
                     this.pieceUsed = new bool[1];
                     this.usedImageRect = this.pieceRanges[0];
-                    this.piceOffset = new Point[1];
+                    this.pieceOffset = new Point[1];
                 }
 
                 //*******图像转为8为灰度图
@@ -661,7 +661,7 @@ namespace GarnoTia.AutoDelect
         /// Pre-processes, on demand, every not-yet-used tile that overlaps any given rectangle.
         /// Each tile is done at most once; bUsedAllPiece becomes true once no tile is left pending.
         /// </summary>
-        private void ProcessUnusedPice(Rectangle[] rects)
+        private void ProcessUnusedPiece(Rectangle[] rects)
         {
             if (!bExtendImageProcess)
             {
@@ -729,7 +729,7 @@ namespace GarnoTia.AutoDelect
         /// are truncated to int, so 12.9 tests pixel 12. Contains excludes the right and bottom
         /// edges.
         /// </summary>
-        private void ProcessUnusedPice(PointF[] pts)
+        private void ProcessUnusedPiece(PointF[] pts)
         {
             if (!bExtendImageProcess)
             {

@@ -20,9 +20,9 @@ namespace GarnoTia.AutoDelect
         ArcePointBase meArcePointBase = new ArcePointBase();
 
         //图像变量
-        List<PointF> lisPts = new List<PointF>();//局域边缘搜索方法用，内部成员变量
+        List<PointF> lastMousePts = new List<PointF>();//拖动时上一次的鼠标位置
         Rectangle[] pieceRanges = null;
-        Point[] piceOffset = null;
+        Point[] pieceOffset = null;
         bool[] pieceUsed = null;//已经处理的pieceRange位置变量清除标记位
         bool bUsedAllPiece = false;
         //定义元素绘制的画笔
@@ -227,7 +227,7 @@ namespace GarnoTia.AutoDelect
             // Prepares the two bounding squares of the inner and outer radii, so the whole ring is
             // ready before searching.
             if (!bUsedAllPiece)
-                ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(pt.X - arcPointArce.Radius1), (int)(pt.Y - arcPointArce.Radius1), (int)(2.0f * arcPointArce.Radius1), (int)(2.0f * arcPointArce.Radius1)), new Rectangle((int)(pt.X - arcPointArce.Radius2), (int)(pt.Y - arcPointArce.Radius2), (int)(2.0f * arcPointArce.Radius2), (int)(2.0f * arcPointArce.Radius2)) });
+                ProcessUnusedPiece(new Rectangle[] { new Rectangle((int)(pt.X - arcPointArce.Radius1), (int)(pt.Y - arcPointArce.Radius1), (int)(2.0f * arcPointArce.Radius1), (int)(2.0f * arcPointArce.Radius1)), new Rectangle((int)(pt.X - arcPointArce.Radius2), (int)(pt.Y - arcPointArce.Radius2), (int)(2.0f * arcPointArce.Radius2), (int)(2.0f * arcPointArce.Radius2)) });
 
             DelectPointArea(pt, arcPointArce.Radius1, arcPointArce.Radius2,
                                arcPointArce.StartAngle, arcPointArce.SweepAngle, arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
@@ -309,7 +309,7 @@ namespace GarnoTia.AutoDelect
             }
 
             if (!bUsedAllPiece)
-                ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(pt.X - circlePointArce.Radius1), (int)(pt.Y - circlePointArce.Radius1), (int)(2.0f * circlePointArce.Radius1), (int)(2.0f * circlePointArce.Radius1)), new Rectangle((int)(pt.X - circlePointArce.Radius2), (int)(pt.Y - circlePointArce.Radius2), (int)(2.0f * circlePointArce.Radius2), (int)(2.0f * circlePointArce.Radius2)) });
+                ProcessUnusedPiece(new Rectangle[] { new Rectangle((int)(pt.X - circlePointArce.Radius1), (int)(pt.Y - circlePointArce.Radius1), (int)(2.0f * circlePointArce.Radius1), (int)(2.0f * circlePointArce.Radius1)), new Rectangle((int)(pt.X - circlePointArce.Radius2), (int)(pt.Y - circlePointArce.Radius2), (int)(2.0f * circlePointArce.Radius2), (int)(2.0f * circlePointArce.Radius2)) });
 
             DelectPointArea(pt, circlePointArce.Radius1, circlePointArce.Radius2, arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
 
@@ -370,7 +370,7 @@ namespace GarnoTia.AutoDelect
                     pts[i].Y = pts[i].Y - usedImageRect.Y;
                 }
             }
-            if (!bUsedAllPiece) ProcessUnusedPice(pts);
+            if (!bUsedAllPiece) ProcessUnusedPiece(pts);
 
 
             fLoction = null;
@@ -466,7 +466,7 @@ namespace GarnoTia.AutoDelect
 
             //局部图生成模式
             if (!bUsedAllPiece)
-                ProcessUnusedPice(new PointF[] { pt1, pt2 });
+                ProcessUnusedPiece(new PointF[] { pt1, pt2 });
 
             DelectPointArea(new PointF[] { pt1, pt2 }, arcePointBase.ProjectionWidth, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             // A single point search gives at most one point, so any non-empty result counts as
@@ -557,7 +557,7 @@ namespace GarnoTia.AutoDelect
             // radii axis3/2 and axis2/2 on one side of the hole.
             PointF[] allPts = new PointF[] { pt31, pt32, pt22, pt21 };
             if (!bUsedAllPiece)
-                ProcessUnusedPice(allPts);
+                ProcessUnusedPiece(allPts);
             DelectPointArea(allPts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
 
             //先获得结论直线
@@ -570,7 +570,7 @@ namespace GarnoTia.AutoDelect
             //2，分别求出圆侧小圆弧S形扫描检出的直线1和检测直线2；
             allPts = new PointF[] { pt23, pt24, pt34, pt33 };
             if (!bUsedAllPiece)
-                ProcessUnusedPice(allPts);
+                ProcessUnusedPiece(allPts);
             DelectPointArea(allPts, arcePointBase.ProjectionWidth, arcePointBase.SumPoint, usedSourceBitmap, out fLoction1, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
             //先获得结论直线
             PointF[] lineA2 = null;
@@ -589,7 +589,7 @@ namespace GarnoTia.AutoDelect
 
             //测量左侧小圆弧
             if (!bUsedAllPiece)
-                ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(pt2.X - axis3 / 2), (int)(pt2.Y - axis3 / 2), (int)(2.0f * axis3 / 2), (int)(2.0f * axis3 / 2)), new Rectangle((int)(pt2.X - axis2 / 2), (int)(pt2.Y - axis2 / 2), (int)(2.0f * axis2 / 2), (int)(2.0f * axis2 / 2)) });
+                ProcessUnusedPiece(new Rectangle[] { new Rectangle((int)(pt2.X - axis3 / 2), (int)(pt2.Y - axis3 / 2), (int)(2.0f * axis3 / 2), (int)(2.0f * axis3 / 2)), new Rectangle((int)(pt2.X - axis2 / 2), (int)(pt2.Y - axis2 / 2), (int)(2.0f * axis2 / 2), (int)(2.0f * axis2 / 2)) });
             List<PointF> fLoction3 = null;
             // The end arc is searched as a half circle, 180 degrees starting 90 degrees before the
             // hole angle, with the ring between the two half axes as its radii.
@@ -604,7 +604,7 @@ namespace GarnoTia.AutoDelect
 
             //测量右侧小圆弧
             if (!bUsedAllPiece)
-                ProcessUnusedPice(new Rectangle[] { new Rectangle((int)(pt3.X - axis3 / 2), (int)(pt3.Y - axis3 / 2), (int)(2.0f * axis3 / 2), (int)(2.0f * axis3 / 2)), new Rectangle((int)(pt3.X - axis2 / 2), (int)(pt3.Y - axis2 / 2), (int)(2.0f * axis2 / 2), (int)(2.0f * axis2 / 2)) });
+                ProcessUnusedPiece(new Rectangle[] { new Rectangle((int)(pt3.X - axis3 / 2), (int)(pt3.Y - axis3 / 2), (int)(2.0f * axis3 / 2), (int)(2.0f * axis3 / 2)), new Rectangle((int)(pt3.X - axis2 / 2), (int)(pt3.Y - axis2 / 2), (int)(2.0f * axis2 / 2), (int)(2.0f * axis2 / 2)) });
             List<PointF> fLoction4 = null;
             DelectPointArea(pt3, axis3 / 2, axis2 / 2, axisAngle + 90, 180,
                              arcePointBase.SumPoint, usedSourceBitmap, arcePointBase.ProjectionWidth, out fLoction4, arcePointBase.DirectionValue, arcePointBase.Sensitivity / 100f, arcePointBase.MaxGray, arcePointBase.MinGray, arcePointBase.FilterValue, arcePointBase.FilterHeight, arcePointBase.SharpValue);
@@ -673,7 +673,7 @@ namespace GarnoTia.AutoDelect
 
             }
             if (!bUsedAllPiece)
-                ProcessUnusedPice(ptF);
+                ProcessUnusedPiece(ptF);
 
             //获得中垂线的长度
             float width = (float)Math.Sqrt((ptF[0].X - ptF[3].X) * (ptF[0].X - ptF[3].X) + (ptF[0].Y - ptF[3].Y) * (ptF[0].Y - ptF[3].Y));

@@ -142,11 +142,11 @@ namespace GarnoTia.AutoDelect
                         if (bSelectd) mouseCursor = SelectDelectArce(meSpaceDelect, mousePoint, disValue, out arceNo);
                         break;
                     case DelectType.RectSearch:
-                        bSelectd = meRectSearch != null && SelectDelectArce(meRectSearch, disValue, mousePoint);
+                        bSelectd = meRectSearch != null && SelectDelectArea(meRectSearch, disValue, mousePoint);
                         if (bSelectd) mouseCursor = SelectDelectArce(meRectSearch, mousePoint, disValue, out arceNo);
                         break;
                     case DelectType.CircleSearch:
-                        bSelectd = meCircleSearch != null && SelectDelectArce(meCircleSearch, disValue, mousePoint);
+                        bSelectd = meCircleSearch != null && SelectDelectArea(meCircleSearch, disValue, mousePoint);
                         if (bSelectd) mouseCursor = SelectDelectArce(meCircleSearch, mousePoint, disValue, out arceNo);
                         break;
                 }

@@ -95,7 +95,7 @@ namespace GarnoTia.AutoDelect
         /// Each rectangle is turned into four bands, one per side, each 2*disValue thick. Only the
         /// outlines can be hit, not the inside.
         /// </summary>
-        private bool SelectDelectArce(RectSearch rectSearch, float disValue, PointF selectPoint)
+        private bool SelectDelectArea(RectSearch rectSearch, float disValue, PointF selectPoint)
         {
             // The outlines come from meRectSearch, not from the rectSearch argument.
             RectangleF rectF = meRectSearch.RectSearchArce;
@@ -145,7 +145,7 @@ namespace GarnoTia.AutoDelect
             return false;
         }
 
-        private bool SelectDelectArce(CircleSearch circleSearch, float disValue, PointF selectPoint)
+        private bool SelectDelectArea(CircleSearch circleSearch, float disValue, PointF selectPoint)
         {
             float r = circleSearch.Radius1;
             float rh = circleSearch.Radius2;

@@ -24,7 +24,7 @@ namespace GarnoTia.AutoDelect
             float LastStep = 30;
             float Step = 30;
             ///查找是否继续
-            bool isBlood = true;
+            bool isSearching = true;
 
             ///拓展前先存储
             pts2 = pt2;
@@ -32,7 +32,7 @@ namespace GarnoTia.AutoDelect
             PointF P1 = pts2[1]; PointF P2 = pts2[0];
             // Each outer pass grows the line at both ends and refits it; the pass ends when both
             // step sizes have halved to 1 or below, or after 51 passes.
-            while (isBlood && (LastStep > 1 || Step > 1))
+            while (isSearching && (LastStep > 1 || Step > 1))
             {
                 // The probe strips are offset sideways along the unit vector from the mouse point
                 // to its foot on the current line, so the strip straddles the line. If the mouse
@@ -75,7 +75,7 @@ namespace GarnoTia.AutoDelect
                     }
                     if (p4 != null && p4.Length > 0)
                     {
-                        bool isEcs = false;
+                        bool hasOutlier = false;
                         foreach (PointF item in p4)
                         {
                             // The whole batch of edge points is rejected if any one of them lies
@@ -86,11 +86,11 @@ namespace GarnoTia.AutoDelect
                             {
                                 p4 = null;
                                 LastStep /= 2;
-                                isEcs = true;
+                                hasOutlier = true;
                                 break;
                             }
                         }
-                        if (!isEcs)
+                        if (!hasOutlier)
                         {
                             isEx1 = true;
                             ptList.AddRange(p4);
@@ -134,7 +134,7 @@ namespace GarnoTia.AutoDelect
                     }
                     if (p5 != null && p5.Length > 0)
                     {
-                        bool isEcs = false;
+                        bool hasOutlier = false;
                         foreach (PointF item in p5)
                         {
                             float f = (float)PointLineDistance(item, pts2[0], pts2[1]);
@@ -142,11 +142,11 @@ namespace GarnoTia.AutoDelect
                             {
                                 p5 = null;
                                 Step /= 2;
-                                isEcs = true;
+                                hasOutlier = true;
                                 break;
                             }
                         }
-                        if (!isEcs)
+                        if (!hasOutlier)
                         {
                             isEx1 = true;
                             ptList.AddRange(p5);
@@ -171,7 +171,7 @@ namespace GarnoTia.AutoDelect
                 }
                 if (++mCount > 50)
                 {///最多拓展50次
-                    isBlood = false;
+                    isSearching = false;
                 }
 
             }
@@ -187,14 +187,14 @@ namespace GarnoTia.AutoDelect
             if (GetBothCircleNode(midPoint, r2, mousePt, arceH, out p))
             {
                 // Both arc directions start with a 10° step (0.01745 rad × 10) and halve on each
-                // failure until the step is at or below Bggau, which is about 1°.
+                // failure until the step is at or below oneDegree, which is about 1°.
                 float angle1 = 0.017453292519943295792825542952831f * 10;
                 float angle2 = 0.017453292519943295792825542952831f * 10;
                 // p holds three points from GetBothCircleNode. Elements 0 and 2 are the two
                 // growing arc ends, and element 1 stays fixed as the interior reference used in
                 // the wrap test below.
                 PointF ppp1 = p[0]; PointF ppp2 = p[2];
-                bool isBlood = true;
+                bool isSearching = true;
 
                 ///以下求鼠标方向
                 float mouseR = (float)Math.Sqrt((mousePt.X - midPoint.X) * (mousePt.X - midPoint.X) + (mousePt.Y - midPoint.Y) * (mousePt.Y - midPoint.Y));
@@ -205,13 +205,13 @@ namespace GarnoTia.AutoDelect
                 List<PointF> ptList = new List<PointF>();
                 ptList.AddRange(p);
                 int mCount = 0;
-                float Bggau = (1.0f / 180.0f) * 3.1415926f;
-                while (isBlood && (angle1 > Bggau || angle2 > Bggau))
+                float oneDegree = (1.0f / 180.0f) * 3.1415926f;
+                while (isSearching && (angle1 > oneDegree || angle2 > oneDegree))
                 {
                     PointF[] pp1 = null;
                     bool isEx = false;
                     ///第一方向
-                    while (angle1 > Bggau)
+                    while (angle1 > oneDegree)
                     {
                         // The next probe centre is the current end rotated by angle1 about the
                         // current fit centre. The second direction uses -angle2, so the two ends
@@ -227,7 +227,7 @@ namespace GarnoTia.AutoDelect
                         new PointF(p1.X - p1v.X * arceH-perp.X*2.5f, p1.Y - p1v.Y * arceH-perp.Y*2.5f) }, newByte);
                         if (pp1 != null && pp1.Length > 0)
                         {
-                            bool isEcs = false;
+                            bool hasOutlier = false;
                             foreach (PointF v in pp1)
                             {
                                 // A point is accepted only if its radial distance from the fitted
@@ -239,11 +239,11 @@ namespace GarnoTia.AutoDelect
                                 {
                                     pp1 = null;
                                     angle1 /= 2;
-                                    isEcs = true;
+                                    hasOutlier = true;
                                     break;
                                 }
                             }
-                            if (!isEcs)
+                            if (!hasOutlier)
                             {
                                 isEx = true;
                                 ptList.AddRange(pp1);
@@ -254,16 +254,16 @@ namespace GarnoTia.AutoDelect
                         }
                         else
                         {
-                            if (angle1 > Bggau)
+                            if (angle1 > oneDegree)
                                 angle1 /= 2;
                         }
-                        if ((pp1 == null || pp1.Length == 0) && angle1 > Bggau)
+                        if ((pp1 == null || pp1.Length == 0) && angle1 > oneDegree)
                             continue;
                         break;
                     }
                     ///第二方向
                     PointF[] pp2 = null;
-                    while (angle2 > Bggau)
+                    while (angle2 > oneDegree)
                     {
                         PointF p2 = VectorRotate(temP0, ppp2, -angle2);
                         PointF p2v = new PointF((ppp2.X - temP0.X) / temR * negative, (ppp2.Y - temP0.Y) / temR * negative);
@@ -274,7 +274,7 @@ namespace GarnoTia.AutoDelect
                         new PointF(p2.X - p2v.X * arceH-perp.X*2.5f , p2.Y - p2v.Y * arceH-perp.Y*2.5f)}, newByte);
                         if (pp2 != null && pp2.Length > 0)
                         {
-                            bool isEcs = false;
+                            bool hasOutlier = false;
                             foreach (PointF v in pp2)
                             {
                                 float len = Math.Abs((float)Math.Sqrt((v.X - temP0.X) * (v.X - temP0.X)
@@ -283,11 +283,11 @@ namespace GarnoTia.AutoDelect
                                 {
                                     pp2 = null;
                                     angle2 /= 2;
-                                    isEcs = true;
+                                    hasOutlier = true;
                                     break;
                                 }
                             }
-                            if (!isEcs)
+                            if (!hasOutlier)
                             {
                                 isEx = true;
                                 ptList.AddRange(pp2);
@@ -296,10 +296,10 @@ namespace GarnoTia.AutoDelect
                         }
                         else
                         {
-                            if (angle2 > Bggau)
+                            if (angle2 > oneDegree)
                                 angle2 /= 2;
                         }
-                        if ((pp2 == null || pp2.Length == 0) && angle2 > Bggau)
+                        if ((pp2 == null || pp2.Length == 0) && angle2 > oneDegree)
                             continue;
                         break;
                     }
@@ -332,9 +332,9 @@ namespace GarnoTia.AutoDelect
                     }
                     else
                     {///超过一半为不合理进行终止
-                        isBlood = false;
+                        isSearching = false;
                     }
-                    if (++mCount > 50) isBlood = false;///最多拓展50次
+                    if (++mCount > 50) isSearching = false;///最多拓展50次
 
                 }
             }
@@ -358,20 +358,20 @@ namespace GarnoTia.AutoDelect
                 float angle2 = 0.017453292519943295792825542952831f * 10;
                 pppArce1 = ps[0];
                 pppArce2 = ps[2];
-                bool isBlood = true;
+                bool isSearching = true;
                 float mouseR = (float)Math.Sqrt((mousePt.X - p.X) * (mousePt.X - p.X) + (mousePt.Y - p.Y) * (mousePt.Y - p.Y));
                 int negative = mouseR < r2 ? 1 : -1;
 
                 List<PointF> ptList = new List<PointF>();
                 ptList.AddRange(ps);
                 int mCount = 0;
-                float Bggau = (1.0f / 180.0f) * 3.1415926f;
-                while (isBlood && (angle1 > Bggau || angle2 > Bggau))
+                float oneDegree = (1.0f / 180.0f) * 3.1415926f;
+                while (isSearching && (angle1 > oneDegree || angle2 > oneDegree))
                 {
                     PointF[] pp1 = null;
                     bool isEx = false;
                     ///下方向
-                    while (angle1 > Bggau)
+                    while (angle1 > oneDegree)
                     {
                         PointF p1 = VectorRotate(temP0, pppArce1, angle1);
                         PointF p1v = new PointF((pppArce1.X - temP0.X) / temR * negative, (pppArce1.Y - temP0.Y) / temR * negative);
@@ -382,7 +382,7 @@ namespace GarnoTia.AutoDelect
                         new PointF(p1.X - p1v.X * arceH-perp.X*2.5f, p1.Y - p1v.Y * arceH-perp.Y*2.5f) }, newByte);
                         if (pp1 != null && pp1.Length > 0)
                         {
-                            bool isEcs = false;
+                            bool hasOutlier = false;
                             foreach (PointF v in pp1)
                             {
                                 float len = Math.Abs((float)Math.Sqrt((v.X - temP0.X) * (v.X - temP0.X)
@@ -391,11 +391,11 @@ namespace GarnoTia.AutoDelect
                                 {
                                     pp1 = null;
                                     angle1 /= 2;
-                                    isEcs = true;
+                                    hasOutlier = true;
                                     break;
                                 }
                             }
-                            if (!isEcs)
+                            if (!hasOutlier)
                             {
                                 isEx = true;
                                 ptList.AddRange(pp1);
@@ -404,16 +404,16 @@ namespace GarnoTia.AutoDelect
                         }
                         else
                         {
-                            if (angle1 > Bggau)
+                            if (angle1 > oneDegree)
                                 angle1 /= 2;
                         }
-                        if ((pp1 == null || pp1.Length == 0) && angle1 > Bggau)
+                        if ((pp1 == null || pp1.Length == 0) && angle1 > oneDegree)
                             continue;
                         break;
                     }
                     ///顺方向
                     PointF[] pp2 = null;
-                    while (angle2 > Bggau)
+                    while (angle2 > oneDegree)
                     {
                         PointF p2 = VectorRotate(temP0, pppArce2, -angle2);
                         PointF p2v = new PointF((pppArce2.X - temP0.X) / temR * negative, (pppArce2.Y - temP0.Y) / temR * negative);
@@ -425,7 +425,7 @@ namespace GarnoTia.AutoDelect
 
                         if (pp2 != null && pp2.Length > 0)
                         {
-                            bool isEcs = false;
+                            bool hasOutlier = false;
                             foreach (PointF v in pp2)
                             {
                                 float len = Math.Abs((float)Math.Sqrt((v.X - temP0.X) * (v.X - temP0.X)
@@ -434,11 +434,11 @@ namespace GarnoTia.AutoDelect
                                 {
                                     pp2 = null;
                                     angle2 /= 2;
-                                    isEcs = true;
+                                    hasOutlier = true;
                                     break;
                                 }
                             }
-                            if (!isEcs)
+                            if (!hasOutlier)
                             {
                                 isEx = true;
                                 ptList.AddRange(pp2);
@@ -447,10 +447,10 @@ namespace GarnoTia.AutoDelect
                         }
                         else
                         {
-                            if (angle2 > Bggau)
+                            if (angle2 > oneDegree)
                                 angle2 /= 2;
                         }
-                        if ((pp2 == null || pp2.Length == 0) && angle2 > Bggau)
+                        if ((pp2 == null || pp2.Length == 0) && angle2 > oneDegree)
                             continue;
 
                         break;
@@ -493,11 +493,11 @@ namespace GarnoTia.AutoDelect
                         // from end 1, and growth stops.
                         startAngle = aAngle1;
                         sweepAngle = 355;
-                        isBlood = false;
+                        isSearching = false;
                     }
                     // Growth is capped at 355° so the two ends never overlap into a full circle.
-                    if (sweepAngle > 355) isBlood = false;///最多355°
-                    if (++mCount > 50) isBlood = false;///最多拓展50次
+                    if (sweepAngle > 355) isSearching = false;///最多355°
+                    if (++mCount > 50) isSearching = false;///最多拓展50次
 
                 }
             }

@@ -104,7 +104,7 @@ namespace GarnoTia.AutoDelect
             float left = 0;
             float top = 0;
             float right = 0;
-            float button = 0;
+            float bottom = 0;
             for (int i = 0; i < 4; i++)
             {
                 //按照旋转执行顺序的变换矩阵
@@ -115,7 +115,7 @@ namespace GarnoTia.AutoDelect
                     left = pts[i].X;
                     top = pts[i].Y;
                     right = pts[i].X;
-                    button = pts[i].Y;
+                    bottom = pts[i].Y;
                 }
                 else
                 {
@@ -125,15 +125,15 @@ namespace GarnoTia.AutoDelect
                         right = pts[i].X;
                     if (pts[i].Y < top)
                         top = pts[i].Y;
-                    if (pts[i].Y > button)
-                        button = pts[i].Y;
+                    if (pts[i].Y > bottom)
+                        bottom = pts[i].Y;
                 }
 
             }
             // The new size is the rotated box truncated to int. At 90 degrees a 40x30 image
             // becomes about 30x40, and at 0 degrees it stays 40x30.
             int NewWith = (int)(right - left);     //求得新图像的宽度
-            int NewHeight = (int)(button - top); //求的新图像的高度
+            int NewHeight = (int)(bottom - top); //求的新图像的高度
             // An int array is used so that -1 can mark pixels with no source, which no byte value
             // could express.
             newDatas = new int[NewHeight, NewWith];
@@ -227,7 +227,7 @@ namespace GarnoTia.AutoDelect
             float left = 0;
             float top = 0;
             float right = 0;
-            float button = 0;
+            float bottom = 0;
             for (int i = 0; i < 4; i++)
             {
                 //按照旋转执行顺序的变换矩阵
@@ -238,7 +238,7 @@ namespace GarnoTia.AutoDelect
                     left = pts[i].X;
                     top = pts[i].Y;
                     right = pts[i].X;
-                    button = pts[i].Y;
+                    bottom = pts[i].Y;
                 }
                 else
                 {
@@ -248,12 +248,12 @@ namespace GarnoTia.AutoDelect
                         right = pts[i].X;
                     if (pts[i].Y < top)
                         top = pts[i].Y;
-                    if (pts[i].Y > button)
-                        button = pts[i].Y;
+                    if (pts[i].Y > bottom)
+                        bottom = pts[i].Y;
                 }
             }
             int NewWith = (int)(right - left);     //求得新图像的宽度
-            int NewHeight = (int)(button - top); //求的新图像的高度
+            int NewHeight = (int)(bottom - top); //求的新图像的高度
             // The rotated rect is centred on the original rect, so X and Y are negative when the
             // rotated box is larger. Only Width and Height are used by the callers shown.
             newAreaRect.X = (arceRect.Width - NewWith) / 2;
@@ -775,9 +775,9 @@ namespace GarnoTia.AutoDelect
             int prodCount = 0;
             int totalAngle = 0;
             int diss = 0;
-            // diss and breakkk do not affect the result, because breakkk is never set to true.
+            // diss and bBreak do not affect the result, because bBreak is never set to true.
             diss = (int)(markList.Count * (1f - minValue));
-            bool breakkk = false;
+            bool bBreak = false;
             foreach (Point tempPT in markList)
             {
                 // The indexes are point plus offset, so the caller must keep the template box
@@ -787,7 +787,7 @@ namespace GarnoTia.AutoDelect
             }
             #region 获取变换角度
 
-            if (breakkk) correlationValue = 0;
+            if (bBreak) correlationValue = 0;
             else correlationValue = prodCount * 1.0 / markList.Count;
             #endregion
         }
@@ -907,11 +907,11 @@ namespace GarnoTia.AutoDelect
             }
 
             Rectangle reg = levelEdges[levelEdges.Length - 1].AreaEdgeRect;
-            float radio = (float)Math.Sqrt(reg.Width * reg.Width + reg.Height * reg.Height);
+            float diagonal = (float)Math.Sqrt(reg.Width * reg.Width + reg.Height * reg.Height);
             // This is the angle at which a point half a diagonal from the centre moves by about
             // one pixel. For a 30x23 top-level rect the diagonal is about 37.8, atan2(1, 18.9) is
             // about 3.03 degrees, and stepAngle becomes about 6.06 degrees.
-            float singleAngle = (float)(Math.Atan2(1, radio / 2) * 180 / Math.PI);
+            float singleAngle = (float)(Math.Atan2(1, diagonal / 2) * 180 / Math.PI);
             int stepMove = 1;   //搜索位置迭代步距
             float stepAngle = singleAngle * 2;  //搜索角度迭代
             if (maxCount <= 1)  //二分查找定位
@@ -2052,22 +2052,22 @@ namespace GarnoTia.AutoDelect
             PointF pk = new PointF(midPoint.X + radius2, midPoint.Y);  //计算圆上的点2
             // The box runs radially from radius1 to radius2. Equal radii give a zero length and a
             // NaN unit direction.
-            float noodles = Math.Abs(radius1 - radius2);
+            float boxLength = Math.Abs(radius1 - radius2);
             float circle = 0;
             float newGray = 0;  //新的灰度值矩阵
             // pt1 is the unit radial direction and pt2 is perpendicular to it. The loop below
             // rotates both together with the start point.
-            PointF pt1 = new PointF((pk.X - pt.X) / noodles, (pk.Y - pt.Y) / noodles);  //(x,y)方向上的单位
+            PointF pt1 = new PointF((pk.X - pt.X) / boxLength, (pk.Y - pt.Y) / boxLength);  //(x,y)方向上的单位
             PointF pt2 = new PointF(pt1.Y, -pt1.X);  //(x,y)方向上的单位 方向垂直
 
             PointF ptM1 = pt1;
             PointF ptM2 = pt2;
 
-            float circleNews = (float)((radius1 + radius2) * Math.PI);
+            float circumference = (float)((radius1 + radius2) * Math.PI);
 
             // The number of samples is the mean circumference divided by the box width. For radii
             // 100 and 120 with width 10, that is 220 * pi, about 691, giving 69 samples.
-            circle = (int)(circleNews / widthValue);
+            circle = (int)(circumference / widthValue);
             // This is the angular step in radians per sample. With 69 samples it is 360 / 69,
             // about 5.2 degrees.
             float dfi = (float)(360f / circle * Math.PI / 180);  //角度变换
@@ -2076,7 +2076,7 @@ namespace GarnoTia.AutoDelect
 
             for (int i = 0; i < circle; i++)
             {
-                GetByteSourceAverage(sourceBitmap, ptS, ptM1, noodles, ptM2, widthValue, out newGray);
+                GetByteSourceAverage(sourceBitmap, ptS, ptM1, boxLength, ptM2, widthValue, out newGray);
                 newLineByte.Add((byte)(newGray + 0.5f));  //四舍五入
 
                 // The negative angle walks the ring in the rotation direction opposite to

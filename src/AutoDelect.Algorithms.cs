@@ -310,7 +310,7 @@ namespace GarnoTia.AutoDelect
         /// <returns></returns>
         public bool MorePointToSpoint(PointF[] pts,out PointF po,out float R)
         {
-            bool bScess = false;
+            bool bSuccess = false;
             po = new PointF();
             R = 1;
 
@@ -367,20 +367,20 @@ namespace GarnoTia.AutoDelect
                 R = (float)System.Math.Sqrt(x2 * x2 + y4 * y4 - 4 * N) / 2;
                 po.X = (float)(A + x1);
                 po.Y = (float)(B + y1);
-                bScess = true;
+                bSuccess = true;
                
                 // Collinear or too few points make the determinant zero. Double division then
                 // gives NaN or infinity instead of throwing, so NaN is checked explicitly.
                 if (float.IsNaN(po.X) || float.IsNaN(po.Y) || float.IsNaN(R))
-                    bScess = false;
+                    bSuccess = false;
 
             }
             catch
             {
-                bScess = false;
+                bSuccess = false;
             }
             
-            return bScess;
+            return bSuccess;
         }
         /// <summary>
         ///     輪廓圓圓心擬合
@@ -899,7 +899,7 @@ namespace GarnoTia.AutoDelect
         public byte[,] GetDatasByRectangle(byte[,] sourceBit,Rectangle usedRect)
         {
              int SourceW = sourceBit.GetLength(1);
-             int Coloum = 0;
+             int Column = 0;
              int Row = 0;
 
             int BitH = sourceBit.GetLength(0);
@@ -914,9 +914,9 @@ namespace GarnoTia.AutoDelect
             for (sourceY = usedRect.Y, tagY = 0; sourceY < BitH && tagY < boolH; sourceY++, tagY++)
             {
                 Row = 0;
-                for (Coloum = usedRect.X; Coloum < SourceW && Row < boolW; Coloum++, Row++)
+                for (Column = usedRect.X; Column < SourceW && Row < boolW; Column++, Row++)
                 {
-                    result[tagY, Row] = sourceBit[sourceY, Coloum];
+                    result[tagY, Row] = sourceBit[sourceY, Column];
                 }
             }
             return result;
@@ -930,7 +930,7 @@ namespace GarnoTia.AutoDelect
         public void SetDatasByRectangle(ref byte[,] sourceBit, byte[,] newBytes, Rectangle usedRect)
         {
             int SourceW = sourceBit.GetLength(1);
-            int Coloum = 0;
+            int Column = 0;
             int Row = 0;
 
             int BitH = sourceBit.GetLength(0);
@@ -943,9 +943,9 @@ namespace GarnoTia.AutoDelect
             // usedRect inside the source.
             for (sourceY = usedRect.Y, tagY = 0; sourceY < BitH && tagY < boolH; sourceY++, tagY++)
             {
-                for (Coloum = usedRect.X, Row = 0; Coloum < SourceW && Row < boolW; Coloum++, Row++)
+                for (Column = usedRect.X, Row = 0; Column < SourceW && Row < boolW; Column++, Row++)
                 {
-                    sourceBit[sourceY, Coloum ] = newBytes[tagY , Row];
+                    sourceBit[sourceY, Column ] = newBytes[tagY , Row];
                 }
             }
         }

@@ -709,10 +709,10 @@ namespace GarnoTia.AutoDelect
                     {
                         PointF midp;
                         float r1;
-                        float startArgle;
+                        float startAngle;
                         float sweepAngle;
-                        this.ExtendDelectArce(pt2, r, mousePt, arceH, newByte, out midp, out r1, out startArgle, out sweepAngle);
-                        if (this.CreatDelectArea(midp, r1, startArgle, sweepAngle, mousePt, arceH, out this.meArcPoint))
+                        this.ExtendDelectArce(pt2, r, mousePt, arceH, newByte, out midp, out r1, out startAngle, out sweepAngle);
+                        if (this.CreatDelectArea(midp, r1, startAngle, sweepAngle, mousePt, arceH, out this.meArcPoint))
                         {
                             this.autoDelectType = ArceType.Arc;
                         }

@@ -179,7 +179,7 @@ namespace GarnoTia.AutoDelect
                g.DrawRectangle(primaryPen, rect2.X - 2, rect2.Y - 2 + rect2.Height, 4, 4);
            }   
         }
-        private void DrawCircleSearch(GarnoTia.IElement.CircleSearch circleSearch, Graphics g, bool sselectd)
+        private void DrawCircleSearch(GarnoTia.IElement.CircleSearch circleSearch, Graphics g, bool selectd)
         {
             PointF center = circleSearch.Center;
             float radius1 = circleSearch.Radius1;

@@ -452,7 +452,7 @@ namespace GarnoTia.AutoDelect
         /// <param name="sourceBit">原数据</param>
         /// <param name="datas">投影数据</param>
         /// <param name="maxData">绝对投影数据最大值</param>
-        private void ProjectionDatas(byte[,] sourceBit, byte filterWidth, byte minGary, byte maxGray,
+        private void ProjectionDatas(byte[,] sourceBit, byte filterWidth, byte minGray, byte maxGray,
             out float[] datas, out float maxData, out float minData)
         {
             // The array is indexed [row, column]. Each column is averaged over its rows, giving
@@ -469,12 +469,12 @@ namespace GarnoTia.AutoDelect
                 {
                     datas[i] += sourceBit[j, i];
                 }
-                // The average is clamped into [minGary, maxGray] before max and min are taken, so
+                // The average is clamped into [minGray, maxGray] before max and min are taken, so
                 // the range check in the caller sees clamped values.
                 datas[i] /= height;
 
-                if (datas[i] < minGary)
-                    datas[i] = minGary;
+                if (datas[i] < minGray)
+                    datas[i] = minGray;
                 if (datas[i] > maxGray)
                     datas[i] = maxGray;
                 if (datas[i] > maxData)
@@ -571,7 +571,7 @@ namespace GarnoTia.AutoDelect
                 datas = temdDatas;
             }
         }
-        private void ProjectionDatas(float[,] sourceBit, byte filterWidth, byte minGary, byte maxGray,
+        private void ProjectionDatas(float[,] sourceBit, byte filterWidth, byte minGray, byte maxGray,
             out float[] datas, out float maxData, out float minData)
         {
             int width = sourceBit.GetLength(1);
@@ -588,8 +588,8 @@ namespace GarnoTia.AutoDelect
                 }
                 datas[i] /= height;
 
-                if (datas[i] < minGary)
-                    datas[i] = minGary;
+                if (datas[i] < minGray)
+                    datas[i] = minGray;
                 if (datas[i] > maxGray)
                     datas[i] = maxGray;
                 if (datas[i] > maxData)

@@ -198,14 +198,14 @@ namespace GarnoTia.AutoDelect
             // which the wrap branch below handles.
             float endAngle = arcPoint.StartAngle + arcPoint.SweepAngle;
             //计算出开始两个点的坐标
-            PointF[] satrtPoints = new PointF[]
+            PointF[] startPoints = new PointF[]
              {
                 VectorRotate(bp,new PointF(arcPoint.Rect1.X + arcPoint.Rect1.Width, arcPoint.Rect1.Y + arcPoint.Rect1.Height/2), (float)(-arcPoint.StartAngle / 180f * Math.PI)),
                 VectorRotate(bp,new PointF(arcPoint.Rect1.X + arcPoint.Rect1.Width, arcPoint.Rect1.Y + arcPoint.Rect1.Height/2), (float)(-(arcPoint.StartAngle+arcPoint.SweepAngle) / 180f * Math.PI))
              };
             // The rotation angle is negated before VectorRotate because screen Y grows downward.
             // The corners then line up with the angles used by the drawing code.
-            float dt1 = (float)Math.Sqrt((satrtPoints[0].X - selectPoint.X) * (satrtPoints[0].X - selectPoint.X) + (satrtPoints[0].Y - selectPoint.Y) * (satrtPoints[0].Y - selectPoint.Y));
+            float dt1 = (float)Math.Sqrt((startPoints[0].X - selectPoint.X) * (startPoints[0].X - selectPoint.X) + (startPoints[0].Y - selectPoint.Y) * (startPoints[0].Y - selectPoint.Y));
             if (dt1 < disValue)
             {
                 // The corner numbers are swapped when Rect1 is the larger circle, so that 1 and 2
@@ -221,7 +221,7 @@ namespace GarnoTia.AutoDelect
                 selectType = 1;
                 return selectType;
             }
-            dt1 = (float)Math.Sqrt((satrtPoints[1].X - selectPoint.X) * (satrtPoints[1].X - selectPoint.X) + (satrtPoints[1].Y - selectPoint.Y) * (satrtPoints[1].Y - selectPoint.Y));
+            dt1 = (float)Math.Sqrt((startPoints[1].X - selectPoint.X) * (startPoints[1].X - selectPoint.X) + (startPoints[1].Y - selectPoint.Y) * (startPoints[1].Y - selectPoint.Y));
             if (dt1 < disValue)
             {
                 if (arcPoint.Rect1.Width < arcPoint.Rect2.Width)
@@ -688,17 +688,17 @@ namespace GarnoTia.AutoDelect
             if (selectAngle > 360) { selectAngle = selectAngle % 360; }
             float endAngle = arcPoint.StartAngle + arcPoint.SweepAngle;
             //计算出开始两个点的坐标
-            PointF[] satrtPoints = new PointF[]
+            PointF[] startPoints = new PointF[]
              {
                 VectorRotate(bp,new PointF(arcPoint.Rect1.X + arcPoint.Rect1.Width, arcPoint.Rect1.Y + arcPoint.Rect1.Height/2), (float)(-arcPoint.StartAngle / 180f * Math.PI)),
                 VectorRotate(bp,new PointF(arcPoint.Rect1.X + arcPoint.Rect1.Width, arcPoint.Rect1.Y + arcPoint.Rect1.Height/2), (float)(-(arcPoint.StartAngle+arcPoint.SweepAngle) / 180f * Math.PI))
              };
-            float dt1 = (float)Math.Sqrt((satrtPoints[0].X - selectPoint.X) * (satrtPoints[0].X - selectPoint.X) + (satrtPoints[0].Y - selectPoint.Y) * (satrtPoints[0].Y - selectPoint.Y));
+            float dt1 = (float)Math.Sqrt((startPoints[0].X - selectPoint.X) * (startPoints[0].X - selectPoint.X) + (startPoints[0].Y - selectPoint.Y) * (startPoints[0].Y - selectPoint.Y));
             if (dt1 < disValue)
             {
                 return true;
             }
-            dt1 = (float)Math.Sqrt((satrtPoints[1].X - selectPoint.X) * (satrtPoints[1].X - selectPoint.X) + (satrtPoints[1].Y - selectPoint.Y) * (satrtPoints[1].Y - selectPoint.Y));
+            dt1 = (float)Math.Sqrt((startPoints[1].X - selectPoint.X) * (startPoints[1].X - selectPoint.X) + (startPoints[1].Y - selectPoint.Y) * (startPoints[1].Y - selectPoint.Y));
             if (dt1 < disValue)
             {
                 return true;

@@ -24,9 +24,9 @@ namespace GarnoTia.AutoDelect
             // dropped, so 1200x900 becomes 600x450 and 101x77 becomes 50x38.
             int Col = sourceDatas.GetLength(1);
             int Row = sourceDatas.GetLength(0);
-            int NewCOl = Col / 2;
+            int NewCol = Col / 2;
             int NewRow = Row / 2;
-            scalingValue = new byte[NewRow, NewCOl];
+            scalingValue = new byte[NewRow, NewCol];
             byte vs = 0;
             for (int i = 0, r = 0; i < Row - 1; i += 2, r++)
             {
@@ -132,19 +132,19 @@ namespace GarnoTia.AutoDelect
             }
             // The new size is the rotated box truncated to int. At 90 degrees a 40x30 image
             // becomes about 30x40, and at 0 degrees it stays 40x30.
-            int NewWith = (int)(right - left);     //求得新图像的宽度
+            int NewWidth = (int)(right - left);     //求得新图像的宽度
             int NewHeight = (int)(bottom - top); //求的新图像的高度
             // An int array is used so that -1 can mark pixels with no source, which no byte value
             // could express.
-            newDatas = new int[NewHeight, NewWith];
+            newDatas = new int[NewHeight, NewWidth];
             //坐标变换
             float sx;
             float sy;
-            float w = NewWith / 2f;
+            float w = NewWidth / 2f;
             float h = NewHeight / 2f;
             for (int i = 0; i < NewHeight; i++)
             {
-                for (int j = 0; j < NewWith; j++)
+                for (int j = 0; j < NewWidth; j++)
                 {
                     // Each output pixel is mapped back into the source (inverse mapping), so every
                     // output pixel gets exactly one value and there are no holes.
@@ -252,18 +252,18 @@ namespace GarnoTia.AutoDelect
                         bottom = pts[i].Y;
                 }
             }
-            int NewWith = (int)(right - left);     //求得新图像的宽度
+            int NewWidth = (int)(right - left);     //求得新图像的宽度
             int NewHeight = (int)(bottom - top); //求的新图像的高度
             // The rotated rect is centred on the original rect, so X and Y are negative when the
             // rotated box is larger. Only Width and Height are used by the callers shown.
-            newAreaRect.X = (arceRect.Width - NewWith) / 2;
+            newAreaRect.X = (arceRect.Width - NewWidth) / 2;
             newAreaRect.Y = (arceRect.Height - NewHeight) / 2;
-            newAreaRect.Width = NewWith;
+            newAreaRect.Width = NewWidth;
             newAreaRect.Height = NewHeight;
             //坐标变换
             float sx = 0;
             float sy = 0;
-            float w = NewWith / 2f;
+            float w = NewWidth / 2f;
             float h = NewHeight / 2f;
             foreach (Point temp in levelEdgeLoction)
             {
@@ -1047,17 +1047,17 @@ namespace GarnoTia.AutoDelect
                             {
                                 if (tempList == null || tempList.Count == 0) continue;
                                 double max = 0;           //获取
-                                Point maxPoit = new Point();
+                                Point maxPoint = new Point();
                                 foreach (System.Drawing.Point pt in tempList) //获取最大值
                                 {
                                     if (tempSearchValue[pt.Y, pt.X] > max)
                                     {
-                                        maxPoit = pt;
+                                        maxPoint = pt;
                                         max = tempSearchValue[pt.Y, pt.X];
                                     }
                                 }
                                 if (max == 0) continue;
-                                ptCollections.Add(maxPoit);
+                                ptCollections.Add(maxPoint);
                                 ptValues.Add(max);
                             }
                             if (ptCollections.Count > 0)
@@ -1213,17 +1213,17 @@ namespace GarnoTia.AutoDelect
                             {
                                 if (tempList == null || tempList.Count == 0) continue;
                                 double max = 0;           //获取
-                                Point maxPoit = new Point();
+                                Point maxPoint = new Point();
                                 foreach (System.Drawing.Point pt in tempList) //获取最大值
                                 {
                                     if (tempSearchValue[pt.Y, pt.X] > max)
                                     {
-                                        maxPoit = pt;
+                                        maxPoint = pt;
                                         max = tempSearchValue[pt.Y, pt.X];
                                     }
                                 }
                                 if (max == 0) continue;
-                                ptCollections.Add(maxPoit);
+                                ptCollections.Add(maxPoint);
                                 ptValues.Add(max);
                             }
                             if (ptCollections.Count > 0)

@@ -570,7 +570,7 @@ namespace GarnoTia.AutoDelect
                 }
 
                 //*******图像转为8为灰度图
-                byte CV_32 = (byte)(Image.GetPixelFormatSize(sourceBitmap.PixelFormat) / 8);//Bitmap图像每个像素的字节数
+                byte bytesPerPixel = (byte)(Image.GetPixelFormatSize(sourceBitmap.PixelFormat) / 8);//Bitmap图像每个像素的字节数
                 Rectangle sourceRect = new Rectangle(0, 0, sourceBitmap.Width, sourceBitmap.Height);
                 int ren = sourceRect.Width;
                 int ren2 = sourceRect.Height;
@@ -581,10 +581,10 @@ namespace GarnoTia.AutoDelect
                 // Stride is padded to a multiple of 4 bytes, so this many bytes are skipped at
                 // each row end. Example: width 10 at 24bpp gives 30 used bytes, stride 32, offset
                 // 2.
-                int sourceOffset = sourceStride - CV_32 * ren;
+                int sourceOffset = sourceStride - bytesPerPixel * ren;
 
                 byte[,] source = new byte[ren2, ren];
-                if (CV_32 == 3 || CV_32 == 4)
+                if (bytesPerPixel == 3 || bytesPerPixel == 4)
                 {
                     byte* srcp = (byte*)(void*)sourceData.Scan0;
                     for (int y = 0; y < ren2; y++)
@@ -597,7 +597,7 @@ namespace GarnoTia.AutoDelect
                             // as B,G,R(,A).
                             // Example: R=G=B=200 gives (65536*200)>>16 = 200.
                             source[y, x] = (byte)((19661 * srcp[2] + 38666 * srcp[1] + 7209 * srcp[0]) >> 16);//24位转8位
-                            srcp += CV_32;
+                            srcp += bytesPerPixel;
                         }
                         srcp += sourceOffset;
                     }
@@ -613,7 +613,7 @@ namespace GarnoTia.AutoDelect
                             // byte of each pixel is kept. Each step still advances by the full
                             // pixel size.
                             source[y, x] = *srcp;
-                            srcp += CV_32;
+                            srcp += bytesPerPixel;
                         }
                         srcp += sourceOffset;
                     }
@@ -788,17 +788,17 @@ namespace GarnoTia.AutoDelect
         private unsafe void SetScaleBitmap(Bitmap bitmap, double scaleValue)
         {
             //图像转为8为灰度图，Bitmap图像每个像素的字节数
-            byte CV_32 = (byte)(Image.GetPixelFormatSize(bitmap.PixelFormat) / 8);
+            byte bytesPerPixel = (byte)(Image.GetPixelFormatSize(bitmap.PixelFormat) / 8);
             int indexW = bitmap.Width;
             int indexH = bitmap.Height;
             BitmapData sourceData = bitmap.LockBits(new Rectangle(0, 0, indexW, indexH),
                                                                 ImageLockMode.ReadOnly,
                                                                 bitmap.PixelFormat);
             int sourceStride = sourceData.Stride;
-            int sourceOffset = sourceStride - CV_32 * indexW;
+            int sourceOffset = sourceStride - bytesPerPixel * indexW;
 
             byte[,] source = new byte[indexH, indexW];
-            if (CV_32 == 3)
+            if (bytesPerPixel == 3)
             {
                 byte* srcp = (byte*)(void*)sourceData.Scan0;
                 for (int y = 0; y < indexH; y++)
@@ -806,7 +806,7 @@ namespace GarnoTia.AutoDelect
                     for (int x = 0; x < indexW; x++)
                     {
                         source[y, x] = (byte)((19661 * srcp[2] + 38666 * srcp[1] + 7209 * srcp[0]) >> 16);//24位转8位
-                        srcp += CV_32;
+                        srcp += bytesPerPixel;
                     }
                     srcp += sourceOffset;
                 }
@@ -819,7 +819,7 @@ namespace GarnoTia.AutoDelect
                     for (int x = 0; x < indexW; x++)
                     {
                         source[y, x] = *srcp;
-                        srcp += CV_32;
+                        srcp += bytesPerPixel;
                     }
                     srcp += sourceOffset;
                 }

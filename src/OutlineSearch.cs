@@ -317,18 +317,18 @@ namespace GarnoTia.AutoDelect
         /// <summary>
         /// //设置源位图的数据
         /// </summary>
-        /// <param name="sourceBitamp"></param>
+        /// <param name="sourceBitmap"></param>
         /// <param name="sourceDatas"></param>
         /// <returns>返回最新数据显示图</returns>
-        public virtual unsafe System.Drawing.Bitmap SetBitmapDatas(System.Drawing.Bitmap sourceBitamp, byte[,] sourceDatas)
+        public virtual unsafe System.Drawing.Bitmap SetBitmapDatas(System.Drawing.Bitmap sourceBitmap, byte[,] sourceDatas)
         {
             int w = sourceDatas.GetLength(1);
             int h = sourceDatas.GetLength(0);
             // Three bytes are written per pixel, so the bitmap needs at least 24 bits per pixel
             // and must be at least as large as the data.
-            int bytesPerPixelD = System.Drawing.Image.GetPixelFormatSize(sourceBitamp.PixelFormat) / 8;
-            System.Drawing.Imaging.BitmapData rawBmpDataD = sourceBitamp.LockBits(new Rectangle(0, 0, w, h),
-                System.Drawing.Imaging.ImageLockMode.WriteOnly, sourceBitamp.PixelFormat);
+            int bytesPerPixelD = System.Drawing.Image.GetPixelFormatSize(sourceBitmap.PixelFormat) / 8;
+            System.Drawing.Imaging.BitmapData rawBmpDataD = sourceBitmap.LockBits(new Rectangle(0, 0, w, h),
+                System.Drawing.Imaging.ImageLockMode.WriteOnly, sourceBitmap.PixelFormat);
             int heightInPixelsD = rawBmpDataD.Stride;
             int bytePercent = heightInPixelsD - bytesPerPixelD * w;
             byte vs = 0;
@@ -344,8 +344,8 @@ namespace GarnoTia.AutoDelect
                 // pixel.
                 ptrFirstPixelD += bytePercent;
             }
-            sourceBitamp.UnlockBits(rawBmpDataD);
-            return sourceBitamp;
+            sourceBitmap.UnlockBits(rawBmpDataD);
+            return sourceBitmap;
         }
 
         /// <summary>

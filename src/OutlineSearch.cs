@@ -947,7 +947,7 @@ namespace GarnoTia.AutoDelect
                         selectLeveImage.MeatchMidJ = (int)(imgWidth / 2f);
                     }
 
-                    SeatchAreaEdge(matchImage, tempLevImage, bUseAngle, selectLeveImage, similarityValue, out nextLeveImage);
+                    SearchAreaEdge(matchImage, tempLevImage, bUseAngle, selectLeveImage, similarityValue, out nextLeveImage);
 
                     //3.如果数据还小于最小值层级则减小范围，进行下一层的查找，直到完成查找
                     levelCount--;
@@ -960,7 +960,7 @@ namespace GarnoTia.AutoDelect
                         if (levelCount < 0)
                         {
                             // At level 0 there is no finer level, so the doubling done by
-                            // SeatchAreaEdge is undone here.
+                            // SearchAreaEdge is undone here.
                             nextLeveImage.MeatchMidI = nextLeveImage.MeatchMidI / 2f;
                             nextLeveImage.MeatchMidJ = nextLeveImage.MeatchMidJ / 2f;
                         }
@@ -1121,7 +1121,7 @@ namespace GarnoTia.AutoDelect
                                     // objects. The out parameter replaces the slot, so the value
                                     // read from the array before the call is discarded.
                                     LevelEdge nextLeveImage = seatchLevelEdges[i];
-                                    SeatchAreaEdge(tempSourceData, tempLevImage, bUseAngle, selectLeveImage, similarityValue, out nextLeveImage);
+                                    SearchAreaEdge(tempSourceData, tempLevImage, bUseAngle, selectLeveImage, similarityValue, out nextLeveImage);
                                     seatchLevelEdges[i] = nextLeveImage;
                                     // The refined estimate becomes the input for the next level
                                     // only while finer searchable levels remain.
@@ -1131,7 +1131,7 @@ namespace GarnoTia.AutoDelect
                                     }
                                     else if (levelCount == 0)
                                     {
-                                        // At level 0 the doubling from SeatchAreaEdge is reversed,
+                                        // At level 0 the doubling from SearchAreaEdge is reversed,
                                         // because there is no finer level to map to.
                                         nextLeveImage.MeatchMidI = nextLeveImage.MeatchMidI / 2f;
                                         nextLeveImage.MeatchMidJ = nextLeveImage.MeatchMidJ / 2f;
@@ -1255,7 +1255,7 @@ namespace GarnoTia.AutoDelect
                                     tempSeatchImage.EndAngle = tempLevImage.EndAngle;
                                     tempSeatchImage.MidAngleValue = 0;
                                     // StepAngle 1 and AngleStride are carried along for
-                                    // consistency only. With bUseAngle false, SeatchAreaEdge never
+                                    // consistency only. With bUseAngle false, SearchAreaEdge never
                                     // reads an angle step.
                                     tempSeatchImage.AngleStride = stepMove * 2 + 1;
                                     tempSeatchImage.StepAngle = 1.0f;
@@ -1292,7 +1292,7 @@ namespace GarnoTia.AutoDelect
                                         {
                                             LevelEdge selectLeveImage = markLevelEdges[i];
                                             LevelEdge nextLeveImage = seatchLevelEdges[i];
-                                            SeatchAreaEdge(tempSourceData, tempLevImage, bUseAngle, selectLeveImage, similarityValue, out nextLeveImage);
+                                            SearchAreaEdge(tempSourceData, tempLevImage, bUseAngle, selectLeveImage, similarityValue, out nextLeveImage);
                                             seatchLevelEdges[i] = nextLeveImage;
                                             if (levelCount > 0 && levelCount > limitLevel)
                                             {
@@ -1349,7 +1349,7 @@ namespace GarnoTia.AutoDelect
         /// <param name="selectLeveImage">当前层级数据</param>
         /// <param name="beforeLeveImage">上一层的查找出的数据</param>
         /// <param name="nextLeveImage">在当前层级查找出的数据</param>
-        private void SeatchAreaEdge(byte[,] sourceDatas, LevelEdge selectLeveImage, bool bUseAngle, LevelEdge beforeLeveImage, float similarityValue
+        private void SearchAreaEdge(byte[,] sourceDatas, LevelEdge selectLeveImage, bool bUseAngle, LevelEdge beforeLeveImage, float similarityValue
             , out LevelEdge nextLeveImage)
         {
             nextLeveImage = new LevelEdge(); //为迭代器赋值
@@ -1368,12 +1368,12 @@ namespace GarnoTia.AutoDelect
             angleEnd = beforeLeveImage.EndAngle;
             if (bUseAngle)
             {
-                SeatchAreaEdge(sourceDatas, selectLeveImage, beforeLeveImage, angleStart, angleEnd, mAngle,
+                SearchAreaEdge(sourceDatas, selectLeveImage, beforeLeveImage, angleStart, angleEnd, mAngle,
                     mStep, similarityValue, out midI, out midJ, out angle, out matchValue);
             }
             else
             {
-                SeatchAreaEdge(sourceDatas, selectLeveImage, beforeLeveImage,
+                SearchAreaEdge(sourceDatas, selectLeveImage, beforeLeveImage,
                     mStep, similarityValue, out midI, out midJ, out matchValue);
             }
             nextLeveImage.StartAngle = beforeLeveImage.StartAngle;
@@ -1407,7 +1407,7 @@ namespace GarnoTia.AutoDelect
         /// <param name="midI">定位的行坐标</param>
         /// <param name="midJ">定位的列坐标</param>
         /// <param name="seatchValue">匹配值信息</param>
-        private void SeatchAreaEdge(byte[,] sourceDatas, LevelEdge selectLeveImage, LevelEdge beforeLeveImage, int stepMove, float minValue
+        private void SearchAreaEdge(byte[,] sourceDatas, LevelEdge selectLeveImage, LevelEdge beforeLeveImage, int stepMove, float minValue
             , out double midI, out double midJ, out double seatchValue)
         {
             Rectangle temp = selectLeveImage.AreaEdgeRect;//原始图像矩形
@@ -1455,7 +1455,7 @@ namespace GarnoTia.AutoDelect
         /// <param name="matchAngle">匹配的角度</param>
         /// <param name="matchValue">匹配的相似度</param>
         /// <param name="similarityValue">最小。。。</param>
-        private void SeatchAreaEdge(byte[,] sourceDatas, LevelEdge selectLeveImage, LevelEdge beforeLeveImage, float startAngle, float endAngle, float stepAngle, int stepMove
+        private void SearchAreaEdge(byte[,] sourceDatas, LevelEdge selectLeveImage, LevelEdge beforeLeveImage, float startAngle, float endAngle, float stepAngle, int stepMove
             , float similarityValue, out double matchMidI, out double matchMidJ, out float matchAngle, out double matchValue)
         {
             matchValue = 0;

@@ -18,7 +18,7 @@ namespace GarnoTia.AutoDelect
         /// <param name="temW">取平均像素的范围半径</param>
         /// <param name="newByte">像素位置</param>
         /// <returns></returns>
-        private PointF[] GetVertorPoint2(PointF[] pts2, PointF[] dir2, byte temW, byte[,] newByte)
+        private PointF[] GetBandEdgePoints(PointF[] pts2, PointF[] dir2, byte temW, byte[,] newByte)
         {
             // The array is indexed [row, column], so dimension 1 is the width and dimension 0 is
             // the height.

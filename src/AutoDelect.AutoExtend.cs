@@ -62,7 +62,7 @@ namespace GarnoTia.AutoDelect
                             P1 = pts2[0];
                         }
 
-                        p4 = GetVertorPoint(new PointF[] {
+                        p4 = GetStripEdgePoints(new PointF[] {
                         new PointF(P1.X + vct.X * LastStep- per.X * arceH, P1.Y + vct.Y * LastStep- per.Y * arceH),
                         new PointF(P1.X + vct.X * LastStep + per.X * arceH, P1.Y + vct.Y * LastStep + per.Y * arceH),
                         new PointF(P1.X + vct.X * (LastStep+5) + per.X * arceH, P1.Y + vct.Y * (LastStep+5) + per.Y * arceH),
@@ -121,7 +121,7 @@ namespace GarnoTia.AutoDelect
                         {
                             P2 = pts2[1];
                         }
-                        p5 = GetVertorPoint(new PointF[] {
+                        p5 = GetStripEdgePoints(new PointF[] {
                         new PointF(P2.X - vct.X * Step- per.X * arceH, P2.Y - vct.Y * Step- per.Y * arceH),
                         new PointF(P2.X - vct.X * Step + per.X * arceH, P2.Y - vct.Y * Step + per.Y * arceH),
                         new PointF(P2.X - vct.X * (Step+5) + per.X * arceH, P2.Y - vct.Y * (Step+5) + per.Y * arceH),
@@ -221,7 +221,7 @@ namespace GarnoTia.AutoDelect
                         PointF perp = new PointF(-p1v.Y, p1v.X);
                         // The probe is a 5-pixel-wide strip, spanning ±2.5 along the tangent, that
                         // runs radially from -arceH to +arceH across the expected edge.
-                        pp1 = GetVertorPoint(new PointF[] {new PointF(p1.X - p1v.X * arceH+perp.X*2.5f,   p1.Y - p1v.Y * arceH+perp.Y*2.5f),
+                        pp1 = GetStripEdgePoints(new PointF[] {new PointF(p1.X - p1v.X * arceH+perp.X*2.5f,   p1.Y - p1v.Y * arceH+perp.Y*2.5f),
                         new PointF(p1.X + p1v.X * arceH+perp.X*2.5f, p1.Y + p1v.Y * arceH+perp.Y*2.5f),
                         new PointF(p1.X + p1v.X * arceH-perp.X*2.5f, p1.Y + p1v.Y * arceH-perp.Y*2.5f),
                         new PointF(p1.X - p1v.X * arceH-perp.X*2.5f, p1.Y - p1v.Y * arceH-perp.Y*2.5f) }, newByte);
@@ -268,7 +268,7 @@ namespace GarnoTia.AutoDelect
                         PointF p2 = VectorRotate(temP0, ppp2, -angle2);
                         PointF p2v = new PointF((ppp2.X - temP0.X) / temR * negative, (ppp2.Y - temP0.Y) / temR * negative);
                         PointF perp = new PointF(-p2v.Y, p2v.X);
-                        pp2 = GetVertorPoint(new PointF[] {new PointF(p2.X - p2v.X * arceH+perp.X*2.5f, p2.Y - p2v.Y * arceH+perp.Y*2.5f),
+                        pp2 = GetStripEdgePoints(new PointF[] {new PointF(p2.X - p2v.X * arceH+perp.X*2.5f, p2.Y - p2v.Y * arceH+perp.Y*2.5f),
                         new PointF(p2.X + p2v.X * arceH+perp.X*2.5f, p2.Y + p2v.Y * arceH+perp.Y*2.5f),
                         new PointF(p2.X + p2v.X * arceH-perp.X*2.5f, p2.Y + p2v.Y * arceH-perp.Y*2.5f),
                         new PointF(p2.X - p2v.X * arceH-perp.X*2.5f , p2.Y - p2v.Y * arceH-perp.Y*2.5f)}, newByte);
@@ -376,7 +376,7 @@ namespace GarnoTia.AutoDelect
                         PointF p1 = VectorRotate(temP0, pppArce1, angle1);
                         PointF p1v = new PointF((pppArce1.X - temP0.X) / temR * negative, (pppArce1.Y - temP0.Y) / temR * negative);
                         PointF perp = new PointF(-p1v.Y, p1v.X);
-                        pp1 = GetVertorPoint(new PointF[] {new PointF(p1.X - p1v.X * arceH+perp.X*2.5f, p1.Y - p1v.Y * arceH+perp.Y*2.5f),
+                        pp1 = GetStripEdgePoints(new PointF[] {new PointF(p1.X - p1v.X * arceH+perp.X*2.5f, p1.Y - p1v.Y * arceH+perp.Y*2.5f),
                         new PointF(p1.X + p1v.X * arceH+perp.X*2.5f, p1.Y + p1v.Y * arceH+perp.Y*2.5f),
                         new PointF(p1.X + p1v.X * arceH-perp.X*2.5f, p1.Y + p1v.Y * arceH-perp.Y*2.5f),
                         new PointF(p1.X - p1v.X * arceH-perp.X*2.5f, p1.Y - p1v.Y * arceH-perp.Y*2.5f) }, newByte);
@@ -418,7 +418,7 @@ namespace GarnoTia.AutoDelect
                         PointF p2 = VectorRotate(temP0, pppArce2, -angle2);
                         PointF p2v = new PointF((pppArce2.X - temP0.X) / temR * negative, (pppArce2.Y - temP0.Y) / temR * negative);
                         PointF perp = new PointF(-p2v.Y, p2v.X);
-                        pp2 = GetVertorPoint(new PointF[] {new PointF(p2.X - p2v.X * arceH+perp.X*2.5f, p2.Y - p2v.Y * arceH+perp.Y*2.5f),
+                        pp2 = GetStripEdgePoints(new PointF[] {new PointF(p2.X - p2v.X * arceH+perp.X*2.5f, p2.Y - p2v.Y * arceH+perp.Y*2.5f),
                         new PointF(p2.X + p2v.X * arceH+perp.X*2.5f, p2.Y + p2v.Y * arceH+perp.Y*2.5f),
                         new PointF(p2.X + p2v.X * arceH-perp.X*2.5f, p2.Y + p2v.Y * arceH-perp.Y*2.5f),
                         new PointF(p2.X - p2v.X * arceH-perp.X*2.5f , p2.Y - p2v.Y * arceH-perp.Y*2.5f)}, newByte);
@@ -504,12 +504,12 @@ namespace GarnoTia.AutoDelect
         }
 
         /// <summary>
-        /// 根据指定点  角度  边长  返回四个端点
+        /// 在四个角点围成的条带内逐行查找第一个梯度达到 ContrastValue 的边缘点
         /// </summary>
         /// <param name="pts4"></param>
         /// <param name="newByte"></param>
         /// <returns></returns>
-        private PointF[] GetVertorPoint(PointF[] pts4, byte[,] newByte)
+        private PointF[] GetStripEdgePoints(PointF[] pts4, byte[,] newByte)
         {
             int Width = newByte.GetLength(1);
             int Height = newByte.GetLength(0);
@@ -563,14 +563,14 @@ namespace GarnoTia.AutoDelect
         }
 
         /// <summary>
-        /// 根据指定点  角度  边长  返回模拟线
+        /// 沿 pts2[0]→pts2[1] 查找第一个灰度差达到 ContrastValue 的边缘点
         /// </summary>
         /// <param name="pts2"></param>
         /// <param name="newByte"></param>
         /// <returns></returns>
-        private PointF[] GetVertorPoint1(PointF[] pts2, byte[,] newByte)
+        private PointF[] GetLineEdgePoint(PointF[] pts2, byte[,] newByte)
         {
-            // Single-line version of GetVertorPoint. It walks from pts2[0] toward pts2[1] and
+            // Single-line version of GetStripEdgePoints. It walks from pts2[0] toward pts2[1] and
             // returns the midpoint of the first 1-pixel pair whose absolute grey difference
             // reaches ContrastValue.
             int Width = newByte.GetLength(1);

@@ -470,14 +470,11 @@ namespace GarnoTia.AutoDelect
         /// <returns></returns>
         public IntPtr GetIntPtrOnBytes(byte[,] sourceDatas)
         {
-            IntPtr unsafePtr;
             // The array stays pinned while this object lives, so the address stays valid after
             // the return.
             GCHandle pin = GCHandle.Alloc(sourceDatas, GCHandleType.Pinned);
             pinnedDatas.Add(pin);
-            unsafePtr = pin.AddrOfPinnedObject();
-
-            return unsafePtr;
+            return pin.AddrOfPinnedObject();
         }
         List<GCHandle> pinnedDatas = new List<GCHandle>();
         ~AutoDelect()
@@ -496,13 +493,10 @@ namespace GarnoTia.AutoDelect
             double A = a.Y - b.Y;
             double B = b.X - a.X;
             double C = a.X * b.Y - a.Y * b.X;
-            double L = 0;
 
             // Perpendicular distance |Ax + By + C| / sqrt(A² + B²) to the line through a and b.
             // Example: the point (0,3) and the line through (0,0) and (4,0) give 3.
-            L = System.Math.Abs(A * pt.X + B * pt.Y + C) / (System.Math.Sqrt(A * A + B * B));
-
-            return L;
+            return System.Math.Abs(A * pt.X + B * pt.Y + C) / (System.Math.Sqrt(A * A + B * B));
         }
         #endregion
 
